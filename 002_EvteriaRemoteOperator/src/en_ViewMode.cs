@@ -1,0 +1,22 @@
+using System;
+using Evteria.RemoteOperator.DAL;
+using Evteria.RemoteOperator.Entities.EntityAttributes;
+using static Evteria.RemoteOperator.Utils;
+
+namespace Evteria.RemoteOperator
+{
+    /// <summary>
+    /// This Enum corresponds to Display Publisher's View Mode sent via the port.
+    /// </summary>
+    public enum en_ViewMode
+    {
+        /// <summary>
+        /// Shows only the display area.
+        /// </summary>
+        DisplayOnly,
+        /// <summary>
+        /// Shows the display inside the panel case.
+        /// </summary>
+        DisplayWithCase
+    }
+}
