@@ -1,4 +1,4 @@
-namespace Evteria.ComConfig.Properties
+namespace Evteria.ComConfig.Lite.Properties
 {
     using System.Reflection;
     using System.Resources;
@@ -33,7 +33,7 @@ namespace Evteria.ComConfig.Properties
             {
                 if (object.ReferenceEquals(resourceMan, null))
                 {
-                    var temp = new global::System.Resources.ResourceManager("Evteria.ComConfig.Properties.Resources", typeof(Resources).Assembly);
+                    var temp = new global::System.Resources.ResourceManager("Evteria.ComConfig.Lite.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
 

@@ -1,11 +1,11 @@
-namespace Evteria.ComConfig.Presenters
+namespace Evteria.ComConfig.Lite.Presenters
 {
     using System;
 
-    using Evteria.ComConfig.Globals;
+    using Evteria.ComConfig.Lite.Globals;
     using Evteria.ComDriver;
 
-    using ValueChangedEventHandler = Evteria.ComConfig.Globals.ValueChangedEventHandler<int>;
+    using ValueChangedEventHandler = Evteria.ComConfig.Lite.Globals.ValueChangedEventHandler<int>;
 
     /// <summary>
     /// Writes view edits into the EthernetListener channel of PlcComConfig. It raises OnSetAsDirty

@@ -1,4 +1,4 @@
-namespace Evteria.ComConfig.Presenters
+namespace Evteria.ComConfig.Lite.Presenters
 {
     using System.IO.Ports;
 
