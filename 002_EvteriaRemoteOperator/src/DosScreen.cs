@@ -1,5 +1,4 @@
 using Evteria.ComDriver;
-using Evteria.RemoteOperator.DAL;
 
 namespace Evteria.RemoteOperator
 {

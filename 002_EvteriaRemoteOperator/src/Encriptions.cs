@@ -1,6 +1,5 @@
 using System;
 using Evteria.ComDriver;
-using Evteria.RemoteOperator.DAL;
 
 namespace Evteria.RemoteOperator
 {

@@ -1,4 +1,3 @@
-using Evteria.RemoteOperator.DAL;
 
 namespace Evteria.RemoteOperator
 {

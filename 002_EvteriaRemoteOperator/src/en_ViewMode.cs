@@ -1,6 +1,4 @@
 using System;
-using Evteria.RemoteOperator.DAL;
-using Evteria.RemoteOperator.Entities.EntityAttributes;
 using static Evteria.RemoteOperator.Utils;
 
 namespace Evteria.RemoteOperator

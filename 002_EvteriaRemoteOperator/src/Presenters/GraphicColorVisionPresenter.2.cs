@@ -7,12 +7,10 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Evteria.ComDriver;
 using Evteria.ComDriver.Messages.DataRequest;
-using Evteria.RemoteOperator.Bases;
 using Evteria.RemoteOperator.Entities;
 using Evteria.RemoteOperator.Fonts;
 using Evteria.RemoteOperator.ImageHandler;
 using Evteria.RemoteOperator.Resources;
-using ImageEntity = Evteria.RemoteOperator.Entities.ImageEntity;
 
 namespace Evteria.RemoteOperator.Presenters
 {

@@ -3,9 +3,7 @@ using System.Data;
 using System.Drawing;
 
 using Evteria.ComDriver;
-using Evteria.RemoteOperator.Utils;
 using Evteria.RemoteOperator.Fonts;
-using Evteria.RemoteOperator.Graphics;
 using Evteria.RemoteOperator.Entities;
 
 namespace Evteria.RemoteOperator.Presenters

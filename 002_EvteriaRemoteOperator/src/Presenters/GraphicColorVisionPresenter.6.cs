@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using System.Threading;
 using Evteria.RemoteOperator.Entities;
-using Evteria.RemoteOperator.Server;
 using Evteria.RemoteOperator.Fonts;
-using Evteria.RemoteOperator.Utils;
 
 namespace Evteria.RemoteOperator.Presenters
 {

@@ -1,6 +1,6 @@
 using System;
 using Evteria.RemoteOperator.Entities;
-using Utils;
+using static Evteria.RemoteOperator.Utils;
 
 namespace Evteria.RemoteOperator.Presenters
 {

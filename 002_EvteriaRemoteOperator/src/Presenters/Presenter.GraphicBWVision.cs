@@ -7,11 +7,10 @@ using System.Resources;
 
 using Evteria.ComDriver.Messages.DataRequest;
 using Evteria.RemoteOperator.Resources;
-using Evteria.RemoteOperator.RemotePLC;
+using RemoteEvteriaPLC = Evteria.RemoteOperator.RemotePLC;
 
 using Evteria.ComDriver;
 using System.IO;
-using Evteria.RemoteOperator.Utils;
 
 namespace Evteria.RemoteOperator.Presenters
 {

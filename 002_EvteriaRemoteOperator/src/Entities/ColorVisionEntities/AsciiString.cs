@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Text;
 using Evteria.RemoteOperator;
-using Evteria.RemoteOperator.Entities.TouchEntities;
 using Evteria.RemoteOperator.Fonts;
 
 namespace Evteria.RemoteOperator.Entities.ColorVisionEntities

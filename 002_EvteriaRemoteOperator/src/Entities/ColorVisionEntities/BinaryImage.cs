@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Evteria.RemoteOperator;
-using Evteria.RemoteOperator.Entities.TouchEntities;
 using Evteria.RemoteOperator.Fonts;
 
 namespace Evteria.RemoteOperator.Entities.ColorVisionEntities

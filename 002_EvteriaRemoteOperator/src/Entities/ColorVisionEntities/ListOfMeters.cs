@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
-using Evteria.RemoteOperator.DAL;
 using Evteria.RemoteOperator.Entities.ColorVisionEntities;
 using static Evteria.RemoteOperator.DrawingUtils;
-using static Evteria.RemoteOperator.Emulator;
 using static Evteria.RemoteOperator.Fonts.FontDrawer;
 using static Evteria.RemoteOperator.Utils;
 
