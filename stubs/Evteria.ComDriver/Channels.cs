@@ -134,10 +134,15 @@ namespace Evteria.ComDriver
                 return;
             }
             var client = new TcpClient();
-            if (!client.ConnectAsync(RemoteIP, RemotePort).Wait(TimeOut))
+            try
+            {
+                if (!client.ConnectAsync(RemoteIP, RemotePort).Wait(TimeOut))
+                    throw new TimeoutException("Connecting to " + RemoteIP + ":" + RemotePort + " timed out.");
+            }
+            catch (Exception ex)
             {
                 client.Close();
-                throw new TimeoutException("Connecting to " + RemoteIP + ":" + RemotePort + " timed out.");
+                throw ex is AggregateException ? ex.InnerException : ex;
             }
             client.ReceiveTimeout = TimeOut;
             Attach(client.GetStream(), client);
