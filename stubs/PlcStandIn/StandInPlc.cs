@@ -1,6 +1,6 @@
 // Device stand-in: the PLC's memory and the answers it gives. The screen of each kind of model is put
-// into memory by the partial files beside this one (RegisterScreens), from the files named on the
-// command line.
+// into memory by the partial files beside this one (RegisterMonoScreens, RegisterColourPage), from the
+// files named on the command line.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +40,8 @@ namespace PlcStandIn
             AsciiCommands["ID"] = c => "ID" + Model;
             AsciiCommands["KB"] = c => Logged("key " + c.Substring(2), c);
             AsciiCommands["TP"] = c => Logged("touch " + c.Substring(2), c);
-            RegisterScreens();
+            RegisterMonoScreens();
+            RegisterColourPage();
         }
 
         public Dictionary<string, string> Options { get; }
@@ -48,7 +49,11 @@ namespace PlcStandIn
 
         public string Option(string name, string fallback) => Options.TryGetValue(name, out var value) ? value : fallback;
 
-        partial void RegisterScreens();
+        /// <summary>V130, monochrome graphic and text models: the screen from --screen (MonoScreens.cs).</summary>
+        partial void RegisterMonoScreens();
+
+        /// <summary>Colour models: the HMI page from --page (ColourPage.cs).</summary>
+        partial void RegisterColourPage();
 
         public string Logged(string what, string reply)
         {
