@@ -40,7 +40,7 @@ namespace Evteria.RemoteOperator.Presenters
             int keyOffset;
 
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -238,7 +238,7 @@ namespace Evteria.RemoteOperator.Presenters
             }
 
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -257,7 +257,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleInfo()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -281,7 +281,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleSystemMode()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -305,7 +305,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleCalibration()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -329,7 +329,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleDayOfWeek()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -353,7 +353,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleDayOfMonth()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -377,7 +377,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleMonth()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,
@@ -401,7 +401,7 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleSdBrowserDisplay()
         {
             // Clear the screen / repaint background
-            ImageBase.IDrawable flatRect = new FlatRectangleEntity
+            DisplayEntity flatRect = new FlatRectangleEntity
             {
                 Left = 0,
                 Top = 0,

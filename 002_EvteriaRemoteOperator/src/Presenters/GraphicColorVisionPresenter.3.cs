@@ -58,7 +58,7 @@ namespace Evteria.RemoteOperator.Presenters
 			int TextGroupId = 0;
 			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
 			System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			DrawingEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 0, -1, false);
+			DisplayEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 0, -1, false);
 			Drawer.Draw(TextEnt);
 			//ESC
 			GradRect = new GradientRectangleEntity();

@@ -55,11 +55,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             byte[] tmpArr = new byte[8];
             byte dataType = objectTable[54];
             Array.Copy(objectData, 6, tmpArr, 0, tmpArr.Length);
-            OperandRequest oRequest = Entities.Utils.GetOperandStructValue(tmpArr, 1, ParentPageEntity.Plc);
+            OperandRequest oRequest = Utils.GetOperandStructValue(tmpArr, 1, ParentPageEntity.Plc);
             minValue = int.Parse(oRequest.Values[0].ToString());
 
             Array.Copy(objectData, 14, tmpArr, 0, tmpArr.Length);
-            oRequest = Entities.Utils.GetOperandStructValue(tmpArr, 1, ParentPageEntity.Plc);
+            oRequest = Utils.GetOperandStructValue(tmpArr, 1, ParentPageEntity.Plc);
             maxValue = int.Parse(oRequest.Values[0].ToString());
 
             Utils.en_OperandTypes dataTypeEnum = (Utils.en_OperandTypes)dataType;

@@ -101,15 +101,15 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             // background and skips all further drawing.
             switch (this.ActiveElementOperands)
             {
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Disable:
+                case ColorVisionEntity.en_ActiveElementOperands.Disable:
                     foreColor = ParentPageEntity.DisableModeColorAsIndex;
                     textColor = ParentPageEntity.DisableModeTextColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Marking:
+                case ColorVisionEntity.en_ActiveElementOperands.Marking:
                     foreColor = ParentPageEntity.MarkingViewColorAsIndex;
                     textColor = ParentPageEntity.MarkingViewTextColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Focus:
+                case ColorVisionEntity.en_ActiveElementOperands.Focus:
                     foreColor = ParentPageEntity.FocusColorAsIndex;
                     textColor = ParentPageEntity.FocusTextColorAsIndex;
                     break;

@@ -51,19 +51,19 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(objectTable, 44), out left, out top, ParentPageEntity.Width);
             switch (this.ActiveElementOperands)
             {
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Disable:
+                case ColorVisionEntity.en_ActiveElementOperands.Disable:
                     if (foreColor > -1)
                         foreColor = ParentPageEntity.DisableModeColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Marking:
+                case ColorVisionEntity.en_ActiveElementOperands.Marking:
                     if (foreColor > -1)
                         foreColor = ParentPageEntity.MarkingViewColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Focus:
+                case ColorVisionEntity.en_ActiveElementOperands.Focus:
                     if (foreColor > -1)
                         foreColor = ParentPageEntity.FocusColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Hide:
+                case ColorVisionEntity.en_ActiveElementOperands.Hide:
                     // Hide always clears the area with the page background, even when the element
                     // has no background colour.
                     DrawingUtils.DrawFlatRectangle(left, top, width, height, ParentPageEntity.BackColor, bitmap);

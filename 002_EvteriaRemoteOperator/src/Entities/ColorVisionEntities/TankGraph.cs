@@ -198,22 +198,22 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 this.ActiveElementOperands = en_ActiveElementOperands.TouchColor;
             switch (this.ActiveElementOperands)
             {
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Disable:
+                case ColorVisionEntity.en_ActiveElementOperands.Disable:
                     foreColor = ParentPageEntity.DisableModeColorAsIndex;
                     barGraphFillColor = ParentPageEntity.DisableModeTextColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Marking:
+                case ColorVisionEntity.en_ActiveElementOperands.Marking:
                     foreColor = ParentPageEntity.MarkingViewColorAsIndex;
                     barGraphFillColor = ParentPageEntity.MarkingViewTextColorAsIndex;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Focus:
+                case ColorVisionEntity.en_ActiveElementOperands.Focus:
                     foreColor = ParentPageEntity.FocusColorAsIndex;
                     barGraphFillColor = ParentPageEntity.FocusTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.TouchColor:
                     barGraphFillColor = touchTextColor;
                     break;
-                case Evteria.RemoteOperator.Entities.ColorVisionEntities.ColorVisionEntity.en_ActiveElementOperands.Hide:
+                case ColorVisionEntity.en_ActiveElementOperands.Hide:
                     DrawingUtils.DrawFlatRectangle(left, top, width, height, ParentPageEntity.BackColor, bitmap);
                     return;
             }

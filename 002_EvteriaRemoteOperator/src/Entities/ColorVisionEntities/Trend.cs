@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Evteria.ComDriver.Messages;
+using DataRequest = Evteria.ComDriver.Messages.DataRequest;
 using Evteria.RemoteOperator.Fonts;
 using Evteria.RemoteOperator.Trends;
 
