@@ -35,7 +35,7 @@ namespace Evteria.RemoteOperator.Entities
         /// <summary>
         /// fontDrawer must not be null, since Draw calls it without a check.
         /// </summary>
-        public SimpleTextEntity(int left, int top, string text, FontDrawer fontDrawer, int fontIndex, int textColorIndex, int backColorIndex, int keypadCursorIndex, bool isTransparent)
+        public SimpleTextEntity(int left, int top, string text, FontDrawer fontDrawer, int fontIndex, int textColorIndex, int backColorIndex, int keypadCursorIndex = -1, bool isTransparent = false)
         {
             this.Left = left;
             this.Top = top;

@@ -85,7 +85,7 @@ namespace Evteria.RemoteOperator.Fonts
         /// Aligned text is split into lines and drawn per line; unaligned text is drawn at left and
         /// top. '\n' moves down one font height, '\r' returns to left.
         /// </summary>
-        public void DrawText(int left, int top, string text, Bitmap bitmap, int fontIndex, int textColorIndex, int backColorIndex, en_TextAlignment textAlignment, int keypadCursorIndex, bool isTransparent)
+        public void DrawText(int left, int top, string text, Bitmap bitmap, int fontIndex, int textColorIndex, int backColorIndex, en_TextAlignment textAlignment, int keypadCursorIndex = -1, bool isTransparent = false)
         {
             if (textAlignment != en_TextAlignment.None)
             {

@@ -126,7 +126,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case en_ActiveElementOperands.Marking: foreColor = ParentPageEntity.MarkingViewColorAsIndex; txtForeColor = ParentPageEntity.MarkingViewTextColorAsIndex; break;
                 case en_ActiveElementOperands.Focus: foreColor = ParentPageEntity.FocusColorAsIndex; txtForeColor = ParentPageEntity.FocusTextColorAsIndex; break;
                 case en_ActiveElementOperands.TouchColor: foreColor = touchColor; txtForeColor = touchColorText; break;
-                case en_ActiveElementOperands.Hide: if (!hide) DrawingUtils.DrawFlatRectangle(x, y, width, height, (int)ParentPageEntity.BackColor, bitmap); return;
+                case en_ActiveElementOperands.Hide: if (!hide) DrawingUtils.DrawFlatRectangle(x, y, width, height, ParentPageEntity.BackColor, bitmap); return;
             }
 
             if (!hide)

@@ -57,7 +57,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
             if (this.ActiveElementOperands == en_ActiveElementOperands.Hide)
             {
-                DrawingUtils.DrawFlatRectangle(x, y, width, height, (int)this.ParentPageEntity.BackColor, bitmap);
+                DrawingUtils.DrawFlatRectangle(x, y, width, height, this.ParentPageEntity.BackColor, bitmap);
                 return;
             }
 

@@ -170,7 +170,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             yPosition,
                             foreColor, bitmap);
 
-            var numericTextTextPriority = objectData[2];
+            int numericTextTextPriority = objectData[2];
             var useLink = objectData[10];
             var OperandStructType = objectData[11];
             var numberOfChars = objectData[66];
