@@ -44,7 +44,12 @@ namespace Evteria.RemoteOperator
             GrayDark = 102,
             SkinFrame = 103,
             SkinButton = 104,
-            SkinPage = 88
+            SkinPage = 88,
+            // Pressed-key frames of the virtual keypad; they have no shade block of their own,
+            // so each borrows the nearest pivot above.
+            en_PointCyan = Blue,
+            en_PointWhite = GrayLight,
+            en_PointLightGray = GrayNormal
         };
 
         internal enum en_RectAppearance
@@ -75,7 +80,11 @@ namespace Evteria.RemoteOperator
             False,
             FixedText,
             StorageIdToTextDirect,
-            StorageIdToTextIndirect
+            StorageIdToTextIndirect,
+            // Field types of a password element: the storage type is the direct one; the
+            // password type follows the text types and must differ from both storage ones.
+            PasswordToText,
+            StorageIdToText = StorageIdToTextDirect
         };
 
         internal enum en_ButtonState
@@ -95,6 +104,7 @@ namespace Evteria.RemoteOperator
          Global Variables
         *************************************/
         private static uint[] m_ColorTable;
+        internal const int BITS_IN_BYTE = 8;
 
         /// <summary>
         /// This returns the live array rather than a copy, so a caller that writes to it changes

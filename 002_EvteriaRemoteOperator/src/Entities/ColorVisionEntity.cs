@@ -36,6 +36,45 @@ namespace Evteria.RemoteOperator.Entities
             Focus
         }
 
+        /// <summary>
+        /// Touch method byte (offset 4 of the element image).
+        /// </summary>
+        internal enum Method
+        {
+            Constant = 8
+        }
+
+        /// <summary>
+        /// Byte values of the element image: object type (offset 2), touch image source
+        /// (offset 4), and the display format of a timer.
+        /// </summary>
+        internal static class Format
+        {
+            internal enum en_ObjectType
+            {
+                StructInArray = 27,
+                Timer = 29
+            }
+
+            internal enum en_ImageSource
+            {
+                AdditionalTouchImages = 8
+            }
+
+            internal enum en_Timers
+            {
+                Seconds,
+                Minutes,
+                SecondsMilis,
+                MinutesSeconds,
+                HoursMinutes,
+                MinutesSecondsMilis,
+                HoursMinutesSeconds,
+                HoursMinutesSecondsMilis,
+                MiliSeconds
+            }
+        }
+
         #endregion
 
         public override void Draw(Bitmap bitmap)
