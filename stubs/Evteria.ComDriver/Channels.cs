@@ -7,6 +7,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Evteria.ComDriver.Protocols;
 
@@ -59,6 +60,10 @@ namespace Evteria.ComDriver
                         if (reply != null) return reply;
                         last = new IOException("The connection was closed by the PLC.");
                     }
+                    catch (AggregateException ex) when (ex.InnerException is IOException || ex.InnerException is ObjectDisposedException)
+                    {
+                        last = ex.InnerException;
+                    }
                     catch (Exception ex) when (ex is IOException || ex is SocketException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException || ex is UnauthorizedAccessException)
                     {
                         last = ex;
@@ -89,7 +94,14 @@ namespace Evteria.ComDriver
 
         protected override void Send(byte[] frame) => Framing.Write(m_Stream, frame);
 
-        protected override byte[] Receive() => Framing.Read(m_Stream);
+        /// <summary>Waits up to TimeOut; a read still pending then ends when the channel closes the stream.</summary>
+        protected override byte[] Receive()
+        {
+            var stream = m_Stream;
+            var read = Task.Run(() => Framing.Read(stream));
+            if (!read.Wait(TimeOut)) throw new TimeoutException("No answer in " + TimeOut + " ms.");
+            return read.Result;
+        }
 
         internal override void Close()
         {
@@ -144,7 +156,6 @@ namespace Evteria.ComDriver
                 client.Close();
                 throw ex is AggregateException ? ex.InnerException : ex;
             }
-            client.ReceiveTimeout = TimeOut;
             Attach(client.GetStream(), client);
         }
 
@@ -187,7 +198,7 @@ namespace Evteria.ComDriver
 
         internal byte[] Transfer(byte[] frame, int timeOut)
         {
-            m_Client.ReceiveTimeout = timeOut;
+            TimeOut = timeOut;
             Send(frame);
             return Receive();
         }
@@ -282,11 +293,20 @@ namespace Evteria.ComDriver
         internal string DevicePath =>
             Environment.GetEnvironmentVariable("EVTERIA_" + PortName) ?? ConfigurationManager.AppSettings[PortName.ToString()] ?? PortName.ToString();
 
+        /// <summary>A device with no modem lines (a pseudo-terminal, which Mono's SerialPort can't open) is opened as a plain stream.</summary>
         protected override void Open()
         {
-            var port = new SerialPort(DevicePath, (int)BaudRate, Parity, (int)DataBits, StopBits) { ReadTimeout = TimeOut, WriteTimeout = TimeOut };
-            port.Open();
-            Attach(port.BaseStream, port);
+            var port = new SerialPort(DevicePath, (int)BaudRate, Parity, (int)DataBits, StopBits);
+            try
+            {
+                port.Open();
+                Attach(port.BaseStream, port);
+            }
+            catch (IOException)
+            {
+                var device = new FileStream(DevicePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+                Attach(device, device);
+            }
         }
     }
 }

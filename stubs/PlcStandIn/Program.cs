@@ -74,8 +74,17 @@ namespace PlcStandIn
             if (options.TryGetValue("serial", out var device))
             {
                 var serial = new SerialPort(device, 57600);
-                serial.Open();
-                Background(() => ServeStream(plc, serial.BaseStream, serial));
+                try
+                {
+                    serial.Open();
+                    Background(() => ServeStream(plc, serial.BaseStream, serial));
+                }
+                catch (IOException)
+                {
+                    // A pseudo-terminal (one end of a socat pair) has no modem lines for Mono's SerialPort.
+                    var stream = new FileStream(device, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+                    Background(() => ServeStream(plc, stream, stream));
+                }
             }
             if (options.TryGetValue("call", out var target))
             {
