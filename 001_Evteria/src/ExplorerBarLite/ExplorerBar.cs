@@ -27,9 +27,10 @@ namespace ExplorerBarLite
 
 		public ExplorerBar()
 		{
-			InitializeComponent();
-		
+			// Mono's auto-scaling resizes the bar inside InitializeComponent, and Resize lays out the
+			// groups, so the collection must exist first.
 			groups = new GroupsCollection( this );
+			InitializeComponent();
 		}
  
 		#region for designer support - don't touch
@@ -145,6 +146,7 @@ namespace ExplorerBarLite
 			int delta = (this.Height - 22*(groups.Count-1)-2)/10;
 			if (this.animationCounter < 10)
 			{
+				this.animationCounter++;
 				// Once less than a full step remains, the rest is moved at once so the closed
 				// group ends at exactly 22.
 				if (selectedGroup.Height >= 22+delta)

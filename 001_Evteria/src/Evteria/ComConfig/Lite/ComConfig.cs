@@ -71,12 +71,14 @@ namespace Evteria.ComConfig.Lite
                 dpi = graphics.DpiX;
             }
             // Scales the 96 DPI design size to the screen, e.g. at 144 DPI 438 x 419 becomes 657 x
-            // 629.
-            m_DefaultSize = new Size(Convert.ToInt32(438f * (dpi / 96f)), Convert.ToInt32(419f * (dpi / 96f)));
+            // 629. The views inside grow with the font (AutoScaleMode.Font), so the size follows
+            // the same factor: a wider default font (as under Mono) would otherwise cut them off.
+            m_DefaultSize = new Size(Convert.ToInt32(438f * CurrentAutoScaleDimensions.Width / 6f), Convert.ToInt32(419f * CurrentAutoScaleDimensions.Height / 13f));
             this.Size = m_DefaultSize;
 
             m_Presenter = new ComConfigPresenter();
             List<Channels> channels = m_Presenter.SupportedChannelsList;
+            favoritesView1.SupportedChannelsList = channels;
             loadChannelsComboFromList(channels);
             cmbConnectionType.Focus();
 

@@ -56,7 +56,7 @@ namespace Evteria.ComConfig.Lite.Presenters
             try
             {
                 string commonProgramFilesFolder =
-                    Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
                 // Drops a trailing separator so the joined path has no doubled separator. For
                 // example "C:\Program Files\Common Files\" becomes "C:\Program Files\Common
@@ -99,7 +99,7 @@ namespace Evteria.ComConfig.Lite.Presenters
                 m_Favorites.ConnectionsList.Remove(plcConfig);
 
                 string commonProgramFilesFolder =
-                    Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
                 if (commonProgramFilesFolder.Substring(commonProgramFilesFolder.Length - 1) == Path.DirectorySeparatorChar.ToString())
                 {
@@ -127,7 +127,7 @@ namespace Evteria.ComConfig.Lite.Presenters
         public void Save()
         {
             string commonProgramFilesFolder =
-                Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             if (commonProgramFilesFolder.Substring(commonProgramFilesFolder.Length - 1) == Path.DirectorySeparatorChar.ToString())
             {
@@ -150,9 +150,9 @@ namespace Evteria.ComConfig.Lite.Presenters
          *    Constants
          **************************************************************************/
         #region Constants
-        const string FAVS = @"Evteria\Favorites";
+        static readonly string FAVS = Path.Combine("Evteria", "Favorites");
         /// <summary>
-        /// The full path is "&lt;CommonProgramFiles&gt;\Evteria\Favorites\Favorites.xml".
+        /// The full path is "&lt;LocalApplicationData&gt;/Evteria/Favorites/Favorites.xml", a folder every user can write.
         /// </summary>
         const string Favorites_File = "Favorites.xml";
         #endregion Constants
@@ -213,7 +213,7 @@ namespace Evteria.ComConfig.Lite.Presenters
                 }
 
                 string commonProgramFilesFolder =
-                    Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
                 if (commonProgramFilesFolder.Substring(commonProgramFilesFolder.Length - 1) == Path.DirectorySeparatorChar.ToString())
                 {

@@ -1,7 +1,6 @@
 using System;
 using Evteria.ComDriver;
 using System.Windows.Forms;
-using Evteria.ComConfig.Lite.Views;
 
 namespace Evteria.ComConfig.Lite.Presenters
 {
