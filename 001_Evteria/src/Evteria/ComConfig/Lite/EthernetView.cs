@@ -892,6 +892,10 @@ namespace Evteria.ComConfig.Lite
 		/// <param name="e">EventArgs</param>
 		void ipAddrEditor_Validated(object sender, EventArgs e)
 		{
+			// Closing a form validates every child under Mono, the hidden field too; only the
+			// field in use may set RemoteIP.
+			if (hostNameActive)
+				return;
 			// The error mark is cleared once the address has passed validation, before the new
 			// value is reported.
 			errBlink.Clear();
@@ -1160,7 +1164,7 @@ namespace Evteria.ComConfig.Lite
 		{
 			// The host name is reported as typed. The empty Validating handler below never rejects
 			// it.
-			if (m_IgnoreEvents)
+			if (m_IgnoreEvents || !hostNameActive)
 				return;
 
 			if (HostNameChanged != null)

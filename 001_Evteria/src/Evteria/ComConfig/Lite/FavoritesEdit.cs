@@ -37,8 +37,7 @@ namespace Evteria.ComConfig.Lite
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            // Enter (AcceptButton) leaves focus in the field being edited, so it is validated here.
-            Validate();
+            // Closing validates the field still being edited, so its value reaches the replica.
             OkClicked = true;
             Close();
         }

@@ -8,7 +8,7 @@ using Evteria.ComConfig.Lite.Properties;
 namespace Evteria.ComConfig.Lite
 {
 	/// <summary>
-	/// Dotted-quad entry: four number fields between separators. Text reads and writes the whole
+	/// Dotted-quad entry: four number fields with the separator painted between them. Text reads and writes the whole
 	/// address ("..." when blank); checking the numbers is left to Validating subscribers.
 	/// </summary>
 	[Designer(typeof(IPAddressControlDesigner))]
@@ -17,7 +17,7 @@ namespace Evteria.ComConfig.Lite
 		private const int FieldCount = 4;
 
 		private readonly FieldControl[] m_Fields = new FieldControl[FieldCount];
-		private readonly Label[] m_Separators = new Label[FieldCount - 1];
+		private readonly Rectangle[] m_Separators = new Rectangle[FieldCount - 1];
 		private bool m_AutoHeight = true;
 		private bool m_AllowInternalTab;
 
@@ -30,11 +30,6 @@ namespace Evteria.ComConfig.Lite
 				m_Fields[i].CedeFocus += field_CedeFocus;
 				m_Fields[i].FieldChanged += field_FieldChanged;
 				Controls.Add(m_Fields[i]);
-				if (i < FieldCount - 1)
-				{
-					m_Separators[i] = new Label { AutoSize = false, Text = Resources.FieldSeparator, TextAlign = ContentAlignment.MiddleCenter };
-					Controls.Add(m_Separators[i]);
-				}
 			}
 			AllowInternalTab = false;
 			BackColor = SystemColors.Window;
@@ -141,7 +136,7 @@ namespace Evteria.ComConfig.Lite
 		{
 			base.OnLayout(e);
 			int fieldWidth = TextRenderer.MeasureText(Resources.FieldMeasureText, Font, Size.Empty, TextFormatFlags.NoPadding).Width + 2;
-			int separatorWidth = TextRenderer.MeasureText(Resources.FieldSeparator, Font, Size.Empty, TextFormatFlags.NoPadding).Width;
+			int separatorWidth = TextRenderer.MeasureText(Resources.FieldSeparator, Font, Size.Empty, TextFormatFlags.NoPadding).Width + 2;
 			int fieldHeight = m_Fields[0].PreferredHeight;
 			int x = Math.Max(0, (ClientSize.Width - FieldCount * fieldWidth - (FieldCount - 1) * separatorWidth) / 2);
 			int y = Math.Max(0, (ClientSize.Height - fieldHeight) / 2);
@@ -151,10 +146,19 @@ namespace Evteria.ComConfig.Lite
 				x += fieldWidth;
 				if (i < FieldCount - 1)
 				{
-					m_Separators[i].SetBounds(x, y, separatorWidth, fieldHeight);
+					m_Separators[i] = new Rectangle(x, y, separatorWidth, fieldHeight);
 					x += separatorWidth;
 				}
 			}
+			Invalidate();
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			foreach (Rectangle separator in m_Separators)
+				TextRenderer.DrawText(e.Graphics, Resources.FieldSeparator, Font, separator, Enabled ? ForeColor : SystemColors.GrayText,
+					TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom | TextFormatFlags.NoPadding);
 		}
 
 		/// <summary>
