@@ -51,6 +51,7 @@ namespace Evteria.RemoteOperator
 
             // The display takes the keyboard when clicked, so its own key handlers get the keys.
             Display.MouseDown += (sender, e) => Display.Focus();
+            Display.OnStop += (sender, e) => Commands["Get CRC from PLC"].Enabled = true;
             Display.OnStop += (sender, e) => setStatus("Stopped: " + e.StopReason + (e.Exception == null ? "" : " - " + e.Exception.Message));
 
             // The last added docks first: menu on top, status below, ComConfig on the left, the display fills the rest.
@@ -80,7 +81,7 @@ namespace Evteria.RemoteOperator
                 }
                 catch (Exception ex)
                 {
-                    setStatus(text + " failed: " + ex.Message);
+                    setStatus(text.TrimEnd('.') + " failed: " + ex.Message);
                 }
             };
             Commands[text] = item;
@@ -122,6 +123,8 @@ namespace Evteria.RemoteOperator
         {
             Display.Plc = await getPlc();
             Display.Run();
+            // GetCRCFromPLCAsync replaces the running session's presenter, which then fails on the next tick.
+            Commands["Get CRC from PLC"].Enabled = false;
             Display.Focus();
             setStatus("Running: " + Display.Plc.Version.OPLCModel);
         }
@@ -185,7 +188,7 @@ namespace Evteria.RemoteOperator
             {
                 return;
             }
-            PLC plc = Display.Plc ?? await getPlc();
+            PLC plc = await getPlc();
             Progress.Visible = true;
             try
             {
@@ -216,10 +219,8 @@ namespace Evteria.RemoteOperator
 
         private async Task getCrc()
         {
-            if (Display.Plc == null)
-            {
-                Display.Plc = await getPlc();
-            }
+            // Not while a session runs (the command is disabled then), so the PLC can be the one the settings name now.
+            Display.Plc = await getPlc();
             Dictionary<string, int> crcs = await Display.GetCRCFromPLCAsync();
             setStatus("CRC from PLC: " + (crcs.Count == 0 ? "none for this model" : string.Join(", ", crcs.Select(crc => crc.Key + " = 0x" + crc.Value.ToString("X8")))));
         }
