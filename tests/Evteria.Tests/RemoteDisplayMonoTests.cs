@@ -19,9 +19,12 @@ namespace Evteria.Tests
     /// The V130, monochrome graphic and text screens through RemoteDisplay against the stand-in PLC. The model
     /// XML puts V230 in StandingBytes and V290 (touchable) in LayingBytes; M91 is a two-line text model.
     /// </summary>
-    public class RemoteDisplayMonoTests
+    public class RemoteDisplayMonoTests : IDisposable
     {
         private readonly StringWriter m_Log = new StringWriter();
+        private readonly List<string> m_Files = new List<string>();
+
+        public void Dispose() => m_Files.ForEach(File.Delete);
 
         [Fact]
         public void V130_ShowsTheScreenAtTheDisplaysOwnSize_AndFollowsAChange()
@@ -54,7 +57,7 @@ namespace Evteria.Tests
         [Fact]
         public void TextModel_ShowsBothLines_AndFollowsAChange()
         {
-            var file = Path.GetTempFileName();
+            var file = Temp(".txt");
             File.WriteAllText(file, "Tank 1  LEVEL\n  42.5 %\n");
             using (var screen = new Screen(Connect(StartStandIn("M91", file)), 208, 56))
             {
@@ -221,7 +224,7 @@ namespace Evteria.Tests
             display.ImportCacheFile(ura, false);
             Assert.Equal(eRemotePlcException.CannotCreateFile, Assert.Throws<RemoteDisplayException>(() => display.ImportCacheFile(ura, false)).ErrorCode);
             display.ImportCacheFile(ura, false, false);
-            var text = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+            var text = Temp(".txt");
             File.WriteAllText(text, "not a cache file");
             Assert.Equal(eRemotePlcException.UnexpectedError, Assert.Throws<RemoteDisplayException>(() => display.ImportCacheFile(text, true)).ErrorCode);
             foreach (var path in new[] { ura, text }) File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(path)));
@@ -249,15 +252,21 @@ namespace Evteria.Tests
             return picture;
         }
 
-        private static string Save(Bitmap picture, string file)
+        private string Temp(string extension)
         {
-            file = file ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            m_Files.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension));
+            return m_Files.Last();
+        }
+
+        private string Save(Bitmap picture, string file)
+        {
+            file = file ?? Temp(".png");
             picture.Save(file, System.Drawing.Imaging.ImageFormat.Png);
             return file;
         }
 
         /// <summary>A one-page .ura cache file: page count at 0, page size at 6, displays CRC at 8, the page at 0x14 with light pixels as set bits.</summary>
-        private static string WriteUra(Bitmap picture, int crc)
+        private string WriteUra(Bitmap picture, int crc)
         {
             int stride = (picture.Width + 31) / 32 * 4, size = stride * picture.Height;
             var bytes = new byte[0x14 + size];
@@ -267,7 +276,7 @@ namespace Evteria.Tests
             for (int y = 0; y < picture.Height; y++)
                 for (int x = 0; x < picture.Width; x++)
                     if (picture.GetPixel(x, y).GetBrightness() > 0.5f) bytes[0x14 + y * stride + x / 8] |= (byte)(0x80 >> (x % 8));
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ura");
+            var file = Temp(".ura");
             File.WriteAllBytes(file, bytes);
             return file;
         }
