@@ -62,11 +62,13 @@ namespace PlcStandIn
             if (!Options.ContainsKey("page")) return;
             LoadPage();
             BinaryCommands[0x01] = c => Read(c.Address, c.ElementsCount);
-            BinaryCommands[0x10] = c => BitConverter.GetBytes(c.SubCommand == 0x0C ? m_PointerTable : c.SubCommand == 0x04 ? m_Fonts
-                : c.SubCommand == 0x07 ? m_Images : throw new InvalidOperationException("unknown pointer 0x" + c.SubCommand.ToString("X2")));
-            BinaryCommands[0x15] = c => { ReloadIfChanged(); return new byte[] { 0, 6 }.Concat(BitConverter.GetBytes((ushort)m_PageGuid)).ToArray(); };
+            // the first request of a screen, of the pointer reads and of the CRC reads takes in a changed page file
+            Func<Func<BinaryCommand, byte[]>, Func<BinaryCommand, byte[]>> fresh = answer => c => { ReloadIfChanged(); return answer(c); };
+            BinaryCommands[0x10] = fresh(c => BitConverter.GetBytes(c.SubCommand == 0x0C ? m_PointerTable : c.SubCommand == 0x04 ? m_Fonts
+                : c.SubCommand == 0x07 ? m_Images : throw new InvalidOperationException("unknown pointer 0x" + c.SubCommand.ToString("X2"))));
+            BinaryCommands[0x15] = fresh(c => new byte[] { 0, 6 }.Concat(BitConverter.GetBytes((ushort)m_PageGuid)).ToArray());
             BinaryCommands[0x16] = c => Table(BitConverter.ToUInt16(c.Outgoing, 2));
-            BinaryCommands[0x18] = c => new byte[6].Concat(BitConverter.GetBytes(c.SubCommand == 0 ? m_FontsCrc : m_ImagesCrc)).ToArray();
+            BinaryCommands[0x18] = fresh(c => new byte[6].Concat(BitConverter.GetBytes(c.SubCommand == 0 ? m_FontsCrc : m_ImagesCrc)).ToArray());
             BinaryCommands[0x19] = c => Enumerable.Range(0, c.Outgoing[3])
                 .SelectMany(i => Read(BitConverter.ToInt32(c.Outgoing, 4 + i * 6), BitConverter.ToUInt16(c.Outgoing, 8 + i * 6))).ToArray();
             BinaryCommands[0x1E] = c => new byte[10];

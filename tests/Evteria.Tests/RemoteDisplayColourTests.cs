@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Evteria.ComDriver;
+using Evteria.RemoteOperator;
+using PlcStandIn;
+using Xunit;
+
+namespace Evteria.Tests
+{
+    /// <summary>The colour screens and their cache file, through RemoteDisplay against the stand-in PLC (a V350, 320×240).</summary>
+    public class RemoteDisplayColourTests
+    {
+        private const string Page = "width 320\nbackground 5\nrectangle 10 10 100 60 2 3\nline 10 100 150 140 0 2\nellipse 170 10 120 80 4\n" +
+                                    "numeric 20 180 5 MI 5 7 6\nimage 200 150 40 30 1\noperand MI 5 1234\n";
+        private static readonly Color Cyan = Color.FromArgb(0, 255, 255), Blue = Color.FromArgb(0, 0, 255), Green = Color.FromArgb(0, 255, 0);
+
+        private readonly StringWriter m_Log = new StringWriter();
+
+        [Fact]
+        public void Run_ShowsThePage_AndTheNumericFollowsItsOperand()
+        {
+            var standIn = StartStandIn(Page);
+            using (var screen = new Screen(Connect(standIn)))
+            {
+                screen.Do(d => d.Run());
+                var frame = screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+                Assert.True(Is(frame, 11, 11, Blue) && Is(frame, 60, 68, Blue));
+                Assert.True(Is(frame, 60, 40, Cyan));
+                var before = Crop(frame, new Rectangle(20, 180, 60, 16));
+
+                standIn.SetOperand(3, 5, -77);
+                screen.WaitForFrame(f => Crop(f, new Rectangle(20, 180, 60, 16)) != before);
+            }
+        }
+
+        [Fact]
+        public void KeysAndTouches_ReachTheStandIn()
+        {
+            using (var screen = new Screen(Connect(StartStandIn(Page))))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+                screen.Do(d => d.Key(Keys.D5));
+                screen.Do(d => d.Key(Keys.F1));
+                screen.Do(d => d.Touch(30, 40, true));
+                WaitFor(() => Logged().Contains("touch 001E0028"));
+                screen.Do(d => d.Touch(30, 40, false));
+                WaitFor(() => Logged().Contains("touch FFFFFFFF"));
+                Assert.Contains("key 2D\nkey 3A\n", Logged().Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void Stop_RaisesOnStopWithUserStop()
+        {
+            using (var screen = new Screen(Connect(StartStandIn(Page))))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+                screen.Do(d => d.Stop());
+                WaitFor(() => screen.Stops.Count > 0);
+                Assert.Equal(StopReason.UserStop, screen.Stops[0].StopReason);
+                Assert.Null(screen.Do(d => d.GetImage()));
+            }
+        }
+
+        [Fact]
+        public void CreateCacheFileFromPLC_WritesAUrcWithProgress()
+        {
+            var progress = new List<RequestProgress.en_NotificationType>();
+            var standIn = StartStandIn(Page);
+            string path;
+            using (var screen = new Screen(null))
+                path = CreateCacheFile(screen, standIn, p => progress.Add(p.NotificationType));
+            Assert.True(new FileInfo(path).Length > 0);
+            Assert.Equal(RequestProgress.en_NotificationType.SetMinMax, progress.First());
+            Assert.Equal(RequestProgress.en_NotificationType.End, progress.Last());
+            Assert.Contains(RequestProgress.en_NotificationType.Working, progress);
+            Assert.Contains("blind mode on\nblind mode off\n", Logged().Replace("\r", ""));
+        }
+
+        [Fact]
+        public async Task ImportCacheFile_RecordsTheCrcsOfThePlcItCameFrom()
+        {
+            var standIn = StartStandIn(Page);
+            using (var screen = new Screen(Connect(standIn)))
+            {
+                var path = CreateCacheFile(screen, standIn, null);
+                screen.Do(d => d.ImportCacheFile(path, true));
+                var crcs = await screen.Do(d => d).GetCRCFromPLCAsync();
+                var entry = XDocument.Load(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), "Cache.xml")).Root.Elements()
+                    .Single(e => (string)e.Attribute("Path") == Path.GetFileName(path));
+                Assert.Equal(crcs["FontsCRC"], (int)entry.Attribute("FontsCRC"));
+                Assert.Equal(crcs["ImagesCRC"], (int)entry.Attribute("ImagesCRC"));
+                Assert.True(File.Exists(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(path))));
+            }
+        }
+
+        [Fact]
+        public void RunWithUseCacheFile_DrawsThePictureAndFontFromTheCacheFile()
+        {
+            var standIn = StartStandIn(Page.Replace("image 200 150 40 30 1", "image 200 150 40 30 3"));
+            using (var screen = new Screen(Connect(standIn)))
+            {
+                var path = CreateCacheFile(screen, standIn, null);
+                screen.Do(d => d.Run());
+                var template = screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+                Assert.False(Is(template, 220, 165, Color.FromArgb(255, 255, 0)));
+                screen.Do(d => d.Stop());
+                WaitFor(() => screen.Stops.Count > 0);
+
+                screen.Do(d => { d.ImportCacheFile(path, true); d.UseCacheFile = true; d.Run(); });
+                var cached = screen.WaitForFrame(f => Is(f, 220, 165, Color.FromArgb(255, 255, 0)));
+                Assert.True(Is(cached, 200, 150, Color.Black));
+                Assert.NotEqual(Crop(template, new Rectangle(20, 180, 60, 16)), Crop(cached, new Rectangle(20, 180, 60, 16)));
+            }
+        }
+
+        [Fact]
+        public async Task GetCRCFromPLCAsync_ReturnsTheStandInsCrcs_WhichFollowItsPictures()
+        {
+            async Task<Dictionary<string, int>> Crcs(string page)
+            {
+                using (var screen = new Screen(Connect(StartStandIn(page))))
+                    return await screen.Do(d => d).GetCRCFromPLCAsync();
+            }
+            var first = await Crcs(Page);
+            var second = await Crcs(Page.Replace("image 200 150 40 30 1", "image 200 150 40 30 4"));
+            Assert.Equal(new[] { "FontsCRC", "ImagesCRC" }, first.Keys.OrderBy(k => k));
+            Assert.True(first["FontsCRC"] != 0 && first["ImagesCRC"] != 0);
+            Assert.Equal(first["FontsCRC"], second["FontsCRC"]);
+            Assert.NotEqual(first["ImagesCRC"], second["ImagesCRC"]);
+        }
+
+        [Fact]
+        public void Run_OnAPlcWhosePointerTableIsOlderThan4_StopsWithPlcOsIsTooOld()
+        {
+            using (var screen = new Screen(Connect(StartStandIn(Page + "version 3\n"))))
+            {
+                screen.Do(d => d.Run());
+                WaitFor(() => screen.Stops.Count > 0);
+                Assert.Equal(StopReason.Exception, screen.Stops[0].StopReason);
+                Assert.Equal(eRemotePlcException.PlcOsIsTooOld, ((RemoteDisplayException)screen.Stops[0].Exception).ErrorCode);
+            }
+        }
+
+        [Fact]
+        public void CreateCacheFileFromPLC_RefusesAFontWhoseCrcDiffers_AndStillLeavesBlindMode()
+        {
+            var standIn = StartStandIn(Page);
+            var read = standIn.BinaryCommands[0x01];
+            standIn.BinaryCommands[0x01] = c =>
+            {
+                var data = read(c);
+                if (c.SubCommand == 0x01 && c.ElementsCount < 2048) data[data.Length - 1] ^= 0xFF;
+                return data;
+            };
+            using (var screen = new Screen(null))
+            {
+                var ex = Assert.Throws<RemoteDisplayException>(() => CreateCacheFile(screen, standIn, null));
+                Assert.Equal(eRemotePlcException.UnexpectedError, ex.ErrorCode);
+                Assert.Contains("checksum for the fonts", ex.Message);
+                Assert.EndsWith("blind mode off\n", Logged().Replace("\r", ""));
+
+                var wrongExtension = Assert.Throws<RemoteDisplayException>(() =>
+                    screen.Do(d => d.CreateCacheFileFromPLC(Connect(standIn), Path.Combine(Path.GetTempPath(), "colour.ura"), null)));
+                Assert.Equal(eRemotePlcException.GeneralException, wrongExtension.ErrorCode);
+            }
+        }
+
+        private static string CreateCacheFile(Screen screen, StandInPlc standIn, ProgressStatusChangedDelegate progress)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "colour-" + Guid.NewGuid().ToString("N") + ".urc");
+            screen.Do(d => d.CreateCacheFileFromPLC(Connect(standIn), path, progress));
+            return path;
+        }
+
+        private StandInPlc StartStandIn(string page)
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, page);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var options = PlcStandIn.Program.ParseOptions(new[] { "--model", "V350", "--port", port.ToString(), "--page", file });
+            var standIn = new StandInPlc(options, m_Log);
+            PlcStandIn.Program.Serve(standIn, options);
+            return standIn;
+        }
+
+        private static PLC Connect(StandInPlc standIn) =>
+            PLCFactory.GetPLC(new Ethernet("127.0.0.1", int.Parse(standIn.Options["port"]), EthProtocol.TCP, 3, 5000), 0, false);
+
+        private string Logged()
+        {
+            lock (m_Log) return m_Log.ToString();
+        }
+
+        private static bool Is(Bitmap frame, int x, int y, Color color) => frame.GetPixel(x, y).ToArgb() == color.ToArgb();
+
+        private static string Crop(Bitmap frame, Rectangle area) =>
+            string.Join(",", Enumerable.Range(area.Top, area.Height).SelectMany(y => Enumerable.Range(area.Left, area.Width).Select(x => frame.GetPixel(x, y).ToArgb())));
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var until = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(100))
+                Assert.True(DateTime.Now < until, "timed out");
+        }
+
+        /// <summary>
+        /// A RemoteDisplay in a form of the display's size, on its own UI thread with a message loop. Controls are
+        /// made only there, and tasks are awaited on the test's thread: Mono's WinForms posts every continuation to
+        /// the first UI thread of the process.
+        /// </summary>
+        private sealed class Screen : IDisposable
+        {
+            private readonly Thread m_Thread;
+            private Form m_Form;
+            private Display m_Display;
+
+            public Screen(PLC plc)
+            {
+                var shown = new ManualResetEventSlim();
+                m_Thread = new Thread(() =>
+                {
+                    m_Display = new Display { Dock = DockStyle.Fill, Plc = plc };
+                    m_Display.OnStop += (s, e) => { lock (Stops) Stops.Add(e); };
+                    m_Form = new Form { ClientSize = new Size(320, 240) };
+                    m_Form.Controls.Add(m_Display);
+                    m_Form.Shown += (s, e) => shown.Set();
+                    Application.Run(m_Form);
+                });
+                m_Thread.SetApartmentState(ApartmentState.STA);
+                m_Thread.IsBackground = true;
+                m_Thread.Start();
+                Assert.True(shown.Wait(30000));
+            }
+
+            public List<RemoteDisplayStopEventArgs> Stops { get; } = new List<RemoteDisplayStopEventArgs>();
+
+            /// <summary>Runs on the UI thread; what it throws is thrown here as it was (Mono's Invoke wraps it).</summary>
+            public T Do<T>(Func<Display, T> action)
+            {
+                try
+                {
+                    return (T)m_Form.Invoke(action, m_Display);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                    throw;
+                }
+            }
+
+            public void Do(Action<Display> action) => Do(d => { action(d); return 0; });
+
+            public Bitmap WaitForFrame(Func<Bitmap, bool> condition)
+            {
+                Bitmap frame = null;
+                WaitFor(() => (frame = Do(d => d.GetImage())) != null && condition(frame));
+                return frame;
+            }
+
+            /// <summary>A running display is stopped first: its PLC's abort comes back to the control.</summary>
+            public void Dispose()
+            {
+                int stops = Stops.Count;
+                if (Do(d => d.GetImage()) != null)
+                {
+                    Do(d => d.Stop());
+                    WaitFor(() => Stops.Count > stops);
+                }
+                m_Form.Invoke(new Action(m_Form.Close));
+                m_Thread.Join(10000);
+            }
+        }
+
+        /// <summary>The control with its key and mouse events raised as a user's would be.</summary>
+        private sealed class Display : RemoteDisplay
+        {
+            public void Key(Keys key) => OnKeyUp(new KeyEventArgs(key));
+
+            public void Touch(int x, int y, bool down)
+            {
+                var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+                if (down) OnMouseDown(e);
+                else OnMouseUp(e);
+            }
+        }
+    }
+}
