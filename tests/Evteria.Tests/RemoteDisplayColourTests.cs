@@ -19,13 +19,24 @@ using Xunit;
 namespace Evteria.Tests
 {
     /// <summary>The colour screens and their cache file, through RemoteDisplay against the stand-in PLC (a V350, 320×240).</summary>
-    public class RemoteDisplayColourTests
+    public class RemoteDisplayColourTests : IDisposable
     {
         private const string Page = "width 320\nbackground 5\nrectangle 10 10 100 60 2 3\nline 10 100 150 140 0 2\nellipse 170 10 120 80 4\n" +
                                     "numeric 20 180 5 MI 5 7 6\nimage 200 150 40 30 1\noperand MI 5 1234\n";
         private static readonly Color Cyan = Color.FromArgb(0, 255, 255), Blue = Color.FromArgb(0, 0, 255), Green = Color.FromArgb(0, 255, 0);
 
         private readonly StringWriter m_Log = new StringWriter();
+        private readonly List<string> m_Files = new List<string>();
+
+        /// <summary>Removes the page files and cache files a test made, and their copies in the cache folder.</summary>
+        public void Dispose()
+        {
+            foreach (var file in m_Files)
+            {
+                File.Delete(file);
+                File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(file)));
+            }
+        }
 
         [Fact]
         public void Run_ShowsThePage_AndTheNumericFollowsItsOperand()
@@ -179,9 +190,10 @@ namespace Evteria.Tests
             }
         }
 
-        private static string CreateCacheFile(Screen screen, StandInPlc standIn, ProgressStatusChangedDelegate progress)
+        private string CreateCacheFile(Screen screen, StandInPlc standIn, ProgressStatusChangedDelegate progress)
         {
             var path = Path.Combine(Path.GetTempPath(), "colour-" + Guid.NewGuid().ToString("N") + ".urc");
+            m_Files.Add(path);
             screen.Do(d => d.CreateCacheFileFromPLC(Connect(standIn), path, progress));
             return path;
         }
@@ -189,6 +201,7 @@ namespace Evteria.Tests
         private StandInPlc StartStandIn(string page)
         {
             var file = Path.GetTempFileName();
+            m_Files.Add(file);
             File.WriteAllText(file, page);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
