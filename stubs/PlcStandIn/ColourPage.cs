@@ -3,6 +3,8 @@
 // it, and the fonts and pictures that a cache file is made from. The file is read again whenever it
 // changes on disk, so a page or an operand value can be changed while the program watches.
 //
+// Use a model that the program shows in colour, with the width its model file gives, e.g.
+//   PlcStandIn.exe --model V350 --port 20256 --page page.txt       (page.txt: "width 320", ...)
 // Page file: one statement a line; '#' starts a comment; coordinates are pixels from the top left;
 // colours are palette indexes (0 red, 1 green, 2 blue, 3 yellow, 4 magenta, 5 cyan, 6 white, 7 black).
 //   width W                           display width of the model (required; positions are kept as y*W+x)
@@ -22,8 +24,8 @@
 //   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, GUID);
 //   0x16 address and length of a table by GUID, 0x01/0x04 its bytes: 11 fonts info ("FI", LOGFONTs),
 //   13 main table (GUIDs of alarms, trends and keyboards, all empty here), the page (20 on: a changed
-//   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19 "MRd" several reads at once;
-//   0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
+//   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19
+//   "MRd", several reads at once; 0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
 //   0x10/0x04 and 0x10/0x07 the addresses of the fonts and of the picture library, read with 0x01/0x01;
 //   0x0B/0x02 and 0x13/0x00 blind mode on and off (logged). A numeric's value is kept at byte 58 of its
 //   element, refreshed from the operand at each read, as the PLC does.
