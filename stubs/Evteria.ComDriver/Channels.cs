@@ -79,25 +79,26 @@ namespace Evteria.ComDriver
     /// <summary>A channel over one connected stream, framed; the base of the TCP, serial and listener channels.</summary>
     public abstract class StreamChannel : Channel
     {
-        private Stream m_Stream;
+        private Stream m_Input, m_Output;
+        private IDisposable[] m_Owners;
 
         [XmlIgnore]
-        public override bool Connected => m_Stream != null;
+        public override bool Connected => m_Input != null;
 
-        protected void Attach(Stream stream, IDisposable owner)
+        /// <summary>Reads come from input and writes go to output, which may be the same stream; owners close it.</summary>
+        protected void Attach(Stream input, Stream output, params IDisposable[] owners)
         {
-            m_Stream = stream;
-            m_Owner = owner;
+            m_Input = input;
+            m_Output = output;
+            m_Owners = owners;
         }
 
-        private IDisposable m_Owner;
-
-        protected override void Send(byte[] frame) => Framing.Write(m_Stream, frame);
+        protected override void Send(byte[] frame) => Framing.Write(m_Output, frame);
 
         /// <summary>Waits up to TimeOut; a read still pending then ends when the channel closes the stream.</summary>
         protected override byte[] Receive()
         {
-            var stream = m_Stream;
+            var stream = m_Input;
             var read = Task.Run(() => Framing.Read(stream));
             if (!read.Wait(TimeOut)) throw new TimeoutException("No answer in " + TimeOut + " ms.");
             return read.Result;
@@ -105,10 +106,10 @@ namespace Evteria.ComDriver
 
         internal override void Close()
         {
-            var owner = m_Owner;
-            m_Stream = null;
-            m_Owner = null;
-            owner?.Dispose();
+            var owners = m_Owners ?? new IDisposable[0];
+            m_Input = m_Output = null;
+            m_Owners = null;
+            foreach (var owner in owners) owner.Dispose();
         }
     }
 
@@ -156,7 +157,7 @@ namespace Evteria.ComDriver
                 client.Close();
                 throw ex is AggregateException ? ex.InnerException : ex;
             }
-            Attach(client.GetStream(), client);
+            Attach(client.GetStream(), client.GetStream(), client);
         }
 
         protected override void Send(byte[] frame)
@@ -189,7 +190,7 @@ namespace Evteria.ComDriver
         public ListenerClient(TcpClient client)
         {
             m_Client = client;
-            Attach(client.GetStream(), client);
+            Attach(client.GetStream(), client.GetStream(), client);
         }
 
         internal override string Key => "client:" + m_Client.Client.RemoteEndPoint;
@@ -300,12 +301,14 @@ namespace Evteria.ComDriver
             try
             {
                 port.Open();
-                Attach(port.BaseStream, port);
+                Attach(port.BaseStream, port.BaseStream, port);
             }
             catch (IOException)
             {
-                var device = new FileStream(DevicePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
-                Attach(device, device);
+                // Two streams: Mono's FileStream would write back what it had read ahead on a device.
+                var input = new FileStream(DevicePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                var output = new FileStream(DevicePath, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+                Attach(input, output, input, output);
             }
         }
     }

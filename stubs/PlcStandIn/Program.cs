@@ -58,7 +58,7 @@ namespace PlcStandIn
             {
                 var listener = new TcpListener(IPAddress.Loopback, int.Parse(port));
                 listener.Start();
-                Background(() => { while (true) { var client = listener.AcceptTcpClient(); Background(() => ServeStream(plc, client.GetStream(), client)); } });
+                Background(() => { while (true) { var client = listener.AcceptTcpClient(); Background(() => ServeStream(plc, client.GetStream(), client.GetStream(), client)); } });
                 var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(port)));
                 Background(() =>
                 {
@@ -77,13 +77,15 @@ namespace PlcStandIn
                 try
                 {
                     serial.Open();
-                    Background(() => ServeStream(plc, serial.BaseStream, serial));
+                    Background(() => ServeStream(plc, serial.BaseStream, serial.BaseStream, serial));
                 }
                 catch (IOException)
                 {
                     // A pseudo-terminal (one end of a socat pair) has no modem lines for Mono's SerialPort.
-                    var stream = new FileStream(device, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
-                    Background(() => ServeStream(plc, stream, stream));
+                    // Two streams: Mono's FileStream would write back what it had read ahead on a device.
+                    var input = new FileStream(device, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                    var output = new FileStream(device, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
+                    Background(() => ServeStream(plc, input, output, output));
                 }
             }
             if (options.TryGetValue("call", out var target))
@@ -97,7 +99,7 @@ namespace PlcStandIn
                         {
                             var client = new TcpClient(hostPort[0], int.Parse(hostPort[1]));
                             Console.WriteLine("Called " + target);
-                            ServeStream(plc, client.GetStream(), client);
+                            ServeStream(plc, client.GetStream(), client.GetStream(), client);
                         }
                         catch (SocketException)
                         {
@@ -108,13 +110,13 @@ namespace PlcStandIn
             }
         }
 
-        private static void ServeStream(StandInPlc plc, Stream stream, IDisposable owner)
+        private static void ServeStream(StandInPlc plc, Stream input, Stream output, IDisposable owner)
         {
             try
             {
-                for (var request = Framing.Read(stream); request != null; request = Framing.Read(stream))
+                for (var request = Framing.Read(input); request != null; request = Framing.Read(input))
                 {
-                    Framing.Write(stream, plc.Handle(request));
+                    Framing.Write(output, plc.Handle(request));
                 }
             }
             catch (IOException)
