@@ -23,9 +23,15 @@ namespace Evteria.RemoteOperator
         internal readonly Dictionary<string, ToolStripMenuItem> Commands = new Dictionary<string, ToolStripMenuItem>();
 
         /// <summary>
-        /// Asks the user for a file with the given dialog; null when cancelled. Tests put a path in its place.
+        /// Asks the user for a file with the dialog made by the given call; null when cancelled. Tests put a path in its place.
         /// </summary>
-        internal Func<FileDialog, string> AskPath = dialog => dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+        internal Func<Func<FileDialog>, string> AskPath = makeDialog =>
+        {
+            using (FileDialog dialog = makeDialog())
+            {
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+            }
+        };
 
         private const string CacheFilter = "Cache files (*.urc)|*.urc|All files (*.*)|*.*";
         private const string SettingsFilter = "Settings (*.xml)|*.xml|All files (*.*)|*.*";
@@ -51,8 +57,11 @@ namespace Evteria.RemoteOperator
 
             // The display takes the keyboard when clicked, so its own key handlers get the keys.
             Display.MouseDown += (sender, e) => Display.Focus();
-            Display.OnStop += (sender, e) => Commands["Get CRC from PLC"].Enabled = true;
-            Display.OnStop += (sender, e) => setStatus("Stopped: " + e.StopReason + (e.Exception == null ? "" : " - " + e.Exception.Message));
+            Display.OnStop += (sender, e) => onUiThread(delegate
+            {
+                Commands["Get CRC from PLC"].Enabled = true;
+                Status.Text = "Stopped: " + e.StopReason + (e.Exception == null ? "" : " - " + e.Exception.Message);
+            });
 
             // The last added docks first: menu on top, status below, ComConfig on the left, the display fills the rest.
             Controls.Add(Display);
@@ -95,12 +104,17 @@ namespace Evteria.RemoteOperator
 
         private void setStatus(string text)
         {
+            onUiThread(delegate { Status.Text = text; });
+        }
+
+        private void onUiThread(MethodInvoker action)
+        {
             if (InvokeRequired)
             {
-                BeginInvoke((MethodInvoker)delegate { Status.Text = text; });
+                BeginInvoke(action);
                 return;
             }
-            Status.Text = text;
+            action();
         }
 
         /// <summary>
@@ -131,9 +145,8 @@ namespace Evteria.RemoteOperator
 
         private void stop()
         {
-            // The display stops on its next tick and then raises OnStop.
+            // The display stops on its next tick and then raises OnStop, which the status line shows.
             Display.Stop();
-            setStatus("Stopping...");
         }
 
         private void refresh()
@@ -162,7 +175,7 @@ namespace Evteria.RemoteOperator
                 setStatus("No screen to save: the display is not running.");
                 return;
             }
-            string path = AskPath(new SaveFileDialog { Filter = "PNG image (*.png)|*.png", DefaultExt = "png" });
+            string path = AskPath(() => new SaveFileDialog { Filter = "PNG image (*.png)|*.png", DefaultExt = "png" });
             if (path != null)
             {
                 image.Save(path, ImageFormat.Png);
@@ -173,7 +186,7 @@ namespace Evteria.RemoteOperator
 
         private void importCacheFile()
         {
-            string path = AskPath(new OpenFileDialog { Filter = CacheFilter });
+            string path = AskPath(() => new OpenFileDialog { Filter = CacheFilter });
             if (path != null)
             {
                 Display.ImportCacheFile(path, true);
@@ -183,7 +196,7 @@ namespace Evteria.RemoteOperator
 
         private async Task createCacheFile()
         {
-            string path = AskPath(new SaveFileDialog { Filter = CacheFilter, DefaultExt = "urc" });
+            string path = AskPath(() => new SaveFileDialog { Filter = CacheFilter, DefaultExt = "urc" });
             if (path == null)
             {
                 return;
@@ -208,7 +221,7 @@ namespace Evteria.RemoteOperator
         {
             int minimum = progress.Minimum, maximum = progress.Maximum, value = progress.Value;
             string text = progress.Text;
-            BeginInvoke((MethodInvoker)delegate
+            onUiThread(delegate
             {
                 Progress.Minimum = minimum;
                 Progress.Maximum = maximum;
@@ -227,7 +240,7 @@ namespace Evteria.RemoteOperator
 
         private void openSettings()
         {
-            string path = AskPath(new OpenFileDialog { Filter = SettingsFilter });
+            string path = AskPath(() => new OpenFileDialog { Filter = SettingsFilter });
             if (path != null)
             {
                 ComConfig.Load(path);
@@ -237,7 +250,7 @@ namespace Evteria.RemoteOperator
 
         private void saveSettings()
         {
-            string path = AskPath(new SaveFileDialog { Filter = SettingsFilter, DefaultExt = "xml" });
+            string path = AskPath(() => new SaveFileDialog { Filter = SettingsFilter, DefaultExt = "xml" });
             if (path != null)
             {
                 ComConfig.Save(path);
