@@ -17,7 +17,7 @@ namespace PlcStandIn
     {
         public const string Usage =
             "PlcStandIn --model NAME [--port N] [--serial DEVICE] [--call HOST:PORT] [--screen FILE] [--page FILE]\n" +
-            "           [--name PLCNAME] [--os MAJOR.MINOR] [--build N] [--buffer BYTES]";
+            "           [--name PLCNAME] [--os MAJOR.MINOR] [--build N] [--buffer BYTES] [--layout StandingBytes|LayingBytes] [--crc N]";
 
         public static int Main(string[] args)
         {
