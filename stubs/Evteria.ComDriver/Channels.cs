@@ -95,10 +95,18 @@ namespace Evteria.ComDriver
 
         protected override void Send(byte[] frame) => Framing.Write(m_Output, frame);
 
-        /// <summary>Waits up to TimeOut; a read still pending then ends when the channel closes the stream.</summary>
+        /// <summary>
+        /// Waits up to TimeOut: through the stream's own time-out where it has one, else on a task
+        /// whose read, still pending then, ends when the channel closes the stream.
+        /// </summary>
         protected override byte[] Receive()
         {
             var stream = m_Input;
+            if (stream.CanTimeout)
+            {
+                stream.ReadTimeout = TimeOut;
+                return Framing.Read(stream);
+            }
             var read = Task.Run(() => Framing.Read(stream));
             if (!read.Wait(TimeOut)) throw new TimeoutException("No answer in " + TimeOut + " ms.");
             return read.Result;
@@ -149,13 +157,15 @@ namespace Evteria.ComDriver
             var client = new TcpClient();
             try
             {
-                if (!client.ConnectAsync(RemoteIP, RemotePort).Wait(TimeOut))
+                var connecting = client.BeginConnect(RemoteIP, RemotePort, null, null);
+                if (!connecting.AsyncWaitHandle.WaitOne(TimeOut))
                     throw new TimeoutException("Connecting to " + RemoteIP + ":" + RemotePort + " timed out.");
+                client.EndConnect(connecting);
             }
-            catch (Exception ex)
+            catch
             {
                 client.Close();
-                throw ex is AggregateException ? ex.InnerException : ex;
+                throw;
             }
             Attach(client.GetStream(), client.GetStream(), client);
         }

@@ -27,7 +27,7 @@ namespace Evteria.ComDriver
 
         public Channel PLCChannel { get; }
 
-        /// <summary>Raised, on a pool thread, once Abort has ended what was pending.</summary>
+        /// <summary>Raised, on a thread of its own, once Abort has ended what was pending.</summary>
         public event AbortCompletedDelegate EventAbortCompleted;
 
         public PlcVersion Version => m_Version ?? (m_Version = PlcVersion.Parse(Text(Request(RequestCodec.Encode(MessageKind.Version, m_UnitId)))));
@@ -58,11 +58,11 @@ namespace Evteria.ComDriver
         public void Abort()
         {
             PLCChannel.AbortAll();
-            ThreadPool.QueueUserWorkItem(_ =>
+            new Thread(() =>
             {
                 lock (PLCChannel.Sync) { }
                 EventAbortCompleted?.Invoke();
-            });
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>Closes the connection; the next request opens it again.</summary>

@@ -21,18 +21,9 @@ namespace Evteria.Tests
     using ComConfig = Evteria.ComConfig.Lite.ComConfig;
 
     /// <summary>
-    /// Mono's text rendering (Pango) is not safe on two UI threads at once, so these run alone.
-    /// </summary>
-    [CollectionDefinition(nameof(ComConfigTests), DisableParallelization = true)]
-    public class ComConfigTestsAlone
-    {
-    }
-
-    /// <summary>
     /// ComConfig on a form, driven the way a user drives it: choosing, typing, leaving a field
     /// (which validates it), clicking. The PLC is the stand-in, served in this process.
     /// </summary>
-    [Collection(nameof(ComConfigTests))]
     public class ComConfigTests
     {
         [Fact]

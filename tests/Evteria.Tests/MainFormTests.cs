@@ -18,14 +18,7 @@ using static Evteria.Tests.TestSupport;
 
 namespace Evteria.Tests
 {
-    /// <summary>Mono's text rendering is not safe on two UI threads at once, so these run alone.</summary>
-    [CollectionDefinition(nameof(MainFormTests), DisableParallelization = true)]
-    public class MainFormTestsAlone
-    {
-    }
-
     /// <summary>Each command of the main window, clicked as a user clicks it, against the stand-in PLC on 127.0.0.1.</summary>
-    [Collection(nameof(MainFormTests))]
     public class MainFormTests : IDisposable
     {
         private const string Page = "width 320\nbackground 5\nrectangle 10 10 100 60 2 3\nimage 200 150 40 30 1\n";

@@ -143,8 +143,17 @@ namespace Evteria.Tests
         {
             async Task<Dictionary<string, int>> Crcs(string page)
             {
+                // Called with no synchronization context: Mono would post the control's await to
+                // the first UI thread the process had, which an earlier test may have ended.
                 using (var screen = new Screen(Connect(StartStandIn(page))))
-                    return await screen.Do(d => d).GetCRCFromPLCAsync();
+                {
+                    var display = screen.Do(d => d);
+                    return await Task.Run(() =>
+                    {
+                        SynchronizationContext.SetSynchronizationContext(null);
+                        return display.GetCRCFromPLCAsync();
+                    });
+                }
             }
             var first = await Crcs(Page);
             var second = await Crcs(Page.Replace("image 200 150 40 30 1", "image 200 150 40 30 4"));

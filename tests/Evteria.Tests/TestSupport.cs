@@ -6,6 +6,10 @@ using System.Threading;
 using PlcStandIn;
 using Xunit;
 
+// Mono's text rendering (Pango, libgdiplus) is not safe on two UI threads at once: the test classes,
+// each with its own UI thread, run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Evteria.Tests
 {
     /// <summary>What the test classes share: a free loopback port, waiting, and the stand-in PLC served in this process.</summary>
