@@ -129,14 +129,15 @@ namespace Evteria.ComConfig.Lite
 		}
 
 		/// <summary>
-		/// Each field is as wide as FieldMeasureText, each separator as FieldSeparator; the row is
-		/// centred in the client area.
+		/// Each field is as wide as FieldMeasureText (narrower where the row would not fit), each
+		/// separator as FieldSeparator; the row is centred in the client area.
 		/// </summary>
 		protected override void OnLayout(LayoutEventArgs e)
 		{
 			base.OnLayout(e);
 			int fieldWidth = TextRenderer.MeasureText(Resources.FieldMeasureText, Font, Size.Empty, TextFormatFlags.NoPadding).Width + 2;
 			int separatorWidth = TextRenderer.MeasureText(Resources.FieldSeparator, Font, Size.Empty, TextFormatFlags.NoPadding).Width + 2;
+			fieldWidth = Math.Min(fieldWidth, (ClientSize.Width - (FieldCount - 1) * separatorWidth) / FieldCount);
 			int fieldHeight = m_Fields[0].PreferredHeight;
 			int x = Math.Max(0, (ClientSize.Width - FieldCount * fieldWidth - (FieldCount - 1) * separatorWidth) / 2);
 			int y = Math.Max(0, (ClientSize.Height - fieldHeight) / 2);
@@ -158,7 +159,7 @@ namespace Evteria.ComConfig.Lite
 			base.OnPaint(e);
 			foreach (Rectangle separator in m_Separators)
 				TextRenderer.DrawText(e.Graphics, Resources.FieldSeparator, Font, separator, Enabled ? ForeColor : SystemColors.GrayText,
-					TextFormatFlags.HorizontalCenter | TextFormatFlags.Bottom | TextFormatFlags.NoPadding);
+					TextFormatFlags.HorizontalCenter | TextFormatFlags.NoPadding);
 		}
 
 		/// <summary>
