@@ -3,17 +3,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using Evteria.ComConfig.Lite;
 using Evteria.ComDriver;
 using ExplorerBarLite;
-using PlcStandIn;
 using Xunit;
+using static Evteria.Tests.TestSupport;
 
 namespace Evteria.Tests
 {
@@ -147,12 +143,11 @@ namespace Evteria.Tests
         [Fact]
         public void CheckConnection_ShowsTheModelOsVersionAndName_OrTheErrorWhenNothingAnswers()
         {
-            var options = Program.ParseOptions(new[] { "--model", "V130", "--port", FreePort().ToString(), "--name", "Line1", "--os", "2.5", "--build", "7" });
-            Program.Serve(new StandInPlc(options, new StringWriter()), options);
+            var standIn = StartStandIn(new StringWriter(), "--model", "V130", "--port", FreePort().ToString(), "--name", "Line1", "--os", "2.5", "--build", "7");
             using (var host = new Host(1))
             {
                 host.Enter("ipTarget", "127.0.0.1");
-                host.Enter("txtTargetPort", options["port"]);
+                host.Enter("txtTargetPort", standIn.Options["port"]);
                 host.Do(c => host.Get<Button>(host.View, "btnCheckConnection").PerformClick());
                 var information = host.Get<Control>(host.Config, "plcInformation1");
                 var bar = host.Get<ExplorerBar>(host.Config, "explorerBarMain");
@@ -249,21 +244,6 @@ namespace Evteria.Tests
             control.Text = text;
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var until = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(50))
-                Assert.True(DateTime.Now < until, "timed out");
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>Runs with an empty favourites file and puts the user's own back afterwards.</summary>
         private static void WithoutFavourites(Action test)
         {
@@ -282,30 +262,14 @@ namespace Evteria.Tests
         }
 
         /// <summary>A ComConfig on a form, on its own UI thread with a message loop.</summary>
-        private sealed class Host : IDisposable
+        private sealed class Host : FormHost<ComConfig>
         {
-            private readonly Thread m_Thread;
-            private Form m_Form;
-
-            public Host(int connectionType = 0)
+            public Host(int connectionType = 0) : base(() => new ComConfig(), c => c.Size + new Size(10, 10))
             {
-                var shown = new ManualResetEventSlim();
-                m_Thread = new Thread(() =>
-                {
-                    Config = new ComConfig();
-                    m_Form = new Form { ClientSize = Config.Size + new Size(10, 10) };
-                    m_Form.Controls.Add(Config);
-                    m_Form.Shown += (s, e) => shown.Set();
-                    Application.Run(m_Form);
-                });
-                m_Thread.SetApartmentState(ApartmentState.STA);
-                m_Thread.IsBackground = true;
-                m_Thread.Start();
-                Assert.True(shown.Wait(30000));
                 Do(c => { Combo.SelectedIndex = connectionType; c.DirtyBit = false; });
             }
 
-            public ComConfig Config { get; private set; }
+            public ComConfig Config => Hosted;
 
             public ComboBox Combo => Get<ComboBox>(Config, "cmbConnectionType");
 
@@ -315,22 +279,6 @@ namespace Evteria.Tests
 
             public T Get<T>(object owner, string field) =>
                 (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
-            /// <summary>Runs on the UI thread; an exception there is thrown here as it was.</summary>
-            public T Do<T>(Func<ComConfig, T> action)
-            {
-                try
-                {
-                    return (T)m_Form.Invoke(action, Config);
-                }
-                catch (TargetInvocationException ex)
-                {
-                    ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                    throw;
-                }
-            }
-
-            public void Do(Action<ComConfig> action) => Do(c => { action(c); return 0; });
 
             /// <summary>Types into a field of the channel view and leaves it, which validates it.</summary>
             public void Enter(string field, string text) => Do(c =>
@@ -358,12 +306,6 @@ namespace Evteria.Tests
             });
 
             public string[] Favourites() => Grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).ToArray();
-
-            public void Dispose()
-            {
-                m_Form.Invoke(new Action(m_Form.Close));
-                m_Thread.Join(10000);
-            }
         }
     }
 }

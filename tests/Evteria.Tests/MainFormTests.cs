@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -23,16 +22,9 @@ namespace Evteria.Tests
     {
         private const string Page = "width 320\nbackground 5\nrectangle 10 10 100 60 2 3\nimage 200 150 40 30 1\n";
         private readonly StringWriter m_Log = new StringWriter();
-        private readonly List<string> m_Files = new List<string>();
+        private readonly TempFiles m_Files = new TempFiles();
 
-        public void Dispose()
-        {
-            foreach (var file in m_Files)
-            {
-                File.Delete(file);
-                File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(file)));
-            }
-        }
+        public void Dispose() => m_Files.Dispose();
 
         [Fact]
         public void ConnectAndRun_ShowsTheScreen_AndTheDisplayTakesTheKeyboard() => OnForm(async form =>
@@ -88,7 +80,7 @@ namespace Evteria.Tests
         [Fact]
         public void SaveImage_WritesThePlcScreen_OnlyWhileRunning() => OnForm(async form =>
         {
-            var path = TempFile(".png");
+            var path = m_Files.New(".png");
             form.AskPath = makeDialog => path;
             Click(form, "Save image...");
             Assert.Equal("No screen to save: the display is not running.", form.Status.Text);
@@ -122,7 +114,7 @@ namespace Evteria.Tests
         [Fact]
         public void CreateCacheFile_WritesTheFileWithItsProgress_OrTellsWhyNot() => OnForm(async form =>
         {
-            var path = TempFile(".urc");
+            var path = m_Files.New(".urc");
             form.AskPath = makeDialog => path;
             var texts = "";
             form.Status.TextChanged += (sender, e) => texts += form.Status.Text + "\n";
@@ -141,7 +133,7 @@ namespace Evteria.Tests
         [Fact]
         public void ImportCacheFile_PutsTheFileIntoTheCacheFolder() => OnForm(async form =>
         {
-            var path = TempFile(".urc");
+            var path = m_Files.New(".urc");
             form.AskPath = makeDialog => path;
             Click(form, "Import cache file...");
             Assert.Equal("Import cache file failed: File " + path + " doesn't exist", form.Status.Text);
@@ -176,7 +168,7 @@ namespace Evteria.Tests
         [Fact]
         public void SaveAndOpenSettings_TheOpenedSettingsConnect() => OnForm(async form =>
         {
-            var path = TempFile(".xml");
+            var path = m_Files.New(".xml");
             form.AskPath = makeDialog => path;
             int port = Port(StartStandIn("V130", "--screen", Picture()));
             form.ComConfig.Load(Settings(port));
@@ -263,21 +255,13 @@ namespace Evteria.Tests
 
         private static PlcComConfig Settings(int port) => new PlcComConfig(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 3, 5000));
 
-        private static int Port(StandInPlc standIn) => int.Parse(standIn.Options["port"]);
-
         private StandInPlc StartStandIn(string model, string screenOption, string file) =>
             TestSupport.StartStandIn(m_Log, "--model", model, "--port", FreePort().ToString(), screenOption, file);
-
-        private string TempFile(string extension)
-        {
-            m_Files.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension));
-            return m_Files[m_Files.Count - 1];
-        }
 
         /// <summary>A 128×64 screen, white with a black block at the top left.</summary>
         private string Picture()
         {
-            var file = TempFile(".png");
+            var file = m_Files.New(".png");
             using (var bitmap = new Bitmap(128, 64))
             using (var graphics = Graphics.FromImage(bitmap))
             {
@@ -290,7 +274,7 @@ namespace Evteria.Tests
 
         private string PageFile()
         {
-            var file = TempFile(".txt");
+            var file = m_Files.New(".txt");
             File.WriteAllText(file, Page);
             return file;
         }

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -15,6 +11,7 @@ using Evteria.ComDriver;
 using Evteria.RemoteOperator;
 using PlcStandIn;
 using Xunit;
+using static Evteria.Tests.TestSupport;
 
 namespace Evteria.Tests
 {
@@ -26,23 +23,16 @@ namespace Evteria.Tests
         private static readonly Color Cyan = Color.FromArgb(0, 255, 255), Blue = Color.FromArgb(0, 0, 255), Green = Color.FromArgb(0, 255, 0);
 
         private readonly StringWriter m_Log = new StringWriter();
-        private readonly List<string> m_Files = new List<string>();
+        private readonly TempFiles m_Files = new TempFiles();
 
         /// <summary>Removes the page files and cache files a test made, and their copies in the cache folder.</summary>
-        public void Dispose()
-        {
-            foreach (var file in m_Files)
-            {
-                File.Delete(file);
-                File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(file)));
-            }
-        }
+        public void Dispose() => m_Files.Dispose();
 
         [Fact]
         public void Run_ShowsThePage_AndTheNumericFollowsItsOperand()
         {
             var standIn = StartStandIn(Page);
-            using (var screen = new Screen(Connect(standIn)))
+            using (var screen = new Screen(Connect(standIn), 320, 240))
             {
                 screen.Do(d => d.Run());
                 var frame = screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
@@ -58,7 +48,7 @@ namespace Evteria.Tests
         [Fact]
         public void KeysAndTouches_ReachTheStandIn()
         {
-            using (var screen = new Screen(Connect(StartStandIn(Page))))
+            using (var screen = new Screen(Connect(StartStandIn(Page)), 320, 240))
             {
                 screen.Do(d => d.Run());
                 screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
@@ -75,7 +65,7 @@ namespace Evteria.Tests
         [Fact]
         public void Stop_RaisesOnStopWithUserStop()
         {
-            using (var screen = new Screen(Connect(StartStandIn(Page))))
+            using (var screen = new Screen(Connect(StartStandIn(Page)), 320, 240))
             {
                 screen.Do(d => d.Run());
                 screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
@@ -92,7 +82,7 @@ namespace Evteria.Tests
             var progress = new List<RequestProgress.en_NotificationType>();
             var standIn = StartStandIn(Page);
             string path;
-            using (var screen = new Screen(null))
+            using (var screen = new Screen(null, 320, 240))
                 path = CreateCacheFile(screen, standIn, p => progress.Add(p.NotificationType));
             Assert.True(new FileInfo(path).Length > 0);
             Assert.Equal(RequestProgress.en_NotificationType.SetMinMax, progress.First());
@@ -105,7 +95,7 @@ namespace Evteria.Tests
         public async Task ImportCacheFile_RecordsTheCrcsOfThePlcItCameFrom()
         {
             var standIn = StartStandIn(Page);
-            using (var screen = new Screen(Connect(standIn)))
+            using (var screen = new Screen(Connect(standIn), 320, 240))
             {
                 var path = CreateCacheFile(screen, standIn, null);
                 screen.Do(d => d.ImportCacheFile(path, true));
@@ -122,7 +112,7 @@ namespace Evteria.Tests
         public void RunWithUseCacheFile_DrawsThePictureAndFontFromTheCacheFile()
         {
             var standIn = StartStandIn(Page.Replace("image 200 150 40 30 1", "image 200 150 40 30 3"));
-            using (var screen = new Screen(Connect(standIn)))
+            using (var screen = new Screen(Connect(standIn), 320, 240))
             {
                 var path = CreateCacheFile(screen, standIn, null);
                 screen.Do(d => d.Run());
@@ -145,7 +135,7 @@ namespace Evteria.Tests
             {
                 // Called with no synchronization context: Mono would post the control's await to
                 // the first UI thread the process had, which an earlier test may have ended.
-                using (var screen = new Screen(Connect(StartStandIn(page))))
+                using (var screen = new Screen(Connect(StartStandIn(page)), 320, 240))
                 {
                     var display = screen.Do(d => d);
                     return await Task.Run(() =>
@@ -166,7 +156,7 @@ namespace Evteria.Tests
         [Fact]
         public void Run_OnAPlcWhosePointerTableIsOlderThan4_StopsWithPlcOsIsTooOld()
         {
-            using (var screen = new Screen(Connect(StartStandIn(Page + "version 3\n"))))
+            using (var screen = new Screen(Connect(StartStandIn(Page + "version 3\n")), 320, 240))
             {
                 screen.Do(d => d.Run());
                 WaitFor(() => screen.Stops.Count > 0);
@@ -186,7 +176,7 @@ namespace Evteria.Tests
                 if (c.SubCommand == 0x01 && c.ElementsCount < 2048) data[data.Length - 1] ^= 0xFF;
                 return data;
             };
-            using (var screen = new Screen(null))
+            using (var screen = new Screen(null, 320, 240))
             {
                 var ex = Assert.Throws<RemoteDisplayException>(() => CreateCacheFile(screen, standIn, null));
                 Assert.Equal(eRemotePlcException.UnexpectedError, ex.ErrorCode);
@@ -201,29 +191,20 @@ namespace Evteria.Tests
 
         private string CreateCacheFile(Screen screen, StandInPlc standIn, ProgressStatusChangedDelegate progress)
         {
-            var path = Path.Combine(Path.GetTempPath(), "colour-" + Guid.NewGuid().ToString("N") + ".urc");
-            m_Files.Add(path);
+            var path = m_Files.Add(Path.Combine(Path.GetTempPath(), "colour-" + Guid.NewGuid().ToString("N") + ".urc"));
             screen.Do(d => d.CreateCacheFileFromPLC(Connect(standIn), path, progress));
             return path;
         }
 
         private StandInPlc StartStandIn(string page)
         {
-            var file = Path.GetTempFileName();
-            m_Files.Add(file);
+            var file = m_Files.Add(Path.GetTempFileName());
             File.WriteAllText(file, page);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var options = PlcStandIn.Program.ParseOptions(new[] { "--model", "V350", "--port", port.ToString(), "--page", file });
-            var standIn = new StandInPlc(options, m_Log);
-            PlcStandIn.Program.Serve(standIn, options);
-            return standIn;
+            return TestSupport.StartStandIn(m_Log, "--model", "V350", "--port", FreePort().ToString(), "--page", file);
         }
 
         private static PLC Connect(StandInPlc standIn) =>
-            PLCFactory.GetPLC(new Ethernet("127.0.0.1", int.Parse(standIn.Options["port"]), EthProtocol.TCP, 3, 5000), 0, false);
+            PLCFactory.GetPLC(new Ethernet("127.0.0.1", Port(standIn), EthProtocol.TCP, 3, 5000), 0, false);
 
         private string Logged()
         {
@@ -234,92 +215,5 @@ namespace Evteria.Tests
 
         private static string Crop(Bitmap frame, Rectangle area) =>
             string.Join(",", Enumerable.Range(area.Top, area.Height).SelectMany(y => Enumerable.Range(area.Left, area.Width).Select(x => frame.GetPixel(x, y).ToArgb())));
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var until = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(100))
-                Assert.True(DateTime.Now < until, "timed out");
-        }
-
-        /// <summary>
-        /// A RemoteDisplay in a form of the display's size, on its own UI thread with a message loop. Controls are
-        /// made only there, and tasks are awaited on the test's thread: Mono's WinForms posts every continuation to
-        /// the first UI thread of the process.
-        /// </summary>
-        private sealed class Screen : IDisposable
-        {
-            private readonly Thread m_Thread;
-            private Form m_Form;
-            private Display m_Display;
-
-            public Screen(PLC plc)
-            {
-                var shown = new ManualResetEventSlim();
-                m_Thread = new Thread(() =>
-                {
-                    m_Display = new Display { Dock = DockStyle.Fill, Plc = plc };
-                    m_Display.OnStop += (s, e) => { lock (Stops) Stops.Add(e); };
-                    m_Form = new Form { ClientSize = new Size(320, 240) };
-                    m_Form.Controls.Add(m_Display);
-                    m_Form.Shown += (s, e) => shown.Set();
-                    Application.Run(m_Form);
-                });
-                m_Thread.SetApartmentState(ApartmentState.STA);
-                m_Thread.IsBackground = true;
-                m_Thread.Start();
-                Assert.True(shown.Wait(30000));
-            }
-
-            public List<RemoteDisplayStopEventArgs> Stops { get; } = new List<RemoteDisplayStopEventArgs>();
-
-            /// <summary>Runs on the UI thread; what it throws is thrown here as it was (Mono's Invoke wraps it).</summary>
-            public T Do<T>(Func<Display, T> action)
-            {
-                try
-                {
-                    return (T)m_Form.Invoke(action, m_Display);
-                }
-                catch (TargetInvocationException ex)
-                {
-                    ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                    throw;
-                }
-            }
-
-            public void Do(Action<Display> action) => Do(d => { action(d); return 0; });
-
-            public Bitmap WaitForFrame(Func<Bitmap, bool> condition)
-            {
-                Bitmap frame = null;
-                WaitFor(() => (frame = Do(d => d.GetImage())) != null && condition(frame));
-                return frame;
-            }
-
-            /// <summary>A running display is stopped first: its PLC's abort comes back to the control.</summary>
-            public void Dispose()
-            {
-                int stops = Stops.Count;
-                if (Do(d => d.GetImage()) != null)
-                {
-                    Do(d => d.Stop());
-                    WaitFor(() => Stops.Count > stops);
-                }
-                m_Form.Invoke(new Action(m_Form.Close));
-                m_Thread.Join(10000);
-            }
-        }
-
-        /// <summary>The control with its key and mouse events raised as a user's would be.</summary>
-        private sealed class Display : RemoteDisplay
-        {
-            public void Key(Keys key) => OnKeyUp(new KeyEventArgs(key));
-
-            public void Touch(int x, int y, bool down)
-            {
-                var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
-                if (down) OnMouseDown(e);
-                else OnMouseUp(e);
-            }
-        }
     }
 }

@@ -4,14 +4,13 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using Evteria.ComDriver;
 using Evteria.RemoteOperator;
 using PlcStandIn;
 using Xunit;
+using static Evteria.Tests.TestSupport;
 
 namespace Evteria.Tests
 {
@@ -22,9 +21,9 @@ namespace Evteria.Tests
     public class RemoteDisplayMonoTests : IDisposable
     {
         private readonly StringWriter m_Log = new StringWriter();
-        private readonly List<string> m_Files = new List<string>();
+        private readonly TempFiles m_Files = new TempFiles();
 
-        public void Dispose() => m_Files.ForEach(File.Delete);
+        public void Dispose() => m_Files.Dispose();
 
         [Fact]
         public void V130_ShowsTheScreenAtTheDisplaysOwnSize_AndFollowsAChange()
@@ -57,7 +56,7 @@ namespace Evteria.Tests
         [Fact]
         public void TextModel_ShowsBothLines_AndFollowsAChange()
         {
-            var file = Temp(".txt");
+            var file = m_Files.New(".txt");
             File.WriteAllText(file, "Tank 1  LEVEL\n  42.5 %\n");
             using (var screen = new Screen(Connect(StartStandIn("M91", file)), 208, 56))
             {
@@ -199,7 +198,6 @@ namespace Evteria.Tests
                 Thread.Sleep(500);
                 Assert.Equal(0, memoryReads);
             }
-            File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(ura)));
         }
 
         [Fact]
@@ -212,7 +210,6 @@ namespace Evteria.Tests
                 screen.Do(d => { d.ImportCacheFile(ura, true); d.UseCacheFile = true; d.Run(); });
                 screen.WaitForFrame(f => Same(f, Picture(240, 64, 0)));
             }
-            File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(ura)));
         }
 
         [Fact]
@@ -224,10 +221,9 @@ namespace Evteria.Tests
             display.ImportCacheFile(ura, false);
             Assert.Equal(eRemotePlcException.CannotCreateFile, Assert.Throws<RemoteDisplayException>(() => display.ImportCacheFile(ura, false)).ErrorCode);
             display.ImportCacheFile(ura, false, false);
-            var text = Temp(".txt");
+            var text = m_Files.New(".txt");
             File.WriteAllText(text, "not a cache file");
             Assert.Equal(eRemotePlcException.UnexpectedError, Assert.Throws<RemoteDisplayException>(() => display.ImportCacheFile(text, true)).ErrorCode);
-            foreach (var path in new[] { ura, text }) File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(path)));
         }
 
         [Fact]
@@ -252,15 +248,9 @@ namespace Evteria.Tests
             return picture;
         }
 
-        private string Temp(string extension)
-        {
-            m_Files.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension));
-            return m_Files.Last();
-        }
-
         private string Save(Bitmap picture, string file)
         {
-            file = file ?? Temp(".png");
+            file = file ?? m_Files.New(".png");
             picture.Save(file, System.Drawing.Imaging.ImageFormat.Png);
             return file;
         }
@@ -276,7 +266,7 @@ namespace Evteria.Tests
             for (int y = 0; y < picture.Height; y++)
                 for (int x = 0; x < picture.Width; x++)
                     if (picture.GetPixel(x, y).GetBrightness() > 0.5f) bytes[0x14 + y * stride + x / 8] |= (byte)(0x80 >> (x % 8));
-            var file = Temp(".ura");
+            var file = m_Files.New(".ura");
             File.WriteAllBytes(file, bytes);
             return file;
         }
@@ -300,98 +290,16 @@ namespace Evteria.Tests
         {
             var args = new List<string> { "--model", model, "--port", FreePort().ToString() };
             if (screen != null) args.AddRange(new[] { "--screen", screen });
-            var options = PlcStandIn.Program.ParseOptions(args.Concat(more).ToArray());
-            var standIn = new StandInPlc(options, m_Log);
-            PlcStandIn.Program.Serve(standIn, options);
-            return standIn;
+            return TestSupport.StartStandIn(m_Log, args.Concat(more).ToArray());
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static PLC Connect(StandInPlc standIn) => Connect(int.Parse(standIn.Options["port"]));
+        private static PLC Connect(StandInPlc standIn) => Connect(Port(standIn));
 
         private static PLC Connect(int port) => PLCFactory.GetPLC(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 1, 3000), 0, false);
 
         private string Logged()
         {
             lock (m_Log) return m_Log.ToString();
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var until = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(100))
-                Assert.True(DateTime.Now < until, "timed out");
-        }
-
-        /// <summary>A RemoteDisplay filling a form, on its own UI thread with a message loop.</summary>
-        private sealed class Screen : IDisposable
-        {
-            private readonly Thread m_Thread;
-            private Form m_Form;
-            private Display m_Display;
-
-            public Screen(PLC plc, int width, int height)
-            {
-                var shown = new ManualResetEventSlim();
-                m_Thread = new Thread(() =>
-                {
-                    m_Display = new Display { Dock = DockStyle.Fill, Plc = plc };
-                    m_Display.OnStop += (s, e) => { lock (Stops) Stops.Add(e); };
-                    m_Form = new Form { ClientSize = new Size(width, height) };
-                    m_Form.Controls.Add(m_Display);
-                    m_Form.Shown += (s, e) => shown.Set();
-                    Application.Run(m_Form);
-                });
-                m_Thread.SetApartmentState(ApartmentState.STA);
-                m_Thread.IsBackground = true;
-                m_Thread.Start();
-                Assert.True(shown.Wait(30000));
-            }
-
-            public List<RemoteDisplayStopEventArgs> Stops { get; } = new List<RemoteDisplayStopEventArgs>();
-
-            public T Do<T>(Func<Display, T> action) => (T)m_Form.Invoke(action, m_Display);
-
-            public void Do(Action<Display> action) => m_Form.Invoke(action, m_Display);
-
-            public Bitmap WaitForFrame(Func<Bitmap, bool> condition)
-            {
-                Bitmap frame = null;
-                WaitFor(() => Stops.Count == 0 ? (frame = Do(d => d.GetImage())) != null && condition(frame) : throw Stops[0].Exception);
-                return frame;
-            }
-
-            public void Dispose()
-            {
-                int stops = Stops.Count;
-                if (Do(d => d.GetImage()) != null)
-                {
-                    Do(d => d.Stop());
-                    WaitFor(() => Stops.Count > stops);
-                }
-                m_Form.Invoke(new Action(m_Form.Close));
-                m_Thread.Join(10000);
-            }
-        }
-
-        /// <summary>The control with its key and mouse events raised as a user's would be.</summary>
-        private sealed class Display : RemoteDisplay
-        {
-            public void Key(Keys key) => OnKeyUp(new KeyEventArgs(key));
-
-            public void Touch(int x, int y, bool down)
-            {
-                var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
-                if (down) OnMouseDown(e);
-                else OnMouseUp(e);
-            }
         }
     }
 }

@@ -1,8 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Forms;
+using Evteria.ComDriver;
+using Evteria.RemoteOperator;
 using PlcStandIn;
 using Xunit;
 
@@ -30,13 +37,139 @@ namespace Evteria.Tests
                 Assert.True(DateTime.Now < until, "timed out");
         }
 
-        /// <summary>Serves a stand-in PLC with these command-line options; what it prints goes to log.</summary>
+        /// <summary>
+        /// Serves a stand-in PLC with these command-line options; what it prints goes to log, written under
+        /// lock (log), so a reader locks it too.
+        /// </summary>
         public static StandInPlc StartStandIn(StringWriter log, params string[] args)
         {
             var options = PlcStandIn.Program.ParseOptions(args);
-            var plc = new StandInPlc(options, TextWriter.Synchronized(log));
+            var plc = new StandInPlc(options, log);
             PlcStandIn.Program.Serve(plc, options);
             return plc;
+        }
+
+        public static int Port(StandInPlc standIn) => int.Parse(standIn.Options["port"]);
+    }
+
+    /// <summary>The files a test makes; Dispose deletes them and their copies in the cache folder.</summary>
+    internal sealed class TempFiles : IDisposable
+    {
+        private readonly List<string> m_Files = new List<string>();
+
+        /// <summary>A new path in the temp folder with this extension.</summary>
+        public string New(string extension) => Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension));
+
+        public string Add(string file)
+        {
+            m_Files.Add(file);
+            return file;
+        }
+
+        public void Dispose()
+        {
+            foreach (var file in m_Files)
+            {
+                File.Delete(file);
+                File.Delete(Path.Combine(Evteria.RemoteOperator.Utils.GetCacheFilesFolder(), Path.GetFileName(file)));
+            }
+        }
+    }
+
+    /// <summary>A control on a form, on its own UI thread with a message loop.</summary>
+    internal class FormHost<T> : IDisposable where T : Control
+    {
+        private readonly Thread m_Thread;
+        private Form m_Form;
+
+        /// <summary>make runs on the UI thread; clientSize gives the form's client size for what it made.</summary>
+        public FormHost(Func<T> make, Func<T, Size> clientSize)
+        {
+            var shown = new ManualResetEventSlim();
+            m_Thread = new Thread(() =>
+            {
+                Hosted = make();
+                m_Form = new Form { ClientSize = clientSize(Hosted) };
+                m_Form.Controls.Add(Hosted);
+                m_Form.Shown += (s, e) => shown.Set();
+                Application.Run(m_Form);
+            });
+            m_Thread.SetApartmentState(ApartmentState.STA);
+            m_Thread.IsBackground = true;
+            m_Thread.Start();
+            Assert.True(shown.Wait(30000));
+        }
+
+        protected T Hosted { get; private set; }
+
+        /// <summary>Runs on the UI thread; what it throws is thrown here as it was (Mono's Invoke wraps it).</summary>
+        public TResult Do<TResult>(Func<T, TResult> action)
+        {
+            try
+            {
+                return (TResult)m_Form.Invoke(action, Hosted);
+            }
+            catch (TargetInvocationException ex)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+
+        public void Do(Action<T> action) => Do(c => { action(c); return 0; });
+
+        public virtual void Dispose()
+        {
+            m_Form.Invoke(new Action(m_Form.Close));
+            m_Thread.Join(10000);
+        }
+    }
+
+    /// <summary>
+    /// A RemoteDisplay filling a form of the given size. Controls are made only on its UI thread, and tasks are
+    /// awaited on the test's thread: Mono's WinForms posts every continuation to the first UI thread of the process.
+    /// </summary>
+    internal sealed class Screen : FormHost<Display>
+    {
+        public Screen(PLC plc, int width, int height) : base(() => new Display { Dock = DockStyle.Fill, Plc = plc }, d => new Size(width, height))
+        {
+            Do(d => d.OnStop += (s, e) => { lock (Stops) Stops.Add(e); });
+        }
+
+        public List<RemoteDisplayStopEventArgs> Stops { get; } = new List<RemoteDisplayStopEventArgs>();
+
+        /// <summary>Waits for a frame that meets the condition; a stop while waiting throws its exception here.</summary>
+        public Bitmap WaitForFrame(Func<Bitmap, bool> condition)
+        {
+            int stops = Stops.Count;
+            Bitmap frame = null;
+            TestSupport.WaitFor(() => Stops.Count == stops ? (frame = Do(d => d.GetImage())) != null && condition(frame) : throw Stops[stops].Exception);
+            return frame;
+        }
+
+        /// <summary>A running display is stopped first: its PLC's abort comes back to the control.</summary>
+        public override void Dispose()
+        {
+            int stops = Stops.Count;
+            if (Do(d => d.GetImage()) != null)
+            {
+                Do(d => d.Stop());
+                TestSupport.WaitFor(() => Stops.Count > stops);
+            }
+            base.Dispose();
+        }
+    }
+
+    /// <summary>The control with its key and mouse events raised as a user's would be.</summary>
+    internal sealed class Display : RemoteDisplay
+    {
+        public void Key(Keys key) => OnKeyUp(new KeyEventArgs(key));
+
+        public void Touch(int x, int y, bool down)
+        {
+            var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+            if (down) OnMouseDown(e);
+            else OnMouseUp(e);
         }
     }
 }
