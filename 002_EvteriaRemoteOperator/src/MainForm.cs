@@ -86,6 +86,9 @@ namespace Evteria.RemoteOperator
             {
                 try
                 {
+                    // A menu item takes no focus: the field being edited is left here, as a click on the display
+                    // would leave it, so its value is validated and taken before the command reads the settings.
+                    ActiveControl = Display;
                     await handler();
                 }
                 catch (Exception ex)

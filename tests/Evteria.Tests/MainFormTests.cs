@@ -27,9 +27,16 @@ namespace Evteria.Tests
         public void Dispose() => m_Files.Dispose();
 
         [Fact]
-        public void ConnectAndRun_ShowsTheScreen_AndTheDisplayTakesTheKeyboard() => OnForm(async form =>
+        public void ConnectAndRun_TakesThePortBeingTyped_ShowsTheScreen_AndTheDisplayTakesTheKeyboard() => OnForm(async form =>
         {
-            Connect(form, StartStandIn("V130", "--screen", Picture()));
+            var standIn = StartStandIn("V130", "--screen", Picture());
+            form.ComConfig.Load(Settings(FreePort()));
+            var view = Field<Panel>(form.ComConfig, "panel1").Controls[0];
+            var port = Field<Control>(view, "txtTargetPort");
+            port.Focus();
+            port.Text = Port(standIn).ToString();
+            Assert.True(port.Focused);
+            Click(form, "Connect and run");
             await Until(() => form.Status.Text == "Running: V130" && form.Display.Focused);
             await Until(() => form.Display.GetImage()?.GetPixel(10, 10).ToArgb() == Color.Black.ToArgb());
             Assert.False(form.Commands["Get CRC from PLC"].Enabled);
@@ -252,6 +259,9 @@ namespace Evteria.Tests
             form.ComConfig.Load(Settings(Port(standIn)));
             Click(form, "Connect and run");
         }
+
+        private static T Field<T>(object owner, string field) =>
+            (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 
         private static PlcComConfig Settings(int port) => new PlcComConfig(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 3, 5000));
 
