@@ -591,7 +591,7 @@ namespace Evteria.RemoteOperator
 
         private void RemoteDisplay_MouseUp(object sender, MouseEventArgs e)
         {
-            if (m_Presenter == null)
+            if (m_Presenter == null || m_Presenter.Drawer == null)
             {
                 return;
             }
@@ -614,7 +614,7 @@ namespace Evteria.RemoteOperator
 
         private void RemoteDisplay_MouseDown(object sender, MouseEventArgs e)
         {
-            if (m_Presenter == null)
+            if (m_Presenter == null || m_Presenter.Drawer == null)
             {
                 return;
             }

@@ -154,6 +154,24 @@ namespace Evteria.Tests
         }
 
         [Fact]
+        public async Task AfterGetCRCFromPLCAsync_APressAndReleaseOnTheDisplay_LeaveItReadyToRun()
+        {
+            using (var screen = new Screen(Connect(StartStandIn(Page)), 320, 240))
+            {
+                var display = screen.Do(d => d);
+                await Task.Run(() =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    return display.GetCRCFromPLCAsync();
+                });
+                screen.Do(d => d.Touch(30, 40, true));
+                screen.Do(d => d.Touch(30, 40, false));
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+            }
+        }
+
+        [Fact]
         public void Run_OnAPlcWhosePointerTableIsOlderThan4_StopsWithPlcOsIsTooOld()
         {
             using (var screen = new Screen(Connect(StartStandIn(Page + "version 3\n")), 320, 240))
