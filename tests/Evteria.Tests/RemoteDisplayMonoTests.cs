@@ -154,6 +154,25 @@ namespace Evteria.Tests
         }
 
         [Fact]
+        public void ViewWithCaseChosenWhileRunning_OnAV290_ShowsItsScreenInItsOwnCase_ThatFollowsTheScreenAndTakesPresses()
+        {
+            var file = Save(Picture(320, 240, 0), null);
+            using (var screen = new Screen(Connect(StartStandIn("V290", file)), 448, 336))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Same(f, Picture(320, 240, 0)));
+                screen.Do(d => d.ViewMode = en_ViewMode.DisplayWithCase);
+                var frame = screen.WaitForFrame(f => Same(f, Picture(320, 240, 0), 64, 20));
+                Assert.Equal(new Size(448, 336), frame.Size); // a case big enough for the 320x240 display at 64,20
+                Save(Picture(320, 240, 2), file);
+                screen.WaitForFrame(f => Same(f, Picture(320, 240, 2), 64, 20));
+                screen.Do(d => d.Touch(114, 50, true));
+                WaitFor(() => Logged().Contains("touch 0032001E"));
+                screen.Do(d => d.Touch(114, 50, false));
+            }
+        }
+
+        [Fact]
         public void RefreshScreen_ReadsTheWholeScreenAgain_AndTheRefreshIntervalSetsHowOftenTheScreenIsAsked()
         {
             var standIn = StartStandIn("V230", Save(Picture(240, 64, 0), null));
