@@ -6,8 +6,8 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Evteria.ComDriver.Protocols;
 
@@ -96,21 +96,20 @@ namespace Evteria.ComDriver
         protected override void Send(byte[] frame) => Framing.Write(m_Output, frame);
 
         /// <summary>
-        /// Waits up to TimeOut: through the stream's own time-out where it has one, else on a task
-        /// whose read, still pending then, ends when the channel closes the stream.
+        /// Waits up to TimeOut: through the stream's own time-out where it has one, else (a device opened
+        /// as a file) for the reply's first bytes as Mono's SerialPort waits, so that no read is left pending.
         /// </summary>
         protected override byte[] Receive()
         {
             var stream = m_Input;
-            if (stream.CanTimeout)
-            {
-                stream.ReadTimeout = TimeOut;
-                return Framing.Read(stream);
-            }
-            var read = Task.Run(() => Framing.Read(stream));
-            if (!read.Wait(TimeOut)) throw new TimeoutException("No answer in " + TimeOut + " ms.");
-            return read.Result;
+            if (stream.CanTimeout) stream.ReadTimeout = TimeOut;
+            else if (!poll_serial((int)((FileStream)stream).SafeFileHandle.DangerousGetHandle(), out _, TimeOut))
+                throw new TimeoutException("No answer in " + TimeOut + " ms.");
+            return Framing.Read(stream);
         }
+
+        [DllImport("MonoPosixHelper")]
+        private static extern bool poll_serial(int fd, out int error, int timeout);
 
         internal override void Close()
         {

@@ -8,6 +8,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Evteria.ComDriver.Protocols;
 
@@ -83,7 +84,9 @@ namespace PlcStandIn
                 {
                     // A pseudo-terminal (one end of a socat pair) has no modem lines for Mono's SerialPort.
                     // Two streams: Mono's FileStream would write back what it had read ahead on a device.
+                    // What was sent before the stand-in came is dropped, as a device that was off never got it.
                     var input = new FileStream(device, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
+                    discard_buffer((int)input.SafeFileHandle.DangerousGetHandle(), true);
                     var output = new FileStream(device, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1);
                     Background(() => ServeStream(plc, input, output, output));
                 }
@@ -127,6 +130,9 @@ namespace PlcStandIn
                 owner.Dispose();
             }
         }
+
+        [DllImport("MonoPosixHelper")]
+        private static extern int discard_buffer(int fd, bool input);
 
         private static void Background(ThreadStart work) => new Thread(work) { IsBackground = true }.Start();
     }
