@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using Evteria.ComConfig.Lite.Presenters;
 using Evteria.ComDriver;
+using PlcStandIn;
 using Xunit;
 using static Evteria.Tests.TestSupport;
 
@@ -40,10 +41,7 @@ namespace Evteria.Tests
             }
             else
             {
-                var pty = Path.Combine(Path.GetTempPath(), "evteria-pty-" + port);
-                socat = Process.Start("socat", "pty,raw,echo=0,link=" + pty + "a pty,raw,echo=0,link=" + pty + "b");
-                WaitFor(() => File.Exists(pty + "a") && File.Exists(pty + "b"));
-                Environment.SetEnvironmentVariable("EVTERIA_COM7", pty + "a");
+                var pty = PtyPair(out socat);
                 StartStandIn(new StringWriter(), "--model", "V570", "--serial", pty + "b", "--name", "Press", "--os", "4.1");
                 channel = new Serial(SerialPortNames.COM7, BaudRate.Baud57600, 1, 1000, DataBits.Eight, Parity.None, StopBits.One);
             }
@@ -68,6 +66,38 @@ namespace Evteria.Tests
         }
 
         [Fact]
+        public void Serial_AfterThePlcWentAway_ConnectsAgainToTheNextOnTheSamePort()
+        {
+            var pty = PtyPair(out var socat);
+            Process standIn = null;
+            Func<string, PLC> connect = model =>
+            {
+                standIn = Process.Start(new ProcessStartInfo("mono", "\"" + new Uri(typeof(StandInPlc).Assembly.CodeBase).LocalPath + "\" --model " + model + " --serial " + pty + "b")
+                    { UseShellExecute = false, RedirectStandardOutput = true });
+                standIn.StandardOutput.ReadLine();
+                return PLCFactory.GetPLC(new Serial(SerialPortNames.COM7, BaudRate.Baud57600, 1, 1000, DataBits.Eight, Parity.None, StopBits.One), 0, false);
+            };
+            try
+            {
+                using (var screen = new Screen(connect("V130"), 320, 240))
+                {
+                    screen.Do(d => d.Run());
+                    screen.WaitForFrame(f => f.Width == 128);
+                    standIn.Kill();
+                    WaitFor(() => screen.Stops.Count == 1);
+                    var plc = connect("V290");
+                    screen.Do(d => { d.Plc = plc; d.Run(); });
+                    screen.WaitForFrame(f => f.Width == 320);
+                }
+            }
+            finally
+            {
+                if (!standIn.HasExited) standIn.Kill();
+                socat.Kill();
+            }
+        }
+
+        [Fact]
         public void CheckConnection_WithAPlcThatNeverAnswers_FailsAfterTheTimeOutOfEachTry()
         {
             using (var silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
@@ -87,6 +117,16 @@ namespace Evteria.Tests
                 WaitFor(() => success != null);
                 Assert.False(success);
             }
+        }
+
+        /// <summary>A socat pty pair, PATHa and PATHb; COM7 stands for PATHa.</summary>
+        private static string PtyPair(out Process socat)
+        {
+            var pty = Path.Combine(Path.GetTempPath(), "evteria-pty-" + FreePort());
+            socat = Process.Start("socat", "pty,raw,echo=0,link=" + pty + "a pty,raw,echo=0,link=" + pty + "b");
+            WaitFor(() => File.Exists(pty + "a") && File.Exists(pty + "b"));
+            Environment.SetEnvironmentVariable("EVTERIA_COM7", pty + "a");
+            return pty;
         }
 
         private static int CountDatagrams(UdpClient client)
