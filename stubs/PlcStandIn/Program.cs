@@ -16,7 +16,7 @@ namespace PlcStandIn
     public static class Program
     {
         public const string Usage =
-            "PlcStandIn --model NAME [--port N] [--serial DEVICE] [--call HOST:PORT] [--screen FILE] [--page FILE]\n" +
+            "PlcStandIn --model NAME [--port N] [--serial DEVICE] [--call HOST:PORT] [--screen FILE] [--state FILE] [--page FILE]\n" +
             "           [--name PLCNAME] [--os MAJOR.MINOR] [--build N] [--buffer BYTES] [--layout StandingBytes|LayingBytes] [--crc N]";
 
         public static int Main(string[] args)
