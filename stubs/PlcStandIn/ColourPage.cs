@@ -19,11 +19,12 @@
 //                                     pictures a cache file is made from
 //   operand TYPE ADDR VALUE           sets an operand (at start and at each re-read)
 //   version N                         pointer-table version (default 4; below 4 the program refuses the PLC)
+//   screen, dos, keypad               the other screens and what they show: see ColourScreens.cs
 //
 // What the presenter reads, and where it is here:
-//   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, GUID);
+//   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, or the one ColourScreens.cs names; GUID);
 //   0x16 address and length of a table by GUID, 0x01/0x04 its bytes: 11 fonts info ("FI", LOGFONTs),
-//   13 main table (GUIDs of alarms, trends and keyboards, all empty here), the page (20 on: a changed
+//   13 main table (GUIDs of alarms and trends, empty here, and of keyboards, ColourScreens.cs), the page (20 on: a changed
 //   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19
 //   "MRd", several reads at once; 0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
 //   0x10/0x04 and 0x10/0x07 the addresses of the fonts and of the picture library, read with 0x01/0x01;
@@ -68,7 +69,7 @@ namespace PlcStandIn
             Func<Func<BinaryCommand, byte[]>, Func<BinaryCommand, byte[]>> fresh = answer => c => { ReloadIfChanged(); return answer(c); };
             BinaryCommands[0x10] = fresh(c => BitConverter.GetBytes(c.SubCommand == 0x0C ? m_PointerTable : c.SubCommand == 0x04 ? m_Fonts
                 : c.SubCommand == 0x07 ? m_Images : throw new InvalidOperationException("unknown pointer 0x" + c.SubCommand.ToString("X2"))));
-            BinaryCommands[0x15] = fresh(c => new byte[] { 0, 6 }.Concat(BitConverter.GetBytes((ushort)m_PageGuid)).ToArray());
+            BinaryCommands[0x15] = fresh(c => new byte[] { 0, (byte)m_Screen }.Concat(BitConverter.GetBytes((ushort)m_PageGuid)).ToArray());
             BinaryCommands[0x16] = c => Table(BitConverter.ToUInt16(c.Outgoing, 2));
             BinaryCommands[0x18] = fresh(c => new byte[6].Concat(BitConverter.GetBytes(c.SubCommand == 0 ? m_FontsCrc : m_ImagesCrc)).ToArray());
             BinaryCommands[0x19] = c => Enumerable.Range(0, c.Outgoing[3])
@@ -76,6 +77,7 @@ namespace PlcStandIn
             BinaryCommands[0x1E] = c => new byte[10];
             BinaryCommands[0x0B] = c => Encoding.ASCII.GetBytes(Logged("blind mode on", ""));
             BinaryCommands[0x13] = c => Encoding.ASCII.GetBytes(Logged("blind mode off", ""));
+            RegisterColourScreens();
         }
 
         private byte[] Table(int guid)
@@ -108,6 +110,7 @@ namespace PlcStandIn
             m_Tables.Clear();
             m_Numerics.Clear();
             Put(new byte[0x100]);
+            ClearScreens();
             var elements = new List<int>();
             var images = new List<byte[]>();
             int width = 0, background = 0, version = 4;
@@ -163,6 +166,7 @@ namespace PlcStandIn
                         AddElement(guid, 23, w, h, at(n(1), n(2)), 0xFF, image);
                         break;
                     default:
+                        if (ScreenStatement(words)) continue;
                         throw new InvalidDataException("page file: unknown statement " + words[0]);
                 }
                 elements.Add(guid);
@@ -171,7 +175,7 @@ namespace PlcStandIn
             m_PointerTable = Put(new byte[] { 0, 0, (byte)version, 0 });
             AddTable(11, Encoding.ASCII.GetBytes("FI\0\u0001").Concat(LogFont(-16, "DejaVu Sans Mono")).ToArray());
             AddTable(13, new byte[8].Concat(BitConverter.GetBytes(16)).Concat(BitConverter.GetBytes(15)).Concat(BitConverter.GetBytes(14)).ToArray());
-            AddTable(14, new byte[4]);
+            AddTable(14, KeyboardsTable());
             AddTable(15, new byte[20]);
             AddTable(16, new byte[136]);
             var page = new byte[34 + 2 * elements.Count];

@@ -203,7 +203,7 @@ namespace Evteria.Tests
             return TestSupport.StartStandIn(m_Log, "--model", "V350", "--port", FreePort().ToString(), "--page", file);
         }
 
-        private static PLC Connect(StandInPlc standIn) =>
+        internal static PLC Connect(StandInPlc standIn) =>
             PLCFactory.GetPLC(new Ethernet("127.0.0.1", Port(standIn), EthProtocol.TCP, 3, 5000), 0, false);
 
         private string Logged()
@@ -211,7 +211,7 @@ namespace Evteria.Tests
             lock (m_Log) return m_Log.ToString();
         }
 
-        private static bool Is(Bitmap frame, int x, int y, Color color) => frame.GetPixel(x, y).ToArgb() == color.ToArgb();
+        internal static bool Is(Bitmap frame, int x, int y, Color color) => frame.GetPixel(x, y).ToArgb() == color.ToArgb();
 
         private static string Crop(Bitmap frame, Rectangle area) =>
             string.Join(",", Enumerable.Range(area.Top, area.Height).SelectMany(y => Enumerable.Range(area.Left, area.Width).Select(x => frame.GetPixel(x, y).ToArgb())));
