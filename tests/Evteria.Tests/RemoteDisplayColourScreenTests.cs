@@ -65,6 +65,36 @@ namespace Evteria.Tests
             }
         }
 
+        [Fact]
+        public void AlarmScreens_ShowTheStandInsGroupsAndAlarms_ByPriority()
+        {
+            const string page = "width 320\nbackground 5\ngroup 1 Pumps\ngroup 2 Tanks\n" +
+                                "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+            Rectangle detailsName = new Rectangle(105, 75, 200, 16), historyName = new Rectangle(95, 82, 200, 16);
+            using (var screen = new Screen(Connect(StartStandIn("V350", page + "screen details 5\n")), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                var details5 = Crop(screen.WaitForFrame(f => true), detailsName);
+                Rewrite(page + "screen details 7\n");
+                var details7 = screen.WaitForFrame(f => Crop(f, detailsName) != details5);
+                Rewrite(page + "screen history 7\n");
+                var history7 = Crop(screen.WaitForFrame(f => Crop(f, historyName) != Crop(details7, historyName)), historyName);
+                Rewrite(page + "screen history 5\n");
+                screen.WaitForFrame(f => Crop(f, historyName) != history7);
+
+                // two group rows, 35 pixels apart from y 68, and none below them
+                Rewrite(page + "screen groups\n");
+                screen.WaitForFrame(f => f.GetPixel(200, 90) == f.GetPixel(200, 125) && f.GetPixel(200, 125) != f.GetPixel(200, 160));
+                // group 1's alarms, emergency (red) first, then medium (blue), then low (green)
+                Rewrite(page + "screen alarms 1\n");
+                screen.WaitForFrame(f => Hue(f.GetPixel(8, 85)) == 'R' && Hue(f.GetPixel(8, 120)) == 'B' && Hue(f.GetPixel(8, 155)) == 'G');
+                screen.Do(d => d.Touch(30, 40, true));
+                WaitFor(() => Logged().Contains("touch 001E0028"));
+                Rewrite(page);
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 8, 85, Cyan));
+            }
+        }
+
         private StandInPlc StartStandIn(string model, string page)
         {
             m_Page = m_Files.Add(Path.GetTempFileName());
@@ -84,6 +114,8 @@ namespace Evteria.Tests
         {
             lock (m_Log) return m_Log.ToString();
         }
+
+        private static char Hue(Color c) => c.R > c.G + 60 && c.R > c.B + 60 ? 'R' : c.G > c.R + 60 && c.G > c.B + 60 ? 'G' : c.B > c.R + 60 && c.B > c.G + 60 ? 'B' : '?';
 
         private static bool Any(Bitmap frame, Rectangle area, Color color) =>
             Enumerable.Range(area.Top, area.Height).Any(y => Enumerable.Range(area.Left, area.Width).Any(x => Is(frame, x, y, color)));

@@ -213,7 +213,7 @@ namespace Evteria.Tests
 
         internal static bool Is(Bitmap frame, int x, int y, Color color) => frame.GetPixel(x, y).ToArgb() == color.ToArgb();
 
-        private static string Crop(Bitmap frame, Rectangle area) =>
+        internal static string Crop(Bitmap frame, Rectangle area) =>
             string.Join(",", Enumerable.Range(area.Top, area.Height).SelectMany(y => Enumerable.Range(area.Left, area.Width).Select(x => frame.GetPixel(x, y).ToArgb())));
     }
 }
