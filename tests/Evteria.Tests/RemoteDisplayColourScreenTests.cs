@@ -39,6 +39,8 @@ namespace Evteria.Tests
                 screen.WaitForFrame(f => !Any(f, new Rectangle(240, 180, 60, 10), White) && Is(f, 400, 200, Color.Black));
                 Rewrite(page);
                 screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 400, 200, Cyan));
+                ShowsItsOwnPicture(screen, page, "flash", null);
+                ShowsItsOwnPicture(screen, page, "calibration", null);
             }
         }
 
@@ -93,6 +95,50 @@ namespace Evteria.Tests
                 Rewrite(page);
                 screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 8, 85, Cyan));
             }
+        }
+
+        [Fact]
+        public void DateScreens_ShowTheirOwnPictures_TakeKeys_AndGoBackToThePage()
+        {
+            const string page = "width 320\nbackground 5\n";
+            using (var screen = new Screen(Connect(StartStandIn("V350", page)), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
+                ShowsItsOwnPicture(screen, page, "weekday", () => screen.Do(d => d.Key(Keys.D5)));
+                ShowsItsOwnPicture(screen, page, "monthday", () => screen.Do(d => d.Key(Keys.F1)));
+                ShowsItsOwnPicture(screen, page, "month", () => screen.Do(d => d.Key(Keys.D5)));
+                Assert.Contains("key 2D\nkey 3A\nkey 2D\n", Logged().Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void SdBrowserScreen_ShowsItsOwnPicture_TakesTouches_AndGoesBackToThePage()
+        {
+            const string page = "width 320\nbackground 5\n";
+            using (var screen = new Screen(Connect(StartStandIn("V350", page)), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
+                ShowsItsOwnPicture(screen, page, "sdbrowser", () =>
+                {
+                    screen.Do(d => d.Touch(30, 40, true));
+                    WaitFor(() => Logged().Contains("touch 001E0028"));
+                });
+            }
+        }
+
+        /// <summary>
+        /// Puts the stand-in into a screen that reads nothing from it: the program clears the screen for its own
+        /// (here blank) picture; then back to the page.
+        /// </summary>
+        private void ShowsItsOwnPicture(Screen screen, string page, string name, Action onIt)
+        {
+            Rewrite(page + "screen " + name + "\n");
+            screen.WaitForFrame(f => Is(f, 100, 100, Color.Black));
+            onIt?.Invoke();
+            Rewrite(page);
+            screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
         }
 
         private StandInPlc StartStandIn(string model, string page)
