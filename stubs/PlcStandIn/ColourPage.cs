@@ -22,9 +22,9 @@
 //   screen, dos, keypad, group, alarm the other screens and what they show: see ColourScreens.cs
 //
 // What the presenter reads, and where it is here:
-//   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, or the one ColourScreens.cs names; GUID);
+//   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, GUID; others: ColourScreens.cs);
 //   0x16 address and length of a table by GUID, 0x01/0x04 its bytes: 11 fonts info ("FI", LOGFONTs),
-//   13 main table (GUIDs of alarms and keyboards, ColourScreens.cs, and of trends, empty here), the page (20 on: a changed
+//   13 main table (GUIDs of alarms and keyboards: ColourScreens.cs; trends: empty), the page (20 on: a changed
 //   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19
 //   "MRd", several reads at once; 0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
 //   0x10/0x04 and 0x10/0x07 the addresses of the fonts and of the picture library, read with 0x01/0x01;

@@ -6,7 +6,7 @@
 // Page file statements (with those of ColourPage.cs):
 //   screen NAME [N]                   the screen the PLC reports (0x15): hmi (default), info, dos, keypad,
 //                                     flash, calibration, weekday, monthday, month, textkeypad, groups,
-//                                     alarms [of group N], details, history [of alarm N], sdbrowser
+//                                     alarms [of group N], details or history [of alarm N], sdbrowser
 //   dos TEXT                          the next line of the DOS screen (40 characters a line, 24 lines), kept
 //                                     at 256, the address the V350 and V1040 model files give
 //   keypad TYPE ADDR NAME             the variable the keypads edit: its name and operand, whose value they show
@@ -23,8 +23,8 @@
 // storage string by ID ([1] 1, font at 2, zero-ended text from 4; labels are 1-38, names follow); 0x21
 // to 0x24 a 4-byte header (screen 11-14, item count, flags) and the groups (8 bytes each), the group's
 // alarms highest priority first (18 bytes, colours by priority), or one alarm's details (22) or history
-// (40), times as BCD bytes (seconds, minutes, hours, weekday, day, month, year). The info, flash, calibration, date and SD browser
-// screens read nothing: the program draws its own pictures for them.
+// (40), times as BCD bytes (seconds, minutes, hours, weekday, day, month, year). The info, flash,
+// calibration, date and SD browser screens read nothing: the program draws its own pictures for them.
 using System;
 using System.Collections.Generic;
 using System.IO;
