@@ -81,11 +81,11 @@ namespace PlcStandIn
                     { (byte)a.Group, 2, (byte)(a.Priority >= 2 ? 1 : 0), 7, new byte[] { 97, 98, 99, 96 }[a.Priority], 0 }
                     .Concat(Word(a.Id)).Concat(Word(a.Name)).Concat(Bcd(m_AlarmsOn)))).ToArray();
             };
-            BinaryCommands[0x23] = c => Alarm(13, a => Word(1).Concat(new byte[] { 1, 0 }).Concat(Word(0)).Concat(Bcd(m_AlarmsOn)));
-            BinaryCommands[0x24] = c => Alarm(14, a => Bcd(m_AlarmsOn).Concat(new byte[24]));
+            BinaryCommands[0x23] = c => Alarm(13, Word(1).Concat(new byte[] { 1, 0 }).Concat(Word(0)).Concat(Bcd(m_AlarmsOn)));
+            BinaryCommands[0x24] = c => Alarm(14, Bcd(m_AlarmsOn).Concat(new byte[24]));
         }
 
-        /// <summary>A new page file: back to the HMI page, and an empty DOS screen right after the reserved bytes.</summary>
+        /// <summary>A page file read anew: the HMI page, no keypad, alarms or DOS text; the DOS screen (spaces) right after the reserved bytes, at 256.</summary>
         private void ClearScreens()
         {
             m_Screen = 6;
@@ -103,7 +103,7 @@ namespace PlcStandIn
         /// <summary>Takes in a statement of this file; false if it is none of them.</summary>
         private bool ScreenStatement(string[] words)
         {
-            string rest = string.Join(" ", words.Skip(1));
+            Func<int, string> text = from => string.Join(" ", words.Skip(from));
             switch (words[0])
             {
                 case "screen":
@@ -113,20 +113,20 @@ namespace PlcStandIn
                     return true;
                 case "dos":
                     if (m_DosLine == DosLines) throw new InvalidDataException("page file: more than " + DosLines + " dos lines");
-                    Poke(m_DosScreen + DosLineSize * m_DosLine++, Encoding.ASCII.GetBytes(rest.PadRight(DosLineSize).Substring(0, DosLineSize)));
+                    Poke(m_DosScreen + DosLineSize * m_DosLine++, Encoding.ASCII.GetBytes(text(1).PadRight(DosLineSize).Substring(0, DosLineSize)));
                     return true;
                 case "keypad":
-                    m_Keypad = new[] { words[1], words[2], string.Join(" ", words.Skip(3)) };
+                    m_Keypad = new[] { words[1], words[2], text(3) };
                     return true;
                 case "group":
                     m_Groups.Add((int.Parse(words[1]), m_Strings.Count));
-                    m_Strings.Add(string.Join(" ", words.Skip(2)));
+                    m_Strings.Add(text(2));
                     return true;
                 case "alarm":
                     int priority = Array.IndexOf(s_Priorities, words[3]);
                     if (priority < 0) throw new InvalidDataException("page file: unknown priority " + words[3]);
                     m_Alarms.Add((int.Parse(words[1]), int.Parse(words[2]), priority, m_Strings.Count));
-                    m_Strings.Add(string.Join(" ", words.Skip(4)));
+                    m_Strings.Add(text(4));
                     return true;
                 default:
                     return false;
@@ -154,13 +154,13 @@ namespace PlcStandIn
         }
 
         /// <summary>The details (13) or history (14) of the alarm the screen names, or of the first alarm the alarms screen would list.</summary>
-        private byte[] Alarm(byte screen, Func<(int Group, int Id, int Priority, int Name), IEnumerable<byte>> rest)
+        private byte[] Alarm(byte screen, IEnumerable<byte> rest)
         {
             var alarm = m_Alarms.OrderBy(a => m_Groups.FindIndex(g => g.Id == a.Group)).ThenByDescending(a => a.Priority).ThenBy(a => a.Id)
                 .FirstOrDefault(a => m_ScreenItem == 0 || a.Id == m_ScreenItem);
             if (alarm.Name == 0) return new byte[4];
             return new byte[] { screen, 1, 0, 0, (byte)alarm.Priority, (byte)alarm.Group }.Concat(Word(m_Groups.FirstOrDefault(g => g.Id == alarm.Group).Name))
-                .Concat(Word(alarm.Id)).Concat(Word(alarm.Name)).Concat(rest(alarm)).ToArray();
+                .Concat(Word(alarm.Id)).Concat(Word(alarm.Name)).Concat(rest).ToArray();
         }
 
         /// <summary>Seconds, minutes, hours, weekday (1 Sunday), day, month, year, each as two decimal digits in a byte.</summary>
