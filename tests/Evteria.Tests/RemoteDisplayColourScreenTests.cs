@@ -1,0 +1,169 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PlcStandIn;
+using Xunit;
+using static Evteria.Tests.RemoteDisplayColourTests;
+using static Evteria.Tests.TestSupport;
+
+namespace Evteria.Tests
+{
+    /// <summary>The colour screens other than the HMI page, through RemoteDisplay against the stand-in PLC put into each by its page file.</summary>
+    public class RemoteDisplayColourScreenTests : IDisposable
+    {
+        private static readonly Color Cyan = Color.FromArgb(0, 255, 255), White = Color.FromArgb(255, 255, 255);
+
+        private readonly StringWriter m_Log = new StringWriter();
+        private readonly TempFiles m_Files = new TempFiles();
+        private string m_Page;
+
+        public void Dispose() => m_Files.Dispose();
+
+        [Fact]
+        public void DosAndInfoScreens_OnAV1040_ShowTheStandInsText_TakeKeys_AndGoBackToThePage()
+        {
+            const string page = "width 800\nbackground 5\n";
+            using (var screen = new Screen(Connect(StartStandIn("V1040", page + "screen dos\ndos HELLO DOS\n")), 800, 600))
+            {
+                screen.Do(d => d.Run());
+                // the DOS screen's 320×240 area is centred: its first line at (240, 180), 10 pixels high
+                var dos = screen.WaitForFrame(f => Any(f, new Rectangle(240, 180, 60, 10), White));
+                Assert.False(Any(dos, new Rectangle(240, 190, 240, 60), White));
+                screen.Do(d => d.Key(Keys.D5));
+                WaitFor(() => Logged().Contains("key 2D"));
+
+                Rewrite(page + "screen info\n");
+                // the info screen's picture is a blank placeholder: the screen is cleared
+                screen.WaitForFrame(f => !Any(f, new Rectangle(240, 180, 60, 10), White) && Is(f, 400, 200, Color.Black));
+                Rewrite(page);
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 400, 200, Cyan));
+                ShowsItsOwnPicture(screen, page, "flash", null);
+                ShowsItsOwnPicture(screen, page, "calibration", null);
+            }
+        }
+
+        [Fact]
+        public void Keypads_ShowTheVariablesNameAndValue_WhichFollowsItsOperand()
+        {
+            const string page = "width 320\nbackground 5\noperand MI 7 4321\nkeypad MI 7 Speed\n";
+            var standIn = StartStandIn("V350", page + "screen keypad\n");
+            using (var screen = new Screen(Connect(standIn), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                // the value on a white box at (15, 50): four digits reach past x 35, two do not; the name above it
+                screen.WaitForFrame(f => Any(f, new Rectangle(35, 50, 8, 13), White) && !Is(f, 145, 12, Color.Black));
+                standIn.SetOperand(3, 7, 99);
+                screen.WaitForFrame(f => !Any(f, new Rectangle(35, 50, 8, 13), White) && Any(f, new Rectangle(15, 50, 10, 13), White));
+                screen.Do(d => d.Touch(30, 40, true));
+                WaitFor(() => Logged().Contains("touch 001E0028"));
+
+                // the alphanumeric keypad: the value at (10, 40), over the presenter's own keyboard picture
+                Rewrite(page + "screen textkeypad\n");
+                screen.WaitForFrame(f => Any(f, new Rectangle(10, 40, 5, 8), White));
+                Rewrite(page);
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 12, 42, Cyan));
+            }
+        }
+
+        [Fact]
+        public void AlarmScreens_ShowTheStandInsGroupsAndAlarms_ByPriority()
+        {
+            const string page = "width 320\nbackground 5\ngroup 1 Pumps\ngroup 2 Tanks\n" +
+                                "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+            Rectangle detailsName = new Rectangle(105, 75, 200, 16), historyName = new Rectangle(95, 82, 200, 16);
+            using (var screen = new Screen(Connect(StartStandIn("V350", page + "screen details 5\n")), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                var details5 = Crop(screen.WaitForFrame(f => true), detailsName);
+                Rewrite(page + "screen details 7\n");
+                var details7 = screen.WaitForFrame(f => Crop(f, detailsName) != details5);
+                Rewrite(page + "screen history 7\n");
+                var history7 = Crop(screen.WaitForFrame(f => Crop(f, historyName) != Crop(details7, historyName)), historyName);
+                Rewrite(page + "screen history 5\n");
+                screen.WaitForFrame(f => Crop(f, historyName) != history7);
+
+                // two group rows, 35 pixels apart from y 68, and none below them
+                Rewrite(page + "screen groups\n");
+                screen.WaitForFrame(f => f.GetPixel(200, 90) == f.GetPixel(200, 125) && f.GetPixel(200, 125) != f.GetPixel(200, 160));
+                // group 1's alarms, emergency (red) first, then medium (blue), then low (green)
+                Rewrite(page + "screen alarms 1\n");
+                screen.WaitForFrame(f => Hue(f.GetPixel(8, 85)) == 'R' && Hue(f.GetPixel(8, 120)) == 'B' && Hue(f.GetPixel(8, 155)) == 'G');
+                screen.Do(d => d.Touch(30, 40, true));
+                WaitFor(() => Logged().Contains("touch 001E0028"));
+                Rewrite(page);
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 8, 85, Cyan));
+            }
+        }
+
+        [Fact]
+        public void DateScreens_ShowTheirOwnPictures_TakeKeys_AndGoBackToThePage()
+        {
+            const string page = "width 320\nbackground 5\n";
+            using (var screen = new Screen(Connect(StartStandIn("V350", page)), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
+                ShowsItsOwnPicture(screen, page, "weekday", () => screen.Do(d => d.Key(Keys.D5)));
+                ShowsItsOwnPicture(screen, page, "monthday", () => screen.Do(d => d.Key(Keys.F1)));
+                ShowsItsOwnPicture(screen, page, "month", () => screen.Do(d => d.Key(Keys.D5)));
+                Assert.Contains("key 2D\nkey 3A\nkey 2D\n", Logged().Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void SdBrowserScreen_ShowsItsOwnPicture_TakesTouches_AndGoesBackToThePage()
+        {
+            const string page = "width 320\nbackground 5\n";
+            using (var screen = new Screen(Connect(StartStandIn("V350", page)), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
+                ShowsItsOwnPicture(screen, page, "sdbrowser", () =>
+                {
+                    screen.Do(d => d.Touch(30, 40, true));
+                    WaitFor(() => Logged().Contains("touch 001E0028"));
+                });
+            }
+        }
+
+        /// <summary>
+        /// Puts the stand-in into a screen that reads nothing from it: the program clears the screen for its own
+        /// (here blank) picture; then back to the page.
+        /// </summary>
+        private void ShowsItsOwnPicture(Screen screen, string page, string name, Action onIt)
+        {
+            Rewrite(page + "screen " + name + "\n");
+            screen.WaitForFrame(f => Is(f, 100, 100, Color.Black));
+            onIt?.Invoke();
+            Rewrite(page);
+            screen.WaitForFrame(f => Is(f, 100, 100, Cyan));
+        }
+
+        private StandInPlc StartStandIn(string model, string page)
+        {
+            m_Page = m_Files.Add(Path.GetTempFileName());
+            File.WriteAllText(m_Page, page);
+            return TestSupport.StartStandIn(m_Log, "--model", model, "--port", FreePort().ToString(), "--page", m_Page);
+        }
+
+        /// <summary>A new page file, written a second later so that the stand-in sees it changed.</summary>
+        private void Rewrite(string page)
+        {
+            var written = File.GetLastWriteTimeUtc(m_Page);
+            File.WriteAllText(m_Page, page);
+            File.SetLastWriteTimeUtc(m_Page, written.AddSeconds(1));
+        }
+
+        private string Logged()
+        {
+            lock (m_Log) return m_Log.ToString();
+        }
+
+        private static char Hue(Color c) => c.R > c.G + 60 && c.R > c.B + 60 ? 'R' : c.G > c.R + 60 && c.G > c.B + 60 ? 'G' : c.B > c.R + 60 && c.B > c.G + 60 ? 'B' : '?';
+
+        private static bool Any(Bitmap frame, Rectangle area, Color color) =>
+            Enumerable.Range(area.Top, area.Height).Any(y => Enumerable.Range(area.Left, area.Width).Any(x => Is(frame, x, y, color)));
+    }
+}
