@@ -17,6 +17,16 @@
 //                                     drawn with font 0
 //   image X Y W H C                   a W×H picture filled with C and framed in black, kept with the
 //                                     pictures a cache file is made from
+//   The kinds of ColourElements.cs (TEXT one word, '_' shown as a space; B a box colour, C a text colour;
+//   TYPE ADDR an operand as for numeric; texts are drawn at X+2, Y+2):
+//   roundrectangle X Y W H C          rounded outline
+//   text X Y W H B C TEXT             static text on a box
+//   button X Y W H G C TEXT           raised button of gradient G (0 red, 1 green, 2 blue, 3 yellow)
+//   binarytext X Y W H TYPE ADDR B0 C0 TEXT0 B1 C1 TEXT1   TEXT0 while the operand is 0, else TEXT1
+//   textlist X Y W H TYPE ADDR B C TEXT...                 the operand's value picks the text (from 0)
+//   textrange X Y W H TYPE ADDR B C FROM TO TEXT [FROM TO TEXT...]   the text whose range holds the value
+//   ascii X Y W H TYPE ADDR CHARS B C the characters kept in operands from TYPE ADDR, low byte first
+//   bargraph X Y W H TYPE ADDR MIN MAX B C [DIR]   bar of colour C in a box of B (DIR 0 up, 1 down, 2 right, 3 left)
 //   operand TYPE ADDR VALUE           sets an operand (at start and at each re-read)
 //   version N                         pointer-table version (default 4; below 4 the program refuses the PLC)
 //
@@ -163,7 +173,8 @@ namespace PlcStandIn
                         AddElement(guid, 23, w, h, at(n(1), n(2)), 0xFF, image);
                         break;
                     default:
-                        throw new InvalidDataException("page file: unknown statement " + words[0]);
+                        if (!AddColourElement(words, guid, n, at, images)) throw new InvalidDataException("page file: unknown statement " + words[0]);
+                        break;
                 }
                 elements.Add(guid);
             }
