@@ -64,8 +64,164 @@ namespace PlcStandIn
                     Element(guid, 9, words, at, n(9), new byte[] { 0, 0, 0, (byte)(words.Length > 11 ? n(11) : 0), (byte)n(10), 0 }
                         .Concat(Constant(n(7))).Concat(Constant(n(8))), 5);
                     return true;
+                case "sdbrowser":
+                    // no picture (0 at 2), the data's length at 3, text type at 18, text struct at 20
+                    var browser = new byte[18].Concat(new byte[] { 1, 0 }).Concat(TextStruct(n(6), text, words[7])).ToArray();
+                    browser[3] = (byte)browser.Length;
+                    Element(guid, 43, words, at, n(5), browser);
+                    return true;
+                case "password":
+                    // no characters of its own (0 at 3); text field size 4 at 14, then font at 19, colour at 21,
+                    // position at 23, the text's length at 29 and the text from 30
+                    var password = new byte[34 + words[7].Length];
+                    password[14] = 4;
+                    password[21] = (byte)n(6);
+                    BitConverter.GetBytes(text).CopyTo(password, 23);
+                    password[29] = (byte)words[7].Length;
+                    Encoding.ASCII.GetBytes(words[7]).CopyTo(password, 30);
+                    Element(guid, 46, words, at, n(5), password);
+                    return true;
+                case "meter":
+                    Element(guid, 35, words, at, 0xFF, new byte[2].Concat(Dial(x, y, w, h, n(9), n(10), n(7), n(8), at, images)), 5);
+                    return true;
+                case "meterlist":
+                    // meter count at 2, record size at 4, from 6 a record a meter: its operand, then a meter's data from its byte 2
+                    var meters = Enumerable.Range(0, (words.Length - 11) / 2).SelectMany(i => new byte[] { OperandType(words[11 + 2 * i]), 0 }
+                        .Concat(BitConverter.GetBytes((ushort)n(12 + 2 * i))).Concat(new byte[4]).Concat(Dial(x, y, w, h, n(9), n(10), n(7), n(8), at, images))).ToArray();
+                    Element(guid, 47, words, at, 0xFF, new byte[2].Concat(BitConverter.GetBytes((ushort)((words.Length - 11) / 2)))
+                        .Concat(BitConverter.GetBytes((ushort)42)).Concat(meters), 5);
+                    return true;
+                case "tank":
+                    // the tank's picture at 2, its level box at 16 (width, height, position), level colour at 30, limits at 32 and 40
+                    var tank = new byte[48];
+                    Picture(box, w, h, n(9), images).CopyTo(tank, 2);
+                    Segment(w - 8, h - 8, at(x + 4, y + 4)).ToArray().CopyTo(tank, 16);
+                    tank[30] = (byte)n(10);
+                    Constant(n(7)).Concat(Constant(n(8))).ToArray().CopyTo(tank, 32);
+                    Element(guid, 34, words, at, n(9), tank, 5);
+                    return true;
+                case "thermometer":
+                    // the tube's picture at 2 and its box at 16, fill colour at 28, limits at 30 and 38, label font at 46,
+                    // label colour at 47, 3 labels (48) placed from 50; a grey raised frame
+                    var tube = new byte[62];
+                    Picture(at(x + w - 16, y + 6), 8, h - 12, 6, images).CopyTo(tube, 2);
+                    Segment(8, h - 12, at(x + w - 16, y + 6)).ToArray().CopyTo(tube, 16);
+                    tube[28] = (byte)n(9);
+                    Constant(n(7)).Concat(Constant(n(8))).ToArray().CopyTo(tube, 30);
+                    tube[47] = (byte)n(10);
+                    tube[48] = 3;
+                    for (int i = 0; i < 3; i++) BitConverter.GetBytes(at(x + 6, y + 4 + i * (h - 24) / 2)).CopyTo(tube, 50 + 4 * i);
+                    Element(guid, 40, words, at, 100, tube, 5, 2);
+                    return true;
+                case "leds":
+                    // inner box at 12 (position, width, height, colour at 20), LED count at 22, from 24 14 bytes a LED:
+                    // threshold, position, width, height, colour below and at or above the threshold
+                    int count = words.Length - 10, slot = (w - 2) / Math.Max(count, 1);
+                    var leds = BitConverter.GetBytes(at(x + 1, y + 1)).Concat(BitConverter.GetBytes((ushort)(w - 2))).Concat(BitConverter.GetBytes((ushort)(h - 2)))
+                        .Concat(new byte[] { (byte)n(7), 0, (byte)count, 0 }).Concat(Enumerable.Range(0, count).SelectMany(i => BitConverter.GetBytes(n(10 + i))
+                        .Concat(BitConverter.GetBytes(at(x + 2 + i * slot, y + 2))).Concat(Segment(slot - 2, h - 4, 0).Take(4)).Concat(new[] { (byte)n(8), (byte)n(9) })));
+                    Element(guid, 37, words, at, n(7), new byte[12].Concat(leds), 5);
+                    return true;
+                case "binaryimage":
+                    // the pictures for 0 and for 1 at 2 and 16 (other values show none)
+                    Element(guid, 1, words, at, 0xFF, new byte[2].Concat(Picture(box, w, h, n(7), images)).Concat(Picture(box, w, h, n(8), images)), 5);
+                    return true;
+                case "imagelist":
+                    // picture count at 2, pictures from 4
+                    Element(guid, 4, words, at, 0xFF, new byte[2].Concat(BitConverter.GetBytes((short)(words.Length - 7)))
+                        .Concat(words.Skip(7).SelectMany(c => Picture(box, w, h, int.Parse(c), images))), 5);
+                    return true;
+                case "imagerange":
+                    // range count at 2, from 4 30 bytes a range: from and to operands, the picture
+                    Element(guid, 12, words, at, 0xFF, new byte[2].Concat(BitConverter.GetBytes((short)((words.Length - 7) / 3))).Concat(Enumerable.Range(0, (words.Length - 7) / 3)
+                        .SelectMany(i => Constant(n(7 + 3 * i)).Concat(Constant(n(8 + 3 * i))).Concat(Picture(box, w, h, n(9 + 3 * i), images)))), 5);
+                    return true;
+                case "rtc":
+                    // the clock of SystemInt 30-34 (seconds, hour·100+minute, month·100+year, year, weekday 1 = Sunday) in FORMAT
+                    // (0 hh:mm, 1 hh:mm:ss, 2-3 weekday, 4-7 dates, 8-9 with AM/PM)
+                    Element(guid, 5, words, at, n(6), Value(text, n(7), n(5)));
+                    return true;
+                case "utc":
+                    // seconds since 1900 in DATE (4 dd/mm, 5 mm/dd, 6 dd/mm/yy, 7 mm/dd/yy) at 10 and TIME (0, 1, 8, 9 as rtc) at 11
+                    Element(guid, 19, words, at, n(9), Value(text, n(10), n(7), n(8)), 5);
+                    return true;
+                case "timer":
+                    // hundredths of a second in MODE (0 ss, 1 mm, 2 ss.hh, 3 mm.ss, 4 hh.mm, 5 mm.ss.hh, 6 hh.mm.ss, 7 hh.mm.ss.hh, 8 s.hh)
+                    Element(guid, 7, words, at, n(8), Value(text, n(9), n(7), 3), 5);
+                    return true;
+                case "counter":
+                    Element(guid, 16, words, at, n(8), Value(text, n(9), n(7)), 5);
+                    return true;
+                case "numericrange":
+                    // DIGITS at 12, no sign place (16 at 14), no text (0 at 66), range count at 67, from 89 20 bytes a range:
+                    // from and to operands, text colour, box colour
+                    var ranged = Value(text, n(9), 0).Concat(new byte[] { (byte)n(7), 0, 16 }).Concat(new byte[52])
+                        .Concat(BitConverter.GetBytes((ushort)((words.Length - 10) / 4))).Concat(new byte[20]).Concat(Enumerable.Range(0, (words.Length - 10) / 4)
+                        .SelectMany(i => Constant(n(10 + 4 * i)).Concat(Constant(n(11 + 4 * i))).Concat(new byte[] { (byte)n(13 + 4 * i), 0, (byte)n(12 + 4 * i), 0 })));
+                    Element(guid, 44, words, at, n(8), ranged, 5);
+                    return true;
+                case "timefunction":
+                    // FUNCTION at 10: 0 hh:mm and 4 hhmm from the value's hex digits; 1 weekdays, 2 days of the month, 3 months, a cell
+                    // lit (in the page's focus colours) a bit of the value: cell size at 12, first cell at 16, unlit colour at 20,
+                    // outline at 21, label length at 24, from 26 each label and its position
+                    int function = n(7), cells = new[] { 0, 7, 31, 12, 0 }[function], columns = new[] { 1, 3, 7, 3, 1 }[function];
+                    int cellWidth = w / columns, cellHeight = h / Math.Max(1, (cells + columns - 1) / columns);
+                    var grid = Value(text, n(9), function).Concat(Segment(cellWidth, cellHeight, box)).Concat(new byte[] { (byte)n(8), 7, 0, 0, 3, 0 })
+                        .Concat(Enumerable.Range(0, cells).SelectMany(i => Encoding.ASCII.GetBytes((function == 1 ? "SuMoTuWeThFrSa".Substring(2 * i, 2) : (i + 1).ToString()).PadRight(3, '\0'))
+                        .Concat(BitConverter.GetBytes(at(x + i % columns * cellWidth + 2, y + i / columns * cellHeight + 1)))));
+                    Element(guid, 6, words, at, n(8), grid, 5);
+                    return true;
             }
             return false;
+        }
+
+        /// <summary>The head of a value's data: font 0 at 2, text colour at 4, text position at 6, format at 10 and its option at 11.</summary>
+        private static byte[] Value(int address, int colour, int format, int option = 0)
+        {
+            var value = new byte[12];
+            value[4] = (byte)colour;
+            BitConverter.GetBytes(address).CopyTo(value, 6);
+            value[10] = (byte)format;
+            value[11] = (byte)option;
+            return value;
+        }
+
+        /// <summary>
+        /// A W×H picture filled with <paramref name="colour"/> and framed in black, kept with the pictures a cache file is made
+        /// from (once); returns its 14-byte image struct: position, 0 = opaque at 4, no frame colour (255 at 7), CRC at 10.
+        /// </summary>
+        private byte[] Picture(int address, int width, int height, int colour, List<byte[]> images)
+        {
+            int stride = width + width % 2;
+            var pixels = new byte[stride * height];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                int x = i % stride, y = i / stride;
+                pixels[i] = (byte)(x == 0 || y == 0 || x >= width - 1 || y == height - 1 ? 7 : colour);
+            }
+            var picture = BitConverter.GetBytes((short)width).Concat(BitConverter.GetBytes((short)height)).Concat(pixels).ToArray();
+            if (!images.Any(p => p.SequenceEqual(picture))) images.Add(picture);
+            var image = new byte[14];
+            BitConverter.GetBytes(address).CopyTo(image, 0);
+            image[7] = 0xFF;
+            BitConverter.GetBytes(Crc32(pixels)).CopyTo(image, 10);
+            return image;
+        }
+
+        /// <summary>
+        /// A meter's data from its byte 2: its dial's picture (filled with <paramref name="back"/>), needle colour at 14, length,
+        /// thickness 2, clockwise (0 at 17), centre at 18 and 20, from 180° (22) to 0° (24), minimum at 26 and maximum at 30.
+        /// </summary>
+        private byte[] Dial(int x, int y, int w, int h, int back, int colour, int min, int max, Func<int, int, int> at, List<byte[]> images)
+        {
+            var dial = new byte[34];
+            Picture(at(x, y), w, h, back, images).CopyTo(dial, 0);
+            dial[14] = (byte)colour;
+            dial[15] = (byte)(Math.Min(w / 2, h) - 6);
+            dial[16] = 2;
+            Segment(x + w / 2, y + h - 4, 180).ToArray().CopyTo(dial, 18);
+            BitConverter.GetBytes(min).Concat(BitConverter.GetBytes(max)).ToArray().CopyTo(dial, 26);
+            return dial;
         }
 
         /// <summary>

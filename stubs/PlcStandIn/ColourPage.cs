@@ -27,6 +27,20 @@
 //   textrange X Y W H TYPE ADDR B C FROM TO TEXT [FROM TO TEXT...]   the text whose range holds the value
 //   ascii X Y W H TYPE ADDR CHARS B C the characters kept in operands from TYPE ADDR, low byte first
 //   bargraph X Y W H TYPE ADDR MIN MAX B C [DIR]   bar of colour C in a box of B (DIR 0 up, 1 down, 2 right, 3 left)
+//   sdbrowser X Y W H B C TEXT        SD browser's label      password X Y W H B C TEXT   password field's text
+//   leds X Y W H TYPE ADDR B OFF ON T...   a LED a threshold T, colour ON once the value reaches it
+//   meter X Y W H TYPE ADDR MIN MAX B C    needle of colour C over a dial picture of B (left at MIN, right at MAX)
+//   meterlist X Y W H TYPE ADDR MIN MAX B C TYPE1 ADDR1 [TYPE2 ADDR2...]   the value picks the meter (from 0)
+//   tank X Y W H TYPE ADDR MIN MAX B C     level of colour C in a tank picture of B
+//   thermometer X Y W H TYPE ADDR MIN MAX C TC   column of C, 3 labels in TC, on a grey frame
+//   binaryimage X Y W H TYPE ADDR C0 C1    picture (as image) filled with C0 while the value is 0, C1 while 1
+//   imagelist X Y W H TYPE ADDR C...       the value picks the picture (from 0)
+//   imagerange X Y W H TYPE ADDR FROM TO C [FROM TO C...]   the picture whose range holds the value
+//   counter X Y W H TYPE ADDR DIGITS B C   numericrange X Y W H TYPE ADDR DIGITS B C [FROM TO B C...] (colours by range)
+//   timer X Y W H TYPE ADDR MODE B C       hundredths in MODE 0-8 (7 hh.mm.ss.hh)
+//   rtc X Y W H FORMAT B C                 the clock in SystemInt 30-34 (s, h·100+min, month·100+yy, year, weekday)
+//   utc X Y W H TYPE ADDR DATE TIME B C    seconds since 1900 (DATE 4-7, TIME 0 hh:mm, 1 hh:mm:ss)
+//   timefunction X Y W H TYPE ADDR F B C   F 0 the value's hex digits as hh:mm; 1 weekdays, 2 days, 3 months lit by its bits
 //   operand TYPE ADDR VALUE           sets an operand (at start and at each re-read)
 //   version N                         pointer-table version (default 4; below 4 the program refuses the PLC)
 //
@@ -157,20 +171,7 @@ namespace PlcStandIn
                         m_Numerics.Add(new[] { address + 58, OperandType(words[4]), n(5) });
                         break;
                     case "image":
-                        int w = n(3), h = n(4), stride = w + w % 2;
-                        var pixels = new byte[stride * h];
-                        for (int i = 0; i < pixels.Length; i++)
-                        {
-                            int x = i % stride, y = i / stride;
-                            pixels[i] = (byte)(x == 0 || y == 0 || x >= w - 1 || y == h - 1 ? 7 : n(5));
-                        }
-                        images.Add(BitConverter.GetBytes((short)w).Concat(BitConverter.GetBytes((short)h)).Concat(pixels).ToArray());
-                        // image struct at 2: position, 0 = opaque, no frame colour (255 at 9), CRC at 12
-                        var image = new byte[16];
-                        BitConverter.GetBytes(at(n(1), n(2))).CopyTo(image, 2);
-                        image[9] = 0xFF;
-                        BitConverter.GetBytes(Crc32(pixels)).CopyTo(image, 12);
-                        AddElement(guid, 23, w, h, at(n(1), n(2)), 0xFF, image);
+                        AddElement(guid, 23, n(3), n(4), at(n(1), n(2)), 0xFF, new byte[2].Concat(Picture(at(n(1), n(2)), n(3), n(4), n(5), images)));
                         break;
                     default:
                         if (!AddColourElement(words, guid, n, at, images)) throw new InvalidDataException("page file: unknown statement " + words[0]);
