@@ -102,15 +102,15 @@ namespace PlcStandIn
                     return true;
                 case "thermometer":
                     // the tube's picture at 2 and its box at 16, fill colour at 28, limits at 30 and 38, label font at 46,
-                    // label colour at 47, 3 labels (48) placed from 50; a grey raised frame
-                    var tube = new byte[62];
+                    // label colour at 47, 2 labels (48) placed from 50; a grey raised frame
+                    var tube = new byte[58];
                     Picture(at(x + w - 16, y + 6), 8, h - 12, 6, images).CopyTo(tube, 2);
                     Segment(8, h - 12, at(x + w - 16, y + 6)).ToArray().CopyTo(tube, 16);
                     tube[28] = (byte)n(9);
                     Constant(n(7)).Concat(Constant(n(8))).ToArray().CopyTo(tube, 30);
                     tube[47] = (byte)n(10);
-                    tube[48] = 3;
-                    for (int i = 0; i < 3; i++) BitConverter.GetBytes(at(x + 6, y + 4 + i * (h - 24) / 2)).CopyTo(tube, 50 + 4 * i);
+                    tube[48] = 2;
+                    BitConverter.GetBytes(at(x + 6, y + 4)).Concat(BitConverter.GetBytes(at(x + 6, y + h - 20))).ToArray().CopyTo(tube, 50);
                     Element(guid, 40, words, at, 100, tube, 5, 2);
                     return true;
                 case "leds":
@@ -171,8 +171,106 @@ namespace PlcStandIn
                         .Concat(BitConverter.GetBytes(at(x + i % columns * cellWidth + 2, y + i / columns * cellHeight + 1)))));
                     Element(guid, 6, words, at, n(8), grid, 5);
                     return true;
+                case "trend":
+                    // trend number at 22, lines between points (1 at 23), chart origin (bottom left) at 24 and size at 28, 4 and 2
+                    // grid lines (34, 36), axis and grid colour at 38 and 48, curve name at 54, Run at 104/108, M and G buttons
+                    // at 118 and 144 (size, position, gradient, text colour at +14, text position at +18), first and last
+                    // sample's time at 174 and 186 (format 6 at 194), 4 pixels a sample (195), maximum and minimum at 200 and
+                    // 212, one curve (220): its hide bit 1 (222), colour at 232, maximum and minimum at 234 and 244, name at 256
+                    var trend = new byte[276];
+                    Action<int, IEnumerable<byte>> set = (i, b) => b.ToArray().CopyTo(trend, i);
+                    trend[22] = (byte)(m_NewTrends.Count + 1);
+                    trend[23] = trend[220] = trend[222] = 1;
+                    set(24, BitConverter.GetBytes(at(x + 44, y + h - 36)).Concat(Segment(w - 48, h - 58, 0).Take(4)));
+                    trend[34] = 4;
+                    trend[36] = 2;
+                    trend[38] = trend[48] = trend[104] = 7;
+                    set(54, BitConverter.GetBytes(at(x + 2, y + 2)));
+                    set(108, BitConverter.GetBytes(at(x + 2, y + h - 34)));
+                    foreach (var (offset, left) in new[] { (118, x + w - 44), (144, x + w - 22) })
+                    {
+                        set(offset, Segment(20, 18, at(left, y + 2)).Concat(new byte[] { 101, 0, 0, 0, 0, 0, 7, 0, 0, 0 }).Concat(BitConverter.GetBytes(at(left + 5, y + 3))));
+                    }
+                    set(174, BitConverter.GetBytes(at(x + 44, y + h - 34)));
+                    set(186, BitConverter.GetBytes(at(x + w - 82, y + h - 34)));
+                    trend[194] = 6;
+                    trend[195] = 4;
+                    set(200, BitConverter.GetBytes(at(x + 2, y + 22)));
+                    set(212, BitConverter.GetBytes(at(x + 2, y + h - 52)));
+                    trend[232] = (byte)n(10);
+                    set(234, Constant(n(8)));
+                    set(244, Constant(n(7)));
+                    set(256, Encoding.ASCII.GetBytes(words[5] + " " + words[6]));
+                    Element(guid, 36, words, at, n(9), trend);
+                    var curve = new TrendCurve { Guid = guid, Buffer = Put(new byte[2 * TrendSamples]), Type = OperandType(words[5]), Address = n(6),
+                        Min = n(7), Max = n(8), Initial = words.Length - 11, Start = DateTime.Now };
+                    foreach (var value in words.Skip(11)) Sample(curve, int.Parse(value));
+                    m_NewTrends.Add(curve);
+                    BinaryCommands[0x1D] = TrendState;
+                    return true;
             }
             return false;
+        }
+
+        /// <summary>A trend of the page: its element, its curve's ring buffer, the operand it samples, and the samples taken.</summary>
+        private class TrendCurve
+        {
+            public int Guid, Buffer, Type, Address, Min, Max, Initial, Taken;
+            public DateTime Start;
+        }
+
+        /// <summary>Samples a trend's ring buffer holds.</summary>
+        private const int TrendSamples = 100;
+
+        private List<TrendCurve> m_Trends = new List<TrendCurve>(), m_NewTrends = new List<TrendCurve>();
+
+        private void Sample(TrendCurve curve, int value) => Poke(curve.Buffer + 2 * (curve.Taken++ % TrendSamples), BitConverter.GetBytes((short)value));
+
+        /// <summary>
+        /// The trends table (its GUID in the main table): the count at 3, from 4 each trend's offset, a trend: sampling interval
+        /// (tenths of a second), samples in its buffer at 4, no stop/run operand (0 at 6), one curve (14), its buffer at 18. Takes
+        /// in the trends of the page just read.
+        /// </summary>
+        private byte[] TrendsTable()
+        {
+            m_Trends = m_NewTrends;
+            m_NewTrends = new List<TrendCurve>();
+            var table = new byte[20 + 32 * m_Trends.Count];
+            table[3] = (byte)m_Trends.Count;
+            for (int i = 0; i < m_Trends.Count; i++)
+            {
+                BitConverter.GetBytes((ushort)(20 + 32 * i)).CopyTo(table, 4 + 2 * i);
+                table[20 + 32 * i] = 10;
+                BitConverter.GetBytes((ushort)TrendSamples).CopyTo(table, 24 + 32 * i);
+                table[34 + 32 * i] = 1;
+                BitConverter.GetBytes(m_Trends[i].Buffer).CopyTo(table, 38 + 32 * i);
+            }
+            return table;
+        }
+
+        /// <summary>0x1E: the trend buffers' address at 2 and the history's at 6 (the same buffers here).</summary>
+        private byte[] TrendPointers()
+        {
+            var pointers = new byte[10];
+            if (m_Trends.Count > 0) BitConverter.GetBytes(m_Trends[0].Buffer).Concat(BitConverter.GetBytes(m_Trends[0].Buffer)).ToArray().CopyTo(pointers, 2);
+            return pointers;
+        }
+
+        /// <summary>
+        /// 0x1D, a trend element's state by its GUID, after one sample of its operand a second since the page was read: grid on (2),
+        /// live (0 at 3), running (1 at 4), no curve hidden (5), samples held at 6, next index at 8, the last sample's time
+        /// (seconds since 1900) at 10, the curve's maximum and minimum at 14 and 16.
+        /// </summary>
+        private byte[] TrendState(BinaryCommand c)
+        {
+            var curve = m_Trends.Single(t => t.Guid == BitConverter.ToInt32(c.Outgoing, 0));
+            int due = curve.Initial + (int)(DateTime.Now - curve.Start).TotalSeconds;
+            curve.Taken = Math.Max(curve.Taken, due - TrendSamples);
+            while (curve.Taken < due) Sample(curve, GetOperand((byte)curve.Type, curve.Address));
+            var state = new byte[] { 0, 0, 1, 0, 1, 0 }.Concat(BitConverter.GetBytes((ushort)Math.Min(curve.Taken, TrendSamples)))
+                .Concat(BitConverter.GetBytes((ushort)(curve.Taken % TrendSamples)))
+                .Concat(BitConverter.GetBytes((uint)(curve.Start.AddSeconds(curve.Taken - curve.Initial) - new DateTime(1900, 1, 1)).TotalSeconds));
+            return state.Concat(BitConverter.GetBytes((short)curve.Max)).Concat(BitConverter.GetBytes((short)curve.Min)).ToArray();
         }
 
         /// <summary>The head of a value's data: font 0 at 2, text colour at 4, text position at 6, format at 10 and its option at 11.</summary>

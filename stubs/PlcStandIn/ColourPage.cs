@@ -32,7 +32,7 @@
 //   meter X Y W H TYPE ADDR MIN MAX B C    needle of colour C over a dial picture of B (left at MIN, right at MAX)
 //   meterlist X Y W H TYPE ADDR MIN MAX B C TYPE1 ADDR1 [TYPE2 ADDR2...]   the value picks the meter (from 0)
 //   tank X Y W H TYPE ADDR MIN MAX B C     level of colour C in a tank picture of B
-//   thermometer X Y W H TYPE ADDR MIN MAX C TC   column of C, 3 labels in TC, on a grey frame
+//   thermometer X Y W H TYPE ADDR MIN MAX C TC   column of C, 2 labels in TC, on a grey frame
 //   binaryimage X Y W H TYPE ADDR C0 C1    picture (as image) filled with C0 while the value is 0, C1 while 1
 //   imagelist X Y W H TYPE ADDR C...       the value picks the picture (from 0)
 //   imagerange X Y W H TYPE ADDR FROM TO C [FROM TO C...]   the picture whose range holds the value
@@ -41,15 +41,18 @@
 //   rtc X Y W H FORMAT B C                 the clock in SystemInt 30-34 (s, h·100+min, month·100+yy, year, weekday)
 //   utc X Y W H TYPE ADDR DATE TIME B C    seconds since 1900 (DATE 4-7, TIME 0 hh:mm, 1 hh:mm:ss)
 //   timefunction X Y W H TYPE ADDR F B C   F 0 the value's hex digits as hh:mm; 1 weekdays, 2 days, 3 months lit by its bits
+//   trend X Y W H TYPE ADDR MIN MAX B C [V...]   a curve of C from MIN to MAX on a box of B (W ≥ 210, H ≥ 90), its ring
+//                                     buffer holding the samples V..., then one sample of the operand a second
 //   operand TYPE ADDR VALUE           sets an operand (at start and at each re-read)
 //   version N                         pointer-table version (default 4; below 4 the program refuses the PLC)
 //
 // What the presenter reads, and where it is here:
 //   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, GUID);
 //   0x16 address and length of a table by GUID, 0x01/0x04 its bytes: 11 fonts info ("FI", LOGFONTs),
-//   13 main table (GUIDs of alarms, trends and keyboards, all empty here), the page (20 on: a changed
+//   13 main table (GUIDs of alarms, trends and keyboards, empty but for the page's trends), the page (20 on: a changed
 //   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19
-//   "MRd", several reads at once; 0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
+//   "MRd", several reads at once; 0x1E trend buffer pointers and 0x1D a trend's state (ColourElements.cs);
+//   0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
 //   0x10/0x04 and 0x10/0x07 the addresses of the fonts and of the picture library, read with 0x01/0x01;
 //   0x0B/0x02 and 0x13/0x00 blind mode on and off (logged). A numeric's value is kept at byte 58 of its
 //   element, refreshed from the operand at each read, as the PLC does.
@@ -97,7 +100,7 @@ namespace PlcStandIn
             BinaryCommands[0x18] = fresh(c => new byte[6].Concat(BitConverter.GetBytes(c.SubCommand == 0 ? m_FontsCrc : m_ImagesCrc)).ToArray());
             BinaryCommands[0x19] = c => Enumerable.Range(0, c.Outgoing[3])
                 .SelectMany(i => Read(BitConverter.ToInt32(c.Outgoing, 4 + i * 6), BitConverter.ToUInt16(c.Outgoing, 8 + i * 6))).ToArray();
-            BinaryCommands[0x1E] = c => new byte[10];
+            BinaryCommands[0x1E] = c => TrendPointers();
             BinaryCommands[0x0B] = c => Encoding.ASCII.GetBytes(Logged("blind mode on", ""));
             BinaryCommands[0x13] = c => Encoding.ASCII.GetBytes(Logged("blind mode off", ""));
         }
@@ -184,7 +187,7 @@ namespace PlcStandIn
             AddTable(11, Encoding.ASCII.GetBytes("FI\0\u0001").Concat(LogFont(-16, "DejaVu Sans Mono")).ToArray());
             AddTable(13, new byte[8].Concat(BitConverter.GetBytes(16)).Concat(BitConverter.GetBytes(15)).Concat(BitConverter.GetBytes(14)).ToArray());
             AddTable(14, new byte[4]);
-            AddTable(15, new byte[20]);
+            AddTable(15, TrendsTable());
             AddTable(16, new byte[136]);
             var page = new byte[34 + 2 * elements.Count];
             page[4] = (byte)background;
