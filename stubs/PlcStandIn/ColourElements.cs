@@ -15,6 +15,7 @@ namespace PlcStandIn
         /// <summary>The statement of one of the kinds here; false if the statement is none of them.</summary>
         private bool AddColourElement(string[] words, int guid, Func<int, int> n, Func<int, int, int> at, List<byte[]> images)
         {
+            if (words.Length < 5 || !words.Skip(1).Take(4).All(word => int.TryParse(word, out _))) return false;
             int x = n(1), y = n(2), w = n(3), h = n(4), box = at(x, y), text = at(x + 2, y + 2);
             switch (words[0])
             {
@@ -172,44 +173,52 @@ namespace PlcStandIn
                     Element(guid, 6, words, at, n(8), grid, 5);
                     return true;
                 case "trend":
-                    // trend number at 22, lines between points (1 at 23), chart origin (bottom left) at 24 and size at 28, 4 and 2
-                    // grid lines (34, 36), axis and grid colour at 38 and 48, curve name at 54, Run at 104/108, M and G buttons
-                    // at 118 and 144 (size, position, gradient, text colour at +14, text position at +18), first and last
-                    // sample's time at 174 and 186 (format 6 at 194), 4 pixels a sample (195), maximum and minimum at 200 and
-                    // 212, one curve (220): its hide bit 1 (222), colour at 232, maximum and minimum at 234 and 244, name at 256
-                    var trend = new byte[276];
-                    Action<int, IEnumerable<byte>> set = (i, b) => b.ToArray().CopyTo(trend, i);
-                    trend[22] = (byte)(m_NewTrends.Count + 1);
-                    trend[23] = trend[220] = trend[222] = 1;
-                    set(24, BitConverter.GetBytes(at(x + 44, y + h - 36)).Concat(Segment(w - 48, h - 58, 0).Take(4)));
-                    trend[34] = 4;
-                    trend[36] = 2;
-                    trend[38] = trend[48] = trend[104] = 7;
-                    set(54, BitConverter.GetBytes(at(x + 2, y + 2)));
-                    set(108, BitConverter.GetBytes(at(x + 2, y + h - 34)));
-                    foreach (var (offset, left) in new[] { (118, x + w - 44), (144, x + w - 22) })
-                    {
-                        set(offset, Segment(20, 18, at(left, y + 2)).Concat(new byte[] { 101, 0, 0, 0, 0, 0, 7, 0, 0, 0 }).Concat(BitConverter.GetBytes(at(left + 5, y + 3))));
-                    }
-                    set(174, BitConverter.GetBytes(at(x + 44, y + h - 34)));
-                    set(186, BitConverter.GetBytes(at(x + w - 82, y + h - 34)));
-                    trend[194] = 6;
-                    trend[195] = 4;
-                    set(200, BitConverter.GetBytes(at(x + 2, y + 22)));
-                    set(212, BitConverter.GetBytes(at(x + 2, y + h - 52)));
-                    trend[232] = (byte)n(10);
-                    set(234, Constant(n(8)));
-                    set(244, Constant(n(7)));
-                    set(256, Encoding.ASCII.GetBytes(words[5] + " " + words[6]));
-                    Element(guid, 36, words, at, n(9), trend);
-                    var curve = new TrendCurve { Guid = guid, Buffer = Put(new byte[2 * TrendSamples]), Type = OperandType(words[5]), Address = n(6),
-                        Min = n(7), Max = n(8), Initial = words.Length - 11, Start = DateTime.Now };
-                    foreach (var value in words.Skip(11)) Sample(curve, int.Parse(value));
-                    m_NewTrends.Add(curve);
-                    BinaryCommands[0x1D] = TrendState;
+                    AddTrend(words, guid, n, at);
                     return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// A trend element: trend number at 22, lines between points (1 at 23), chart origin (bottom left) at 24 and size at 28, 4 and 2
+        /// grid lines (34, 36), axis and grid colour at 38 and 48, curve name at 54, Run at 104/108, M and G buttons
+        /// at 118 and 144 (size, position, gradient, text colour at +14, text position at +18), first and last
+        /// sample's time at 174 and 186 (format 6 at 194), 4 pixels a sample (195), maximum and minimum at 200 and
+        /// 212, one curve (220): its hide bit 1 (222), colour at 232, maximum and minimum at 234 and 244, name at 256
+        /// </summary>
+        private void AddTrend(string[] words, int guid, Func<int, int> n, Func<int, int, int> at)
+        {
+            int x = n(1), y = n(2), w = n(3), h = n(4);
+            var trend = new byte[276];
+            Action<int, IEnumerable<byte>> set = (i, b) => b.ToArray().CopyTo(trend, i);
+            trend[22] = (byte)(m_NewTrends.Count + 1);
+            trend[23] = trend[220] = trend[222] = 1;
+            set(24, BitConverter.GetBytes(at(x + 44, y + h - 36)).Concat(Segment(w - 48, h - 58, 0).Take(4)));
+            trend[34] = 4;
+            trend[36] = 2;
+            trend[38] = trend[48] = trend[104] = 7;
+            set(54, BitConverter.GetBytes(at(x + 2, y + 2)));
+            set(108, BitConverter.GetBytes(at(x + 2, y + h - 34)));
+            foreach (var (offset, left) in new[] { (118, x + w - 44), (144, x + w - 22) })
+            {
+                set(offset, Segment(20, 18, at(left, y + 2)).Concat(new byte[] { 101, 0, 0, 0, 0, 0, 7, 0, 0, 0 }).Concat(BitConverter.GetBytes(at(left + 5, y + 3))));
+            }
+            set(174, BitConverter.GetBytes(at(x + 44, y + h - 34)));
+            set(186, BitConverter.GetBytes(at(x + w - 82, y + h - 34)));
+            trend[194] = 6;
+            trend[195] = 4;
+            set(200, BitConverter.GetBytes(at(x + 2, y + 22)));
+            set(212, BitConverter.GetBytes(at(x + 2, y + h - 52)));
+            trend[232] = (byte)n(10);
+            set(234, Constant(n(8)));
+            set(244, Constant(n(7)));
+            set(256, Encoding.ASCII.GetBytes(words[5] + " " + words[6]));
+            Element(guid, 36, words, at, n(9), trend);
+            var curve = new TrendCurve { Guid = guid, Buffer = Put(new byte[2 * TrendSamples]), Type = OperandType(words[5]), Address = n(6),
+                Min = n(7), Max = n(8), Initial = words.Length - 11, Start = DateTime.Now };
+            foreach (var value in words.Skip(11)) Sample(curve, int.Parse(value));
+            m_NewTrends.Add(curve);
+            BinaryCommands[0x1D] = TrendState;
         }
 
         /// <summary>A trend of the page: its element, its curve's ring buffer, the operand it samples, and the samples taken.</summary>
