@@ -38,16 +38,16 @@ namespace PlcStandIn
                         .Concat(BitConverter.GetBytes((ushort)(2 + off.Length))).Concat(off).Concat(on), 5);
                     return true;
                 case "textlist":
-                    // entry count at 4, then each entry's offset from its own slot at 6 + 2i
+                    // entry count at 4, then each entry's offset from its own slot at 6 + 2i; a value with no entry shows the box alone
                     var entries = words.Skip(9).Select(t => Entry(n(7), n(8), text, t)).ToList();
-                    Element(guid, 3, words, at, 0, new byte[] { 0, 0, 1, 0 }.Concat(BitConverter.GetBytes((ushort)entries.Count))
+                    Element(guid, 3, words, at, n(7), new byte[] { 0, 0, 1, 0 }.Concat(BitConverter.GetBytes((ushort)entries.Count))
                         .Concat(Offsets(entries, 2, i => 2 * entries.Count - 2 * i)).Concat(entries.SelectMany(e => e)), 5);
                     return true;
                 case "textrange":
                     // range count at 4, then 18 bytes a range from 6: from and to operands, the entry's offset from there
                     var ranges = Enumerable.Range(0, (words.Length - 9) / 3).Select(i => Entry(n(7), n(8), text, words[11 + 3 * i])).ToList();
                     var bounds = Enumerable.Range(0, ranges.Count).Select(i => Constant(n(9 + 3 * i)).Concat(Constant(n(10 + 3 * i)))).ToList();
-                    Element(guid, 11, words, at, 0, new byte[] { 0, 0, 1, 0 }.Concat(BitConverter.GetBytes((ushort)ranges.Count))
+                    Element(guid, 11, words, at, n(7), new byte[] { 0, 0, 1, 0 }.Concat(BitConverter.GetBytes((ushort)ranges.Count))
                         .Concat(Offsets(ranges, 18, i => 18 * (ranges.Count - i) - 16, bounds)).Concat(ranges.SelectMany(e => e)), 5);
                     return true;
                 case "ascii":
