@@ -17,6 +17,32 @@
 //                                     drawn with font 0
 //   image X Y W H C                   a W×H picture filled with C and framed in black, kept with the
 //                                     pictures a cache file is made from
+//   The kinds of ColourElements.cs (TEXT one word, '_' shown as a space; B a box colour, C a text colour;
+//   TYPE ADDR an operand as for numeric; texts are drawn at X+2, Y+2):
+//   roundrectangle X Y W H C          rounded outline
+//   text X Y W H B C TEXT             static text on a box
+//   button X Y W H G C TEXT           raised button of gradient G (0 red, 1 green, 2 blue, 3 yellow)
+//   binarytext X Y W H TYPE ADDR B0 C0 TEXT0 B1 C1 TEXT1   TEXT0 while the operand is 0, else TEXT1
+//   textlist X Y W H TYPE ADDR B C TEXT...                 the operand's value picks the text (from 0)
+//   textrange X Y W H TYPE ADDR B C FROM TO TEXT [FROM TO TEXT...]   the text whose range holds the value
+//   ascii X Y W H TYPE ADDR CHARS B C the characters kept in operands from TYPE ADDR, low byte first
+//   bargraph X Y W H TYPE ADDR MIN MAX B C [DIR]   bar of colour C in a box of B (DIR 0 up, 1 down, 2 right, 3 left)
+//   sdbrowser X Y W H B C TEXT        SD browser's label      password X Y W H B C TEXT   password field's text
+//   leds X Y W H TYPE ADDR B OFF ON T...   a LED a threshold T, colour ON once the value reaches it
+//   meter X Y W H TYPE ADDR MIN MAX B C    needle of colour C over a dial picture of B (left at MIN, right at MAX)
+//   meterlist X Y W H TYPE ADDR MIN MAX B C TYPE1 ADDR1 [TYPE2 ADDR2...]   the value picks the meter (from 0)
+//   tank X Y W H TYPE ADDR MIN MAX B C     level of colour C in a tank picture of B
+//   thermometer X Y W H TYPE ADDR MIN MAX C TC   column of C, 2 labels in TC, on a grey frame
+//   binaryimage X Y W H TYPE ADDR C0 C1    picture (as image) filled with C0 while the value is 0, C1 while 1
+//   imagelist X Y W H TYPE ADDR C...       the value picks the picture (from 0)
+//   imagerange X Y W H TYPE ADDR FROM TO C [FROM TO C...]   the picture whose range holds the value
+//   counter X Y W H TYPE ADDR DIGITS B C   numericrange X Y W H TYPE ADDR DIGITS B C [FROM TO B C...] (colours by range)
+//   timer X Y W H TYPE ADDR MODE B C       hundredths in MODE 0-8 (7 hh.mm.ss.hh)
+//   rtc X Y W H FORMAT B C                 the clock in SystemInt 30-34 (s, h·100+min, month·100+yy, year, weekday)
+//   utc X Y W H TYPE ADDR DATE TIME B C    seconds since 1900 (DATE 4-7, TIME 0 hh:mm, 1 hh:mm:ss)
+//   timefunction X Y W H TYPE ADDR F B C   F 0 the value's hex digits as hh:mm; 1 weekdays, 2 days, 3 months lit by its bits
+//   trend X Y W H TYPE ADDR MIN MAX B C [V...]   a curve of C from MIN to MAX on a box of B (W ≥ 210, H ≥ 90), its ring
+//                                     buffer holding the samples V..., then one sample of the operand a second
 //   operand TYPE ADDR VALUE           sets an operand (at start and at each re-read)
 //   version N                         pointer-table version (default 4; below 4 the program refuses the PLC)
 //   screen, dos, keypad, group, alarm the other screens and what they show: see ColourScreens.cs
@@ -24,9 +50,10 @@
 // What the presenter reads, and where it is here:
 //   0x10/0x0C pointer table, 0x01/0x00 its version byte [2]; 0x15 screen status (6 = HMI page, GUID; others: ColourScreens.cs);
 //   0x16 address and length of a table by GUID, 0x01/0x04 its bytes: 11 fonts info ("FI", LOGFONTs),
-//   13 main table (GUIDs of alarms and keyboards: ColourScreens.cs; trends: empty), the page (20 on: a changed
+//   13 main table (GUIDs of alarms and keyboards: ColourScreens.cs; of the page's trends: ColourElements.cs), the page (20 on: a changed
 //   file is a new page) and its elements (1000 on), laid out as the entity classes read them; 0x19
-//   "MRd", several reads at once; 0x1E trend buffer pointers; 0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
+//   "MRd", several reads at once; 0x1E trend buffer pointers and 0x1D a trend's state (ColourElements.cs);
+//   0x18/0x00 and 0x18/0x01 the CRC-32 of the fonts and of the pictures;
 //   0x10/0x04 and 0x10/0x07 the addresses of the fonts and of the picture library, read with 0x01/0x01;
 //   0x0B/0x02 and 0x13/0x00 blind mode on and off (logged). A numeric's value is kept at byte 58 of its
 //   element, refreshed from the operand at each read, as the PLC does.
@@ -74,7 +101,7 @@ namespace PlcStandIn
             BinaryCommands[0x18] = fresh(c => new byte[6].Concat(BitConverter.GetBytes(c.SubCommand == 0 ? m_FontsCrc : m_ImagesCrc)).ToArray());
             BinaryCommands[0x19] = c => Enumerable.Range(0, c.Outgoing[3])
                 .SelectMany(i => Read(BitConverter.ToInt32(c.Outgoing, 4 + i * 6), BitConverter.ToUInt16(c.Outgoing, 8 + i * 6))).ToArray();
-            BinaryCommands[0x1E] = c => new byte[10];
+            BinaryCommands[0x1E] = c => TrendPointers();
             BinaryCommands[0x0B] = c => Encoding.ASCII.GetBytes(Logged("blind mode on", ""));
             BinaryCommands[0x13] = c => Encoding.ASCII.GetBytes(Logged("blind mode off", ""));
             RegisterColourScreens();
@@ -150,24 +177,12 @@ namespace PlcStandIn
                         m_Numerics.Add(new[] { address + 58, OperandType(words[4]), n(5) });
                         break;
                     case "image":
-                        int w = n(3), h = n(4), stride = w + w % 2;
-                        var pixels = new byte[stride * h];
-                        for (int i = 0; i < pixels.Length; i++)
-                        {
-                            int x = i % stride, y = i / stride;
-                            pixels[i] = (byte)(x == 0 || y == 0 || x >= w - 1 || y == h - 1 ? 7 : n(5));
-                        }
-                        images.Add(BitConverter.GetBytes((short)w).Concat(BitConverter.GetBytes((short)h)).Concat(pixels).ToArray());
-                        // image struct at 2: position, 0 = opaque, no frame colour (255 at 9), CRC at 12
-                        var image = new byte[16];
-                        BitConverter.GetBytes(at(n(1), n(2))).CopyTo(image, 2);
-                        image[9] = 0xFF;
-                        BitConverter.GetBytes(Crc32(pixels)).CopyTo(image, 12);
-                        AddElement(guid, 23, w, h, at(n(1), n(2)), 0xFF, image);
+                        AddElement(guid, 23, n(3), n(4), at(n(1), n(2)), 0xFF, new byte[2].Concat(Picture(at(n(1), n(2)), n(3), n(4), n(5), images)));
                         break;
                     default:
                         if (ScreenStatement(words)) continue;
-                        throw new InvalidDataException("page file: unknown statement " + words[0]);
+                        if (!AddColourElement(words, guid, n, at, images)) throw new InvalidDataException("page file: unknown statement " + words[0]);
+                        break;
                 }
                 elements.Add(guid);
             }
@@ -176,7 +191,7 @@ namespace PlcStandIn
             AddTable(11, Encoding.ASCII.GetBytes("FI\0\u0001").Concat(LogFont(-16, "DejaVu Sans Mono")).ToArray());
             AddTable(13, new byte[8].Concat(BitConverter.GetBytes(16)).Concat(BitConverter.GetBytes(15)).Concat(BitConverter.GetBytes(14)).ToArray());
             AddTable(14, KeyboardsTable());
-            AddTable(15, new byte[20]);
+            AddTable(15, TrendsTable());
             AddTable(16, AlarmsTable());
             var page = new byte[34 + 2 * elements.Count];
             page[4] = (byte)background;
