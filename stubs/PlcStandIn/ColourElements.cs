@@ -218,7 +218,6 @@ namespace PlcStandIn
                 Min = n(7), Max = n(8), Initial = words.Length - 11, Start = DateTime.Now };
             foreach (var value in words.Skip(11)) Sample(curve, int.Parse(value));
             m_NewTrends.Add(curve);
-            BinaryCommands[0x1D] = TrendState;
         }
 
         /// <summary>A trend of the page: its element, its curve's ring buffer, the operand it samples, and the samples taken.</summary>

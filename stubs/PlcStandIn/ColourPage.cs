@@ -102,6 +102,7 @@ namespace PlcStandIn
             BinaryCommands[0x19] = c => Enumerable.Range(0, c.Outgoing[3])
                 .SelectMany(i => Read(BitConverter.ToInt32(c.Outgoing, 4 + i * 6), BitConverter.ToUInt16(c.Outgoing, 8 + i * 6))).ToArray();
             BinaryCommands[0x1E] = c => TrendPointers();
+            BinaryCommands[0x1D] = TrendState;
             BinaryCommands[0x0B] = c => Encoding.ASCII.GetBytes(Logged("blind mode on", ""));
             BinaryCommands[0x13] = c => Encoding.ASCII.GetBytes(Logged("blind mode off", ""));
             RegisterColourScreens();

@@ -103,7 +103,6 @@ namespace PlcStandIn
         /// <summary>Takes in a statement of this file; false if it is none of them.</summary>
         private bool ScreenStatement(string[] words)
         {
-            Func<int, string> text = from => string.Join(" ", words.Skip(from));
             switch (words[0])
             {
                 case "screen":
@@ -113,20 +112,20 @@ namespace PlcStandIn
                     return true;
                 case "dos":
                     if (m_DosLine == DosLines) throw new InvalidDataException("page file: more than " + DosLines + " dos lines");
-                    Poke(m_DosScreen + DosLineSize * m_DosLine++, Encoding.ASCII.GetBytes(text(1).PadRight(DosLineSize).Substring(0, DosLineSize)));
+                    Poke(m_DosScreen + DosLineSize * m_DosLine++, Encoding.ASCII.GetBytes(WordsFrom(words, 1).PadRight(DosLineSize).Substring(0, DosLineSize)));
                     return true;
                 case "keypad":
-                    m_Keypad = new[] { words[1], words[2], text(3) };
+                    m_Keypad = new[] { words[1], words[2], WordsFrom(words, 3) };
                     return true;
                 case "group":
                     m_Groups.Add((int.Parse(words[1]), m_Strings.Count));
-                    m_Strings.Add(text(2));
+                    m_Strings.Add(WordsFrom(words, 2));
                     return true;
                 case "alarm":
                     int priority = Array.IndexOf(s_Priorities, words[3]);
                     if (priority < 0) throw new InvalidDataException("page file: unknown priority " + words[3]);
                     m_Alarms.Add((int.Parse(words[1]), int.Parse(words[2]), priority, m_Strings.Count));
-                    m_Strings.Add(text(4));
+                    m_Strings.Add(WordsFrom(words, 4));
                     return true;
                 default:
                     return false;

@@ -139,13 +139,14 @@ namespace PlcStandIn
             if (vars.Length != m_Vars.Length) m_ScreenChanged = true;
             else
                 for (int i = 0; i < Math.Min(vars.Length, 24); i++)
-                    if (Value(vars[i], 5) != Value(m_Vars[i], 5)) m_VarsChanged |= 1u << i;
+                    if (WordsFrom(vars[i], 5) != WordsFrom(m_Vars[i], 5)) m_VarsChanged |= 1u << i;
             m_Vars = vars;
             m_Mode = lines.FirstOrDefault(w => ModeBits.ContainsKey(w[0])) ?? new string[0];
             return true;
         }
 
-        private static string Value(string[] words, int from) => string.Join(" ", words.Skip(from));
+        /// <summary>The words from <paramref name="from"/> on, joined by spaces.</summary>
+        private static string WordsFrom(string[] words, int from) => string.Join(" ", words.Skip(from));
 
         /// <summary>
         /// The picture with each variable's value in its rectangle and, in a keypad mode, the variable's name
@@ -159,16 +160,16 @@ namespace PlcStandIn
                 {
                     g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
                     foreach (var v in m_Vars)
-                        Strip(g, Value(v, 5), int.Parse(v[1]), int.Parse(v[2]), int.Parse(v[3]), int.Parse(v[4]));
+                        Strip(g, WordsFrom(v, 5), int.Parse(v[1]), int.Parse(v[2]), int.Parse(v[3]), int.Parse(v[4]));
                     if (m_Mode.FirstOrDefault() == "numeric")
                     {
                         Strip(g, m_Mode[1], 7, 8, 305, 34);
-                        Strip(g, Value(m_Mode, 2), 6, 80, 139, 30);
+                        Strip(g, WordsFrom(m_Mode, 2), 6, 80, 139, 30);
                     }
                     if (m_Mode.FirstOrDefault() == "alnum")
                     {
                         Strip(g, m_Mode[2], 7, 8, 305, 34);
-                        Strip(g, Value(m_Mode, 3), 6, 46, 308, 54);
+                        Strip(g, WordsFrom(m_Mode, 3), 6, 46, 308, 54);
                     }
                 }
                 for (int x = 0; x < m_Width; x++)
