@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using Evteria.ComDriver;
 using PlcStandIn;
 using Xunit;
 using static Evteria.Tests.TestSupport;
@@ -48,7 +47,7 @@ namespace Evteria.Tests
         [Fact]
         public void Run_DrawsEveryKindOfElementAndATrend()
         {
-            using (var screen = new Screen(Connect(StartStandIn()), 320, 240))
+            using (var screen = new Screen(RemoteDisplayColourTests.Connect(StartStandIn()), 320, 240))
             {
                 screen.Do(d => d.Run());
                 // the trend's curve (blue) is drawn from its buffer, in its chart
@@ -65,7 +64,7 @@ namespace Evteria.Tests
         public void Run_FollowsAChangedOperand()
         {
             var standIn = StartStandIn();
-            using (var screen = new Screen(Connect(standIn), 320, 240))
+            using (var screen = new Screen(RemoteDisplayColourTests.Connect(standIn), 320, 240))
             {
                 screen.Do(d => d.Run());
                 var binaryText = Box(Elements[5].Statement.Split(' '));
@@ -81,9 +80,6 @@ namespace Evteria.Tests
             File.WriteAllText(file, "width 320\nbackground 6\n" + string.Join("\n", Elements.Select(e => e.Statement)) + "\n" + Operands);
             return TestSupport.StartStandIn(m_Log, "--model", "V350", "--port", FreePort().ToString(), "--page", file);
         }
-
-        private static PLC Connect(StandInPlc standIn) =>
-            PLCFactory.GetPLC(new Ethernet("127.0.0.1", Port(standIn), EthProtocol.TCP, 3, 5000), 0, false);
 
         /// <summary>An element's box: a numeric's from its digits, a line's from its ends, the others' from words 1 to 4.</summary>
         private static Rectangle Box(string[] words)

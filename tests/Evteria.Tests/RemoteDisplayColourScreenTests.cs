@@ -32,7 +32,7 @@ namespace Evteria.Tests
                 var dos = screen.WaitForFrame(f => Any(f, new Rectangle(240, 180, 60, 10), White));
                 Assert.False(Any(dos, new Rectangle(240, 190, 240, 60), White));
                 screen.Do(d => d.Key(Keys.D5));
-                WaitFor(() => Logged().Contains("key 2D"));
+                WaitFor(() => Logged(m_Log).Contains("key 2D"));
 
                 Rewrite(page + "screen info\n");
                 // the info screen's picture is a blank placeholder: the screen is cleared
@@ -57,7 +57,7 @@ namespace Evteria.Tests
                 standIn.SetOperand(3, 7, 99);
                 screen.WaitForFrame(f => !Any(f, new Rectangle(35, 50, 8, 13), White) && Any(f, new Rectangle(15, 50, 10, 13), White));
                 screen.Do(d => d.Touch(30, 40, true));
-                WaitFor(() => Logged().Contains("touch 001E0028"));
+                WaitFor(() => Logged(m_Log).Contains("touch 001E0028"));
 
                 // the alphanumeric keypad: the value at (10, 40), over the presenter's own keyboard picture
                 Rewrite(page + "screen textkeypad\n");
@@ -91,7 +91,7 @@ namespace Evteria.Tests
                 Rewrite(page + "screen alarms 1\n");
                 screen.WaitForFrame(f => Hue(f.GetPixel(8, 85)) == 'R' && Hue(f.GetPixel(8, 120)) == 'B' && Hue(f.GetPixel(8, 155)) == 'G');
                 screen.Do(d => d.Touch(30, 40, true));
-                WaitFor(() => Logged().Contains("touch 001E0028"));
+                WaitFor(() => Logged(m_Log).Contains("touch 001E0028"));
                 Rewrite(page);
                 screen.WaitForFrame(f => Is(f, 100, 100, Cyan) && Is(f, 8, 85, Cyan));
             }
@@ -108,7 +108,7 @@ namespace Evteria.Tests
                 ShowsItsOwnPicture(screen, page, "weekday", () => screen.Do(d => d.Key(Keys.D5)));
                 ShowsItsOwnPicture(screen, page, "monthday", () => screen.Do(d => d.Key(Keys.F1)));
                 ShowsItsOwnPicture(screen, page, "month", () => screen.Do(d => d.Key(Keys.D5)));
-                Assert.Contains("key 2D\nkey 3A\nkey 2D\n", Logged().Replace("\r", ""));
+                Assert.Contains("key 2D\nkey 3A\nkey 2D\n", Logged(m_Log).Replace("\r", ""));
             }
         }
 
@@ -123,7 +123,7 @@ namespace Evteria.Tests
                 ShowsItsOwnPicture(screen, page, "sdbrowser", () =>
                 {
                     screen.Do(d => d.Touch(30, 40, true));
-                    WaitFor(() => Logged().Contains("touch 001E0028"));
+                    WaitFor(() => Logged(m_Log).Contains("touch 001E0028"));
                 });
             }
         }
@@ -154,11 +154,6 @@ namespace Evteria.Tests
             var written = File.GetLastWriteTimeUtc(m_Page);
             File.WriteAllText(m_Page, page);
             File.SetLastWriteTimeUtc(m_Page, written.AddSeconds(1));
-        }
-
-        private string Logged()
-        {
-            lock (m_Log) return m_Log.ToString();
         }
 
         private static char Hue(Color c) => c.R > c.G + 60 && c.R > c.B + 60 ? 'R' : c.G > c.R + 60 && c.G > c.B + 60 ? 'G' : c.B > c.R + 60 && c.B > c.G + 60 ? 'B' : '?';

@@ -55,10 +55,10 @@ namespace Evteria.Tests
                 screen.Do(d => d.Key(Keys.D5));
                 screen.Do(d => d.Key(Keys.F1));
                 screen.Do(d => d.Touch(30, 40, true));
-                WaitFor(() => Logged().Contains("touch 001E0028"));
+                WaitFor(() => Logged(m_Log).Contains("touch 001E0028"));
                 screen.Do(d => d.Touch(30, 40, false));
-                WaitFor(() => Logged().Contains("touch FFFFFFFF"));
-                Assert.Contains("key 2D\nkey 3A\n", Logged().Replace("\r", ""));
+                WaitFor(() => Logged(m_Log).Contains("touch FFFFFFFF"));
+                Assert.Contains("key 2D\nkey 3A\n", Logged(m_Log).Replace("\r", ""));
             }
         }
 
@@ -88,7 +88,7 @@ namespace Evteria.Tests
             Assert.Equal(RequestProgress.en_NotificationType.SetMinMax, progress.First());
             Assert.Equal(RequestProgress.en_NotificationType.End, progress.Last());
             Assert.Contains(RequestProgress.en_NotificationType.Working, progress);
-            Assert.Contains("blind mode on\nblind mode off\n", Logged().Replace("\r", ""));
+            Assert.Contains("blind mode on\nblind mode off\n", Logged(m_Log).Replace("\r", ""));
         }
 
         [Fact]
@@ -199,7 +199,7 @@ namespace Evteria.Tests
                 var ex = Assert.Throws<RemoteDisplayException>(() => CreateCacheFile(screen, standIn, null));
                 Assert.Equal(eRemotePlcException.UnexpectedError, ex.ErrorCode);
                 Assert.Contains("checksum for the fonts", ex.Message);
-                Assert.EndsWith("blind mode off\n", Logged().Replace("\r", ""));
+                Assert.EndsWith("blind mode off\n", Logged(m_Log).Replace("\r", ""));
 
                 var wrongExtension = Assert.Throws<RemoteDisplayException>(() =>
                     screen.Do(d => d.CreateCacheFileFromPLC(Connect(standIn), Path.Combine(Path.GetTempPath(), "colour.ura"), null)));
@@ -223,11 +223,6 @@ namespace Evteria.Tests
 
         internal static PLC Connect(StandInPlc standIn) =>
             PLCFactory.GetPLC(new Ethernet("127.0.0.1", Port(standIn), EthProtocol.TCP, 3, 5000), 0, false);
-
-        private string Logged()
-        {
-            lock (m_Log) return m_Log.ToString();
-        }
 
         internal static bool Is(Bitmap frame, int x, int y, Color color) => frame.GetPixel(x, y).ToArgb() == color.ToArgb();
 

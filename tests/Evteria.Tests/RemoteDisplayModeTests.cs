@@ -34,7 +34,7 @@ namespace Evteria.Tests
                 File.WriteAllText(state, "numeric Speed 1200\n" + Variable + "42\n");
                 screen.WaitForFrame(f => Dark(f, NameStrip) > 0 && Dark(f, ValueStrip) > 0 && Dark(f, VariableRect) == 0);
                 screen.Do(d => d.Touch(100, 60, true));
-                WaitFor(() => Logged().Contains("touch 0064003C"));
+                WaitFor(() => Logged(m_Log).Contains("touch 0064003C"));
                 screen.Do(d => d.Touch(100, 60, false));
                 File.WriteAllText(state, Variable + "42\n");
                 screen.WaitForFrame(f => Dark(f, VariableRect) == value && Dark(f, NameStrip) == 0 && Dark(f, ValueStrip) == 0);
@@ -67,12 +67,7 @@ namespace Evteria.Tests
         {
             var port = FreePort();
             standIn = StartStandIn(m_Log, "--model", "V290", "--port", port.ToString(), "--state", state);
-            return PLCFactory.GetPLC(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 1, 3000), 0, false);
-        }
-
-        private string Logged()
-        {
-            lock (m_Log) return m_Log.ToString();
+            return RemoteDisplayMonoTests.Connect(port);
         }
     }
 }

@@ -77,10 +77,10 @@ namespace Evteria.Tests
                 screen.Do(d => d.Run());
                 screen.WaitForFrame(Drawn);
                 screen.Do(d => { d.Key(Keys.Enter); d.Key(Keys.F1); d.Key(Keys.Up); d.Touch(100, 60, true); });
-                WaitFor(() => Logged().Contains("touch 0032001E"));
+                WaitFor(() => Logged(m_Log).Contains("touch 0032001E"));
                 screen.Do(d => d.Touch(100, 60, false));
-                WaitFor(() => Logged().Contains("touch FFFFFFFF"));
-                Assert.StartsWith("key 35\nkey 3A\nkey 37\ntouch 0032001E\n", Logged().Replace("\r", ""));
+                WaitFor(() => Logged(m_Log).Contains("touch FFFFFFFF"));
+                Assert.StartsWith("key 35\nkey 3A\nkey 37\ntouch 0032001E\n", Logged(m_Log).Replace("\r", ""));
             }
         }
 
@@ -95,7 +95,7 @@ namespace Evteria.Tests
                 Thread.Sleep(300);
                 screen.Do(d => { d.Touch(10, 10, false); d.Key(Keys.Down); });
                 Thread.Sleep(300);
-                Assert.Equal("key 2F\nkey 39\nkey 38\n", Logged().Replace("\r", "")); // M91: MaxKeyID 57, KeyDownValue 16
+                Assert.Equal("key 2F\nkey 39\nkey 38\n", Logged(m_Log).Replace("\r", "")); // M91: MaxKeyID 57, KeyDownValue 16
             }
         }
 
@@ -149,7 +149,7 @@ namespace Evteria.Tests
                 var frame = screen.WaitForFrame(f => Same(f, Picture(128, 64, 0), 64, 20));
                 Assert.Equal(new Size(256, 160), frame.Size); // the case at its own size, the display at 64,20 in it
                 screen.Do(d => { d.Touch(144, 232, true); d.Touch(144, 232, false); }); // the Up key, 56,104 32x24 in the case
-                WaitFor(() => Logged().Contains("key 37"));
+                WaitFor(() => Logged(m_Log).Contains("key 37"));
             }
         }
 
@@ -167,7 +167,7 @@ namespace Evteria.Tests
                 Save(Picture(320, 240, 2), file);
                 screen.WaitForFrame(f => Same(f, Picture(320, 240, 2), 64, 20));
                 screen.Do(d => d.Touch(114, 50, true));
-                WaitFor(() => Logged().Contains("touch 0032001E"));
+                WaitFor(() => Logged(m_Log).Contains("touch 0032001E"));
                 screen.Do(d => d.Touch(114, 50, false));
             }
         }
@@ -314,11 +314,6 @@ namespace Evteria.Tests
 
         private static PLC Connect(StandInPlc standIn) => Connect(Port(standIn));
 
-        private static PLC Connect(int port) => PLCFactory.GetPLC(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 1, 3000), 0, false);
-
-        private string Logged()
-        {
-            lock (m_Log) return m_Log.ToString();
-        }
+        internal static PLC Connect(int port) => PLCFactory.GetPLC(new Ethernet("127.0.0.1", port, EthProtocol.TCP, 1, 3000), 0, false);
     }
 }

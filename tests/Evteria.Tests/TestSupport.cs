@@ -50,6 +50,12 @@ namespace Evteria.Tests
         }
 
         public static int Port(StandInPlc standIn) => int.Parse(standIn.Options["port"]);
+
+        /// <summary>What the stand-in printed so far, read under the lock it writes under.</summary>
+        public static string Logged(StringWriter log)
+        {
+            lock (log) return log.ToString();
+        }
     }
 
     /// <summary>The files a test makes; Dispose deletes them and their copies in the cache folder.</summary>
