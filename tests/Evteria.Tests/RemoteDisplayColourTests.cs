@@ -133,17 +133,8 @@ namespace Evteria.Tests
         {
             async Task<Dictionary<string, int>> Crcs(string page)
             {
-                // Called with no synchronization context: Mono would post the control's await to
-                // the first UI thread the process had, which an earlier test may have ended.
                 using (var screen = new Screen(Connect(StartStandIn(page)), 320, 240))
-                {
-                    var display = screen.Do(d => d);
-                    return await Task.Run(() =>
-                    {
-                        SynchronizationContext.SetSynchronizationContext(null);
-                        return display.GetCRCFromPLCAsync();
-                    });
-                }
+                    return await screen.Do(d => d).GetCRCFromPLCAsync();
             }
             var first = await Crcs(Page);
             var second = await Crcs(Page.Replace("image 200 150 40 30 1", "image 200 150 40 30 4"));
@@ -158,12 +149,7 @@ namespace Evteria.Tests
         {
             using (var screen = new Screen(Connect(StartStandIn(Page)), 320, 240))
             {
-                var display = screen.Do(d => d);
-                await Task.Run(() =>
-                {
-                    SynchronizationContext.SetSynchronizationContext(null);
-                    return display.GetCRCFromPLCAsync();
-                });
+                await screen.Do(d => d).GetCRCFromPLCAsync();
                 screen.Do(d => d.Touch(30, 40, true));
                 screen.Do(d => d.Touch(30, 40, false));
                 screen.Do(d => d.Run());

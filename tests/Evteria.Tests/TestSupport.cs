@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -17,8 +18,42 @@ using Xunit;
 // each with its own UI thread, run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a method the runtime calls when the assembly is loaded (C# 9; .NET Framework lacks the type).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
 namespace Evteria.Tests
 {
+    /// <summary>
+    /// The UI thread that lives as long as the test process, as the program's main thread does. Mono's
+    /// WindowsFormsSynchronizationContext posts every continuation to one control, made on the thread that made the
+    /// process's first control, and every new control installs that context on its thread; Mono's thread pool keeps
+    /// it there for later work items (a message box shown on a pool thread leaves it behind). Had the first control
+    /// been made by a test, an await that later captured the context would post to a thread that had ended.
+    /// </summary>
+    internal static class ProcessUiThread
+    {
+        [ModuleInitializer]
+        internal static void Start()
+        {
+            var made = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                using (new Control()) made.Set();
+                Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            made.Wait();
+        }
+    }
+
     /// <summary>What the test classes share: a free loopback port, waiting, and the stand-in PLC served in this process.</summary>
     internal static class TestSupport
     {
