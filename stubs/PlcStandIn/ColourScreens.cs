@@ -22,9 +22,9 @@
 // table's GUID 16: counts at 4 and 6, the 38 label string IDs from 10, date format at 134); 0x1B a
 // storage string by ID ([1] 1, font at 2, zero-ended text from 4; labels are 1-38, names follow); 0x21
 // to 0x24 a 4-byte header (screen 11-14, item count, flags) and the groups (8 bytes each), the group's
-// alarms highest priority first (18 bytes, colours by priority), or one alarm's details (22) or history
-// (40), times as BCD bytes (seconds, minutes, hours, weekday, day, month, year). The info, flash,
-// calibration, date and SD browser screens read nothing: the program draws its own pictures for them.
+// alarms highest priority first (18 bytes, the priority 0-3, colours by it), or one alarm's details (22)
+// or history (40), times as BCD bytes (seconds, minutes, hours, weekday, day, month, year). The info,
+// flash, calibration, date and SD browser screens read nothing: the program draws its own pictures for them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +78,7 @@ namespace PlcStandIn
                 int group = m_ScreenItem > 0 ? m_ScreenItem : m_Groups.Select(g => g.Id).FirstOrDefault();
                 var alarms = m_Alarms.Where(a => a.Group == group).OrderByDescending(a => a.Priority).ThenBy(a => a.Id).ToList();
                 return new byte[] { 12, (byte)alarms.Count, (byte)(alarms.Count > 0 ? 1 : 0), 0 }.Concat(alarms.SelectMany(a => new byte[]
-                    { (byte)a.Group, 2, (byte)(a.Priority >= 2 ? 1 : 0), 7, new byte[] { 97, 98, 99, 96 }[a.Priority], 0 }
+                    { (byte)a.Group, 2, (byte)a.Priority, 7, new byte[] { 97, 98, 99, 96 }[a.Priority], 0 }
                     .Concat(Word(a.Id)).Concat(Word(a.Name)).Concat(Bcd(m_AlarmsOn)))).ToArray();
             };
             BinaryCommands[0x23] = c => Alarm(13, Word(1).Concat(new byte[] { 1, 0 }).Concat(Word(0)).Concat(Bcd(m_AlarmsOn)));

@@ -98,6 +98,40 @@ namespace Evteria.Tests
         }
 
         [Fact]
+        public void AlarmScreens_OnAV700_TakeTheNewerLayout_WithTheStandInsGroupsAndAlarms()
+        {
+            const string page = "width 800\nbackground 5\ngroup 1 Pumps\ngroup 2 Tanks\n" +
+                                "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+            // the newer layout's Esc caption at (720, 15), right of the older layout's centred 320×240 panel: light, as its
+            // other texts, on the red that stands in for the missing background picture
+            Func<Bitmap, bool> newer = f => Lit(f, new Rectangle(720, 15, 25, 14)) && !Lit(f, new Rectangle(700, 15, 15, 14));
+            // the ID, priority and group lines of the details and history screens
+            var alarm = new Rectangle(320, 95, 300, 55);
+            using (var screen = new Screen(Connect(StartStandIn("V700", page + "screen details 5\n")), 800, 480))
+            {
+                screen.Do(d => d.Run());
+                var details5 = Crop(screen.WaitForFrame(newer), alarm);
+                Rewrite(page + "screen details 7\n");
+                var details7 = Crop(screen.WaitForFrame(f => newer(f) && Crop(f, alarm) != details5), alarm);
+                Rewrite(page + "screen history 7\n");
+                var history7 = Crop(screen.WaitForFrame(f => newer(f) && Crop(f, alarm) != details7), alarm);
+                Rewrite(page + "screen history 5\n");
+                screen.WaitForFrame(f => newer(f) && Crop(f, alarm) != history7);
+
+                // two group rows, 32 pixels apart from y 88, and none below them
+                Rewrite(page + "screen groups\n");
+                screen.WaitForFrame(f => newer(f) && Lit(f, new Rectangle(150, 88, 40, 14)) && Lit(f, new Rectangle(150, 120, 40, 14))
+                                         && !Lit(f, new Rectangle(150, 152, 40, 14)));
+                // group 1's alarms, highest priority first: the captions Emergency, Medium and Low, each shorter than the one above
+                Rewrite(page + "screen alarms 1\n");
+                screen.WaitForFrame(f => newer(f) && PriorityEnd(f, 88) > PriorityEnd(f, 120) && PriorityEnd(f, 120) > PriorityEnd(f, 152)
+                                         && PriorityEnd(f, 152) > 0 && PriorityEnd(f, 184) == 0);
+                screen.Do(d => d.Touch(30, 40, true));
+                WaitFor(() => Logged(m_Log).Contains("touch 001E0028"));
+            }
+        }
+
+        [Fact]
         public void DateScreens_ShowTheirOwnPictures_TakeKeys_AndGoBackToThePage()
         {
             const string page = "width 320\nbackground 5\n";
@@ -155,6 +189,13 @@ namespace Evteria.Tests
             File.WriteAllText(m_Page, page);
             File.SetLastWriteTimeUtc(m_Page, written.AddSeconds(1));
         }
+
+        /// <summary>How far right the priority caption of the alarms list row at top reaches from x 550 (0: no caption).</summary>
+        private static int PriorityEnd(Bitmap frame, int top) =>
+            Enumerable.Range(0, 120).LastOrDefault(x => Lit(frame, new Rectangle(550 + x, top, 1, 14)));
+
+        private static bool Lit(Bitmap frame, Rectangle area) =>
+            Enumerable.Range(area.Top, area.Height).Any(y => Enumerable.Range(area.Left, area.Width).Any(x => frame.GetPixel(x, y).G > 160));
 
         private static char Hue(Color c) => c.R > c.G + 60 && c.R > c.B + 60 ? 'R' : c.G > c.R + 60 && c.G > c.B + 60 ? 'G' : c.B > c.R + 60 && c.B > c.G + 60 ? 'B' : '?';
 
