@@ -30,28 +30,17 @@ namespace System.Runtime.CompilerServices
 namespace Evteria.Tests
 {
     /// <summary>
-    /// The UI thread that lives as long as the test process, as the program's main thread does. Mono's
-    /// WindowsFormsSynchronizationContext posts every continuation to one control, made on the thread that made the
-    /// process's first control, and every new control installs that context on its thread; Mono's thread pool keeps
-    /// it there for later work items (a message box shown on a pool thread leaves it behind). Had the first control
-    /// been made by a test, an await that later captured the context would post to a thread that had ended.
+    /// Mono's WindowsFormsSynchronizationContext posts every continuation to one control, made on the thread that made
+    /// the process's first control, and each new control installs that context on its own thread, where Mono's thread
+    /// pool keeps it for later work items (a message box shown on a pool thread leaves it behind). The program makes its
+    /// first control on its main thread, which pumps messages while the program runs; the test process has no such
+    /// thread, so an await that captured the context could post to a thread that pumps no more. No control installs the
+    /// context here: continuations run where xunit or the thread pool sends them.
     /// </summary>
-    internal static class ProcessUiThread
+    internal static class NoWindowsFormsContext
     {
         [ModuleInitializer]
-        internal static void Start()
-        {
-            var made = new ManualResetEventSlim();
-            var thread = new Thread(() =>
-            {
-                using (new Control()) made.Set();
-                Application.Run();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            made.Wait();
-        }
+        internal static void Set() => WindowsFormsSynchronizationContext.AutoInstall = false;
     }
 
     /// <summary>What the test classes share: a free loopback port, waiting, and the stand-in PLC served in this process.</summary>
