@@ -189,9 +189,8 @@ namespace Evteria.Tests
         });
 
         /// <summary>
-        /// Runs the body with the form shown, on an STA thread whose messages and awaits are pumped until the body ends.
-        /// Mono's WindowsFormsSynchronizationContext posts to the thread that first made one, which need not be this
-        /// one, and each new control puts it back in place; so the pump's own context is set again before each click.
+        /// Runs the body with the form shown, on an STA thread whose messages and awaits are pumped until the body ends,
+        /// so that the form's awaits resume on its thread as in the program (no control installs WinForms' context here).
         /// </summary>
         private static void OnForm(Func<MainForm, Task> body)
         {
@@ -201,13 +200,14 @@ namespace Evteria.Tests
                 using (var form = new MainForm())
                 {
                     form.Show();
-                    SynchronizationContext.SetSynchronizationContext(s_Awaits = new Awaits());
+                    var awaits = new Awaits();
+                    SynchronizationContext.SetSynchronizationContext(awaits);
                     var task = body(form);
                     var watch = Stopwatch.StartNew();
                     while (!task.IsCompleted && watch.Elapsed < TimeSpan.FromSeconds(40))
                     {
                         Application.DoEvents();
-                        s_Awaits.Run();
+                        awaits.Run();
                         Thread.Sleep(10);
                     }
                     if (!task.IsCompleted || task.IsFaulted)
@@ -222,9 +222,6 @@ namespace Evteria.Tests
             thread.Join();
             failure?.Throw();
         }
-
-        [ThreadStatic]
-        private static Awaits s_Awaits;
 
         private sealed class Awaits : SynchronizationContext
         {
@@ -250,7 +247,6 @@ namespace Evteria.Tests
 
         private static void Click(MainForm form, string command)
         {
-            SynchronizationContext.SetSynchronizationContext(s_Awaits);
             form.Commands[command].PerformClick();
         }
 

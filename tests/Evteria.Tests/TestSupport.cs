@@ -157,7 +157,7 @@ namespace Evteria.Tests
 
     /// <summary>
     /// A RemoteDisplay filling a form of the given size. Controls are made only on its UI thread, and tasks are
-    /// awaited on the test's thread: Mono's WinForms posts every continuation to the first UI thread of the process.
+    /// awaited on the test's thread.
     /// </summary>
     internal sealed class Screen : FormHost<Display>
     {
