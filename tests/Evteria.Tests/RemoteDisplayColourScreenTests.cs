@@ -15,6 +15,10 @@ namespace Evteria.Tests
     {
         private static readonly Color Cyan = Color.FromArgb(0, 255, 255), White = Color.FromArgb(255, 255, 255);
 
+        /// <summary>Two alarm groups; group 1 has an alarm of each priority but high, group 2 a high one.</summary>
+        private const string Alarms = "group 1 Pumps\ngroup 2 Tanks\n" +
+                                      "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+
         private readonly StringWriter m_Log = new StringWriter();
         private readonly TempFiles m_Files = new TempFiles();
         private string m_Page;
@@ -70,8 +74,7 @@ namespace Evteria.Tests
         [Fact]
         public void AlarmScreens_ShowTheStandInsGroupsAndAlarms_ByPriority()
         {
-            const string page = "width 320\nbackground 5\ngroup 1 Pumps\ngroup 2 Tanks\n" +
-                                "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+            const string page = "width 320\nbackground 5\n" + Alarms;
             Rectangle detailsName = new Rectangle(105, 75, 200, 16), historyName = new Rectangle(95, 82, 200, 16);
             using (var screen = new Screen(Connect(StartStandIn("V350", page + "screen details 5\n")), 320, 240))
             {
@@ -100,8 +103,7 @@ namespace Evteria.Tests
         [Fact]
         public void AlarmScreens_OnAV700_TakeTheNewerLayout_WithTheStandInsGroupsAndAlarms()
         {
-            const string page = "width 800\nbackground 5\ngroup 1 Pumps\ngroup 2 Tanks\n" +
-                                "alarm 1 4 low Pump dry\nalarm 1 5 emergency Pump fire\nalarm 1 6 medium Pump slow\nalarm 2 7 high Tank full\n";
+            const string page = "width 800\nbackground 5\n" + Alarms;
             // the newer layout's Esc caption at (720, 15), right of the older layout's centred 320×240 panel: light, as its
             // other texts, on the red that stands in for the missing background picture
             Func<Bitmap, bool> newer = f => Lit(f, new Rectangle(720, 15, 25, 14)) && !Lit(f, new Rectangle(700, 15, 15, 14));
