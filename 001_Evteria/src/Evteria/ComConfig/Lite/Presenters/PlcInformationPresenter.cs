@@ -108,11 +108,18 @@ namespace Evteria.ComConfig.Lite.Presenters
                 {
                 }
 
-                PlcVersion plcVersion = plc.Version;
+                PlcVersion plcVersion;
 
-                if (!isChannelConnected)
+                try
                 {
-                    plc.Disconnect();
+                    plcVersion = plc.Version;
+                }
+                finally
+                {
+                    if (!isChannelConnected)
+                    {
+                        plc.Disconnect();
+                    }
                 }
 
                 // The sender is an object array holding the version, then the name, and handlers
