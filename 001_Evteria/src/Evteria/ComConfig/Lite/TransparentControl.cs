@@ -65,6 +65,13 @@ namespace Evteria.ComConfig.Lite
             RecreateHandle();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                refresher.Dispose();
+            base.Dispose(disposing);
+        }
+
         /// <summary>
         /// Runs on a thread pool thread every 100 ms; the frame advances even while the control is
         /// hidden.
