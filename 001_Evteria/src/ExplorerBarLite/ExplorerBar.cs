@@ -11,7 +11,7 @@ namespace ExplorerBarLite
 	[DesignTimeVisible(false)]
 	[ToolboxItem(false)]
 	[Designer(typeof(CollectionControlDesigner))]
-	[TypeConverter(typeof(ExplorerBar))]
+	[TypeConverter(typeof(TypeConverter))]
 	public class ExplorerBar : System.Windows.Forms.UserControl
 	{
 		private GroupsCollection groups;
@@ -85,6 +85,7 @@ namespace ExplorerBarLite
 			if (!found && Groups.Count > 0)
 			{
 				Groups[0].IsSelected = true;
+				selectedGroup = Groups[0];
 			}
 
 			// for-loop in reverse order.
