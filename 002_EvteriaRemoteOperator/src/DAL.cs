@@ -90,9 +90,9 @@ namespace Evteria.RemoteOperator
                     }
                 }
 
-                // Unlike ProjectImages, the SystemImages table is not checked for existence first.
-                // fieldExists returns false for a missing table, so the ALTER is attempted anyway.
-                if (!fieldExists("SystemImages", "Bits"))
+                // As with ProjectImages, the SystemImages table is checked for existence first, so
+                // a file without it is left as it is.
+                if (tableExists("SystemImages") && !fieldExists("SystemImages", "Bits"))
                 {
                     using (OleDbCommand oleDbCommand = m_connection.CreateCommand())
                     {
