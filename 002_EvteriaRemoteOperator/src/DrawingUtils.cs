@@ -416,12 +416,12 @@ namespace Evteria.RemoteOperator
         ********************************************************************************/
         internal static int ConvertFlatColorToClosestGradientColor(int flatColorIndex)
         {
-            // gradientColorBytes is never filled, so each distance below is measured against zero.
-            // The method returns the last i in 96..104 that passes the threshold, or 0 if none
-            // does.
+            // Each pivot colour in 96..104 is compared with the flat colour. The method returns
+            // the nearest pivot that passes the threshold, or 0 if none does.
             byte[] gradientColorBytes = new byte[3];
             byte[] colorBytes = new byte[3];
             double closestNumber;
+            double smallestNumber = double.MaxValue;
             int gradientColorIndex = 0;
 
             // flatColorIndex must be between 0 and 255, or the array access throws.
@@ -429,11 +429,15 @@ namespace Evteria.RemoteOperator
 
             for (int i = 96; i <= 104; i++)
             {
+                gradientColorBytes = BitConverter.GetBytes(m_ColorTable[i]);
                 //The following is the Euclidean distance which has been weighted to approximate the
                 //human visual system response to red and blue primary lights
                 closestNumber = 0.3 * Math.Pow((colorBytes[0] - gradientColorBytes[0]), 2) + 0.59 * Math.Pow((colorBytes[1] - gradientColorBytes[1]), 2) + 0.11 * Math.Pow((colorBytes[2] - gradientColorBytes[2]), 2);
-                if (closestNumber <= 0.099E12) //0.099E12 is the max variation of r, g & b
+                if (closestNumber <= 0.099E12 && closestNumber < smallestNumber) //0.099E12 is the max variation of r, g & b
+                {
+                    smallestNumber = closestNumber;
                     gradientColorIndex = i;
+                }
             }
             return gradientColorIndex;
         } //ConvertFlatColorToClosestGradientColor()
@@ -1141,7 +1145,7 @@ namespace Evteria.RemoteOperator
                         shiftedByte = byteBits[n] << (x % 8);
                         // Bit n of a column lands n rows above the band's last output row, counted
                         // back from the end of the buffer.
-                        returnBytes[totalCompensatedBytes - 1 - dataOffset - x / 8 - n * shiftedByteWidth] |= Convert.ToByte(shiftedByte);
+                        returnBytes[totalCompensatedBytes - 1 - (k - 1) * 8 * shiftedByteWidth - x / 8 - n * shiftedByteWidth] |= Convert.ToByte(shiftedByte);
                     }
                 }
                 dataOffset += width;
