@@ -123,7 +123,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             text = textColor_.ToString();
             // When the magnitude has more digits than allowed the value is masked with stars, one
             // extra for the minus sign; 12345 with 4 digits shows "****".
-            if (Math.Abs(textColor_).ToString().Length > numberOfDigits)
+            if (Math.Abs((int)textColor_).ToString().Length > numberOfDigits)
             {
                 if (textColor_ < 0)
                     text = new string('*', numberOfDigits + 1);
