@@ -212,18 +212,18 @@ namespace Evteria.RemoteOperator.Entities
             }
 
             // An operand pair of 255,255 is taken as unassigned, and its state bytes are then
-            // skipped. The check uses &&, so one byte of 255 is enough to skip the read.
-            if (HmiElementBinaryData[12] != 255 && HmiElementBinaryData[13] != 255)
+            // skipped. The check uses ||, so both bytes must be 255 to skip the read.
+            if (HmiElementBinaryData[12] != 255 || HmiElementBinaryData[13] != 255)
             {
                 yield return new Utils.MultiReadStruct { Address = Address + 14, Length = 2 };
             }
 
-            if (HmiElementBinaryData[16] != 255 && HmiElementBinaryData[17] != 255)
+            if (HmiElementBinaryData[16] != 255 || HmiElementBinaryData[17] != 255)
             {
                 yield return new Utils.MultiReadStruct { Address = Address + 18, Length = 2 };
             }
 
-            if (HmiElementBinaryData[20] != 255 && HmiElementBinaryData[21] != 255)
+            if (HmiElementBinaryData[20] != 255 || HmiElementBinaryData[21] != 255)
             {
                 yield return new Utils.MultiReadStruct { Address = Address + 22, Length = 2 };
             }
