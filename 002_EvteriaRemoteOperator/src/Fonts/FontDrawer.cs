@@ -400,6 +400,12 @@ namespace Evteria.RemoteOperator.Fonts
                 currentFont = (Font)m_FontsList[DEFAULT_FONT_INDEX];
 
             var fontHeight = currentFont.FontHeight;
+            if (UseMachineFonts && fontIndex != 0xff/*default font*/)
+            {
+                var machineFont = (System.Drawing.Font)m_MachineFonts[fontIndex.ToString()] ?? (System.Drawing.Font)m_MachineFonts[DEFAULT_FONT_INDEX];
+                using (var gr = Graphics.FromImage(bitmap))
+                    fontHeight = getStringSize("X", machineFont, gr).Height;
+            }
 
             // Here left and top are the anchor point, not the box corner. Bottom alignment moves
             // up by all lines, center by half of them.
@@ -549,6 +555,7 @@ namespace Evteria.RemoteOperator.Fonts
             public Byte ClipPrecision;
             public Byte Quality;
             public Byte PitchAndFamily;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
             public Byte[] FaceName;
         }
 
@@ -602,9 +609,10 @@ namespace Evteria.RemoteOperator.Fonts
 
                     Quality = FontsInfoDlu[4 + 60 * i + 26],
                     PitchAndFamily = FontsInfoDlu[4 + 60 * i + 27],
-                    FaceName = new Byte[32],
+                    // Font.FromLogFont reads the Unicode layout, so the 32-byte ANSI face name
+                    // becomes 32 UTF-16 characters.
+                    FaceName = Encoding.Unicode.GetBytes(Encoding.GetEncoding(1252/*ANSI*/).GetString(FontsInfoDlu, 4 + 60 * i + 28, 32)),
                 };
-                Array.Copy(FontsInfoDlu, 4 + 60 * i + 28, logFont.FaceName, 0, logFont.FaceName.Length);
                 System.Drawing.Font font;
                 try
                 {
