@@ -252,12 +252,14 @@ namespace Evteria.RemoteOperator.ImageHandler
                             imageAttributes.SetColorKey(Color.FromArgb(transparencyColorARGB), Color.FromArgb(transparencyColorARGB));
                             var rectangle = new Rectangle(imageLeft, imageTop, image.Width, image.Height);
                             gr.DrawImage(image, rectangle, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttributes);
+                            imageAttributes.Dispose();
                         }
                         else
                         {
                             gr.DrawImage(image, imageLeft, imageTop);
                         }
                         gr.Dispose();
+                        image.Dispose();
                     }
                     else
                     {
