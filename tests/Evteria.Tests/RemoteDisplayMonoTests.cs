@@ -66,6 +66,8 @@ namespace Evteria.Tests
                 Assert.Equal(0, Dark(screen.WaitForFrame(f => !Same(f, first)), 28, 56));
                 File.WriteAllText(file, "Tank 1  LEVEL\n  42.5 %\n");
                 screen.WaitForFrame(f => Same(f, first));
+                File.WriteAllText(file, "&ABCDEFGHIJKLMNO\n"); // an ampersand takes one of the row's 16 places
+                Assert.Equal(0, Dark(screen.WaitForFrame(f => !Same(f, first)), 28, 56));
             }
         }
 

@@ -47,13 +47,13 @@ namespace Evteria.RemoteOperator.Presenters
             string pcText = pcTextLines[0];
 
             string displayText = "";
-            // drawText counts positions in this doubled string, so each '&' takes two of the 16
+            // drawText counts positions in this string, so each '&' takes one of the 16
             // places in a row.
             for (int i = 0; i < pcText.Length; i++)
             {
                 if (pcText[i] == '&')
                 {
-                    displayText += "&&";
+                    displayText += "&";
                 }
                 else
                 {
