@@ -821,8 +821,8 @@ namespace Evteria.RemoteOperator.Presenters
         private void handleAlarmAlarmsListDisplay()
         {
             byte[] data = new byte[0];
-            // The data is read before the background is cleared. The header is copied from it
-            // without a length check, so this path expects the read to return at least one header.
+            // The data is read before the background is cleared. An empty read leaves only the
+            // static elements on screen.
             readAlarmsDisplayData(en_ScreenStatus.AlarmsList, ref data);
 
             int top = ((RemotePLC.DisplayHeight - 240) / 2) + 68;
@@ -841,6 +841,10 @@ namespace Evteria.RemoteOperator.Presenters
             this.Drawer.Draw(fillBackground);
 
             drawAlarmsListDisplayStaticElements();
+
+            //If no data - nothing to display
+            if (data.Length == 0)
+                return;
 
             //Header
             byte[] curBytes = new byte[Utils.AlarmDataHeader.GetSize()];
@@ -902,6 +906,10 @@ namespace Evteria.RemoteOperator.Presenters
             // Unlike the V1 path, this method does not clear the background first. The static V2
             // elements are drawn straight over the previous screen.
             drawAlarmsListDisplayStaticElementsV2();
+
+            //If no data - nothing to display
+            if (data.Length == 0)
+                return;
 
             //Header
 
