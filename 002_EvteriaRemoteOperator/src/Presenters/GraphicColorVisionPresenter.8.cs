@@ -110,8 +110,11 @@ namespace Evteria.RemoteOperator.Presenters
 
             int index = 0;
 
-            // There is no empty-data check here, unlike the history handlers. A reply shorter than
-            // the header makes Array.Copy throw an ArgumentException.
+            // A reply shorter than the header means there is nothing to show, so only the cleared
+            // background stays on screen.
+            if (data.Length < AlarmDataHeader.GetSize())
+                return;
+
             byte[] first = new byte[AlarmDataHeader.GetSize()];
             Array.Copy(data, index, first, 0, first.Length);
 
@@ -146,6 +149,9 @@ namespace Evteria.RemoteOperator.Presenters
         {
             byte[] data = new byte[0];
             readAlarmsDisplayData(en_ScreenStatus.AlarmDetails, ref data);
+
+            if (data.Length < AlarmDataHeader.GetSize())
+                return;
 
             int index = 0;
 
