@@ -625,13 +625,16 @@ namespace Evteria.RemoteOperator.Presenters
         }
 
         /// <summary>
-        /// Returns false only when loading the resource throws.
+        /// Returns false when the resource is missing or loading it throws.
         /// </summary>
         private bool isAlKbKeyExist(byte alphaNumericKey)
         {
             try
             {
-                loadResPicture("VKB_ALNUM_KEY" + alphaNumericKey.ToString()); 
+                if (loadResPicture("VKB_ALNUM_KEY" + alphaNumericKey.ToString()) == null)
+                {
+                    return false;
+                }
             }
             catch
             {
