@@ -140,7 +140,7 @@ namespace Evteria.RemoteOperator
         {
             Display.Plc = await getPlc();
             Display.Run();
-            // GetCRCFromPLCAsync replaces the running session's presenter, which then fails on the next tick.
+            // Get CRC sets the display's PLC from the settings, which must not change under a running session.
             Commands["Get CRC from PLC"].Enabled = false;
             Display.Focus();
             setStatus("Running: " + Display.Plc.Version.OPLCModel);

@@ -46,6 +46,7 @@ namespace Evteria.RemoteOperator
        
         private bool m_NeedToBeStopped;
         private bool m_RedrawActive;
+        private volatile bool m_SendInputsActive;
         private en_ViewMode m_ViewMode;
         private Presenter m_Presenter;
         private Key m_CurrentKey;
@@ -455,10 +456,17 @@ namespace Evteria.RemoteOperator
         /// <returns>A dictionary of current CRC values of the PLC we are connected to.</returns>
         public async Task<Dictionary<string, int>> GetCRCFromPLCAsync()
         {
-            // getPresenter throws when Plc is unset and replaces the current presenter. The CRC
-            // query then runs on a thread-pool thread.
-            getPresenter();
-            return await Task.Run(() => { return m_Presenter.GetCRCFromPLC();});
+            // This throws when Plc is unset and uses its own presenter, so the running display is
+            // left untouched. The CRC query then runs on a thread-pool thread.
+            if (m_Plc == null)
+            {
+                throw new RemoteDisplayException("PLC object cannot be null.\r\n Please make sure you set the PLC object in the Remote Access Usercontrol before calling Run.", eRemotePlcException.GeneralException);
+            }
+            var devVer = m_Plc.Version;
+            Presenter tmpPresenter = PresenterFactory.getPresenter(m_Plc);
+            tmpPresenter.Plc = m_Plc;
+            tmpPresenter.RemoteDisplayUseCacheFile = UseCacheFile;
+            return await Task.Run(() => { return tmpPresenter.GetCRCFromPLC();});
         }
         /// <summary>
         /// A function that asks the device for a new screen.
@@ -497,17 +505,26 @@ namespace Evteria.RemoteOperator
         {
             // This runs on a thread-pool thread through the delegate's BeginInvoke. Any exception
             // surfaces in SendInputsFinishedCallBackFunction, which turns it into a stop.
-            new System.Windows.Forms.MethodInvoker(m_Presenter.SendInputEvents).BeginInvoke(new AsyncCallback(SendInputsFinishedCallBackFunction), null);
+            // A new send starts only when the previous one has finished and no stop is pending.
+            if (!m_SendInputsActive && !m_NeedToBeStopped)
+            {
+                m_SendInputsActive = true;
+                new System.Windows.Forms.MethodInvoker(m_Presenter.SendInputEvents).BeginInvoke(new AsyncCallback(SendInputsFinishedCallBackFunction), null);
+            }
 
             // While a redraw is in flight the tick does nothing else. Redraws therefore never
-            // overlap, and a pending stop waits until the redraw ends. Input events are still sent
-            // on every tick.
+            // overlap, and a pending stop waits until the redraw and any input send end. Input
+            // events are still sent on each tick while no earlier send is running.
             if (m_RedrawActive)
             {
                 return;
             }
             if (m_NeedToBeStopped)
             {
+                if (m_SendInputsActive)
+                {
+                    return;
+                }
                 timerRemoteDisplay.Stop();
                 m_Presenter.Clear();
                 // When a PLC is set, OnStop is raised by M_Plc_EventAbortCompleted after the abort
@@ -595,7 +612,7 @@ namespace Evteria.RemoteOperator
             {
                 return;
             }
-            if (m_Presenter.IsOverDisplay(e.X, e.Y) && m_Presenter.RemotePLC.IsTouchable)
+            if (m_Presenter.RemotePLC.IsTouchable)
             {
                 m_Presenter.MouseEvent.ButtonStatus = Utils.en_MouseEvent.MouseUp;
             }
@@ -753,6 +770,10 @@ namespace Evteria.RemoteOperator
                 }
 
 
+            }
+            finally
+            {
+                m_SendInputsActive = false;
             }
         }
 

@@ -59,6 +59,10 @@ namespace Evteria.Tests
                 screen.Do(d => d.Touch(30, 40, false));
                 WaitFor(() => Logged(m_Log).Contains("touch FFFFFFFF"));
                 Assert.Contains("key 2D\nkey 3A\n", Logged(m_Log).Replace("\r", ""));
+
+                // a press dragged off the display before the release is released too
+                screen.Do(d => { d.Touch(30, 40, true); d.Touch(330, 40, false); });
+                WaitFor(() => Logged(m_Log).Split(new[] { "touch FFFFFFFF" }, StringSplitOptions.None).Length == 3);
             }
         }
 
@@ -145,15 +149,20 @@ namespace Evteria.Tests
         }
 
         [Fact]
-        public async Task AfterGetCRCFromPLCAsync_APressAndReleaseOnTheDisplay_LeaveItReadyToRun()
+        public async Task AfterGetCRCFromPLCAsync_APressAndReleaseOnTheDisplay_LeaveItReadyToRun_AndWhileRunningItKeepsRunning()
         {
-            using (var screen = new Screen(Connect(StartStandIn(Page)), 320, 240))
+            var standIn = StartStandIn(Page);
+            using (var screen = new Screen(Connect(standIn), 320, 240))
             {
                 await screen.Do(d => d).GetCRCFromPLCAsync();
                 screen.Do(d => d.Touch(30, 40, true));
                 screen.Do(d => d.Touch(30, 40, false));
                 screen.Do(d => d.Run());
-                screen.WaitForFrame(f => Is(f, 5, 5, Cyan));
+                var before = Crop(screen.WaitForFrame(f => Is(f, 5, 5, Cyan)), new Rectangle(20, 180, 60, 16));
+
+                await screen.Do(d => d).GetCRCFromPLCAsync();
+                standIn.SetOperand(3, 5, -77);
+                screen.WaitForFrame(f => Crop(f, new Rectangle(20, 180, 60, 16)) != before);
             }
         }
 
