@@ -194,9 +194,9 @@ namespace Evteria.ComConfig
 
                 if (popup.OkClicked == true)
                 {
-                    // On OK the row gets the edited object, the original is updated from it, and
-                    // the list is saved. Channel types not matched here open no dialog.
-                    e.Row.Tag = ChannelConfiguration;
+                    // On OK the row keeps the original, the original is updated from the edited
+                    // object, and the list is saved. Channel types not matched here open no dialog.
+                    e.Row.Tag = rowConfigurationRaw;
                     Utils.SetPlcComConfigFromReplica(rowConfigurationRaw, ChannelConfiguration);
                     m_Presenter.Save();
                 }
@@ -212,7 +212,7 @@ namespace Evteria.ComConfig
 
                 if (popup.OkClicked == true)
                 {
-                    e.Row.Tag = ChannelConfiguration;
+                    e.Row.Tag = rowConfigurationRaw;
                     Utils.SetPlcComConfigFromReplica(rowConfigurationRaw, ChannelConfiguration);
                     m_Presenter.Save();
                 }
@@ -228,7 +228,7 @@ namespace Evteria.ComConfig
 
                 if (popup.OkClicked == true)
                 {
-                    e.Row.Tag = ChannelConfiguration;
+                    e.Row.Tag = rowConfigurationRaw;
                     Utils.SetPlcComConfigFromReplica(rowConfigurationRaw, ChannelConfiguration);
                     m_Presenter.Save();
                 }
