@@ -23,7 +23,7 @@ namespace Evteria.ComConfig.Presenters
             PlcComConfig result;
             // FileMode.Open throws if the file is missing. XmlSerializer throws
             // InvalidOperationException on malformed content.
-            using (var fs = new FileStream(xmlFilePath, FileMode.Open))
+            using (var fs = new FileStream(xmlFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(PlcComConfig));
                 result = (PlcComConfig)serializer.Deserialize(fs);
