@@ -113,6 +113,15 @@ namespace Evteria.ComConfig
             Invalidate();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                refresher.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         // <summary> 
         //     Get/Set the Image used to draw this object 
         // </summary> 
