@@ -120,6 +120,7 @@ namespace Evteria.RemoteAccess
                         graphics.InterpolationMode = m_InterpolationMode;
 
                         graphics.DrawImage(backgroundImage, 0, 0, bitmap.Width, bitmap.Height);
+                        backgroundImage.Dispose();
 
                         if (null != m_LastFrame)
                             graphics.DrawImage(
@@ -158,6 +159,7 @@ namespace Evteria.RemoteAccess
                 bitmap.Height);
 
             surfaceGraphics.Dispose();
+            bitmap.Dispose();
 
             return surface;
         }
