@@ -82,9 +82,9 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 						long totalRange = (long)maxValue - minValue;
 						long halfRange = totalRange / 2;
 
-						// Out-of-range values clamp to 100 or 0 before dividing; this also avoids
-						// a divide by zero when min equals max, unless the value equals both.
-						if (linkOperandValue > maxValue)
+						// Values at or above max clamp to 100 and values below min to 0 before
+						// dividing; this also avoids a divide by zero when min equals max.
+						if (linkOperandValue >= maxValue)
 						{
 								percentage = 100;
 								return;
