@@ -302,6 +302,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 
                         // Without padding, a value with fewer digits than decimalSize makes
                         // Substring throw.
+                        outputDisplayValue = outputDisplayValue.PadLeft(decimalSize + 1, '0');
                         string valueAsString = outputDisplayValue.Substring(0, outputDisplayValue.Length - decimalSize);
                         if (decimalSize > 0)
                         {//Add the '.' in the right place (if appropriate)
@@ -329,6 +330,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                     }
                     else  //Fit the output to the number of digits required following the decimal point
                     {
+                        outputDisplayValue = outputDisplayValue.PadLeft(decimalSize + 1, '0');
                         string valueAsString = outputDisplayValue.Substring(0, outputDisplayValue.Length - decimalSize);
 
                         if (decimalSize > 0)
