@@ -365,6 +365,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                     else if (l_Flags[6] == (int)Utils.YES)
                     {
                         int l_TotalChars = l_Digits + l_Decimals;
+                        l_Display = l_Display.PadLeft(l_Decimals + 1, '0');
                         String l_TempString = l_Display.Substring(0, l_Display.Length - l_Decimals);
                         if (l_Decimals > 0)
                         {
@@ -396,8 +397,9 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                     }
                     else
                     {
-                        // Without padding there must be more digit characters than decimals; a
-                        // value of 5 with 2 decimals makes Substring throw.
+                        // Without padding the value is zero-filled to one more digit character than
+                        // decimals; a value of 5 with 2 decimals shows as 0.05.
+                        l_Display = l_Display.PadLeft(l_Decimals + 1, '0');
                         String l_TempString = l_Display.Substring(0, l_Display.Length - l_Decimals);
                         if (l_Decimals > 0)
                         {
