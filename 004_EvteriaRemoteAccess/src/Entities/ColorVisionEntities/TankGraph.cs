@@ -108,12 +108,12 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                     break;
             }
 
-            // Values above the maximum show full and below the minimum show empty; in range the
+            // Values at or above the maximum show full and below the minimum show empty; in range the
             // percentage is rounded, e.g. min 0, max 200, value 101 gives (10100 + 100) / 200 =
-            // 51. Equal min and max with an in-range value divides by zero.
+            // 51. Equal min and max with an in-range value shows full.
             long difference = linkOperandValue - minValueOperand;
             long range = maxValueOperand - minValueOperand;
-            if (linkOperandValue > maxValueOperand)
+            if (linkOperandValue >= maxValueOperand)
             {
                 percentage = 100;
             }
