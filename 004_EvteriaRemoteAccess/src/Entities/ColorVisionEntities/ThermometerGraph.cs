@@ -79,6 +79,12 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 				return;
 			}
 
+			if (divider == 0)
+			{
+				percentage = 100;
+				return;
+			}
+
 			//Round off the result
 			percentage = (int)(((100 * div + divider / 2) / divider));
 		}
@@ -159,7 +165,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 
 				// Labels run from max at the first address down to min at the last. With min 0,
 				// max 100 and five labels they are +100, +75, +50, +25 and +0.
-				decimal scaleValue = (decimal)maxValue + (decimal)(minValue - maxValue) * i / (textVerticalPosition - 1);
+				decimal scaleValue = (decimal)maxValue + (decimal)(minValue - maxValue) * i / Math.Max(1, textVerticalPosition - 1);
 				string scaleText = scaleValue.ToString("0");
 
 				// Zero and positive values get an explicit "+", while negative ones already carry
