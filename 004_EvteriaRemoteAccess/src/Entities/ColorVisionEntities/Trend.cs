@@ -461,16 +461,16 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                 maximumValue = maximum[highlightTrendIndex];
             }
 
-            string trendValueString = maximumValue.ToString();
+            string trendValueString = Math.Abs((int)maximumValue).ToString().PadLeft(numberOfDigitsAfterTheDecimalPoint + 1, '0');
             // Inserts the decimal point counted from the right. For example, 1234 with 2 digits
-            // becomes "12.34", and with 0 digits it stays "1234". The digit count must not exceed
-            // the string length, or Substring throws.
+            // becomes "12.34", and with 0 digits it stays "1234". The digits are zero-padded to
+            // one more than the digit count first, so 5 with 2 digits becomes "0.05".
             trendValueString = trendValueString.Substring(0, trendValueString.Length - numberOfDigitsAfterTheDecimalPoint)
                                + (numberOfDigitsAfterTheDecimalPoint > 0 ? "." : "")
                                + trendValueString.Substring(trendValueString.Length - numberOfDigitsAfterTheDecimalPoint, numberOfDigitsAfterTheDecimalPoint);
             // Non-negative values get an explicit "+", so positive and negative values carry a
             // sign.
-            trendValueString = maximumValue >= 0 ? ("+" + trendValueString) : trendValueString;
+            trendValueString = maximumValue >= 0 ? ("+" + trendValueString) : ("-" + trendValueString);
             trendValueString = trendValueString.PadLeft(5, '\u0001');
             ParentPageEntity.FontDrawer.DrawText(left, top, trendValueString, bitmap, 0, borderColor, fontColor, FontDrawer.en_TextAlignment.None, -1, false);
 
@@ -490,12 +490,12 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                 minimumValue = minimum[highlightTrendIndex];
             }
 
-            trendValueString = minimumValue.ToString();
+            trendValueString = Math.Abs((int)minimumValue).ToString().PadLeft(numberOfDigitsAfterTheDecimalPoint + 1, '0');
             trendValueString = trendValueString.Substring(0,
                 trendValueString.Length - numberOfDigitsAfterTheDecimalPoint) +
                                (numberOfDigitsAfterTheDecimalPoint > 0 ? "." : "") +
                                trendValueString.Substring(trendValueString.Length - numberOfDigitsAfterTheDecimalPoint, numberOfDigitsAfterTheDecimalPoint);
-            trendValueString = minimumValue >= 0 ? ("+" + trendValueString) : trendValueString;
+            trendValueString = minimumValue >= 0 ? ("+" + trendValueString) : ("-" + trendValueString);
             trendValueString = trendValueString.PadLeft(5, '\u0001');
             ParentPageEntity.FontDrawer.DrawText(left, top, trendValueString, bitmap, 0, borderColor, fontColor, FontDrawer.en_TextAlignment.None, -1, false);
 
@@ -654,6 +654,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                         if (crntTrendHmiData.FifoOutIndex == -1)
                         {
                             sampleNumberInPage = totalSampleNumberInPage;
+                            tempSampleNumberInPage = sampleNumberInPage;
                         }
 
                         // A positive count means only the newly added tail is read. A negative
@@ -1077,6 +1078,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                 // Int16.MinValue marks "no previous point", so no segment is drawn to the first
                 // sample.
                 lastY = Int16.MinValue;
+                lastVal = Int16.MinValue;
 
                 short minimum = crntTrendHmiData.GetMinimum(j1);
                 short maximum = crntTrendHmiData.GetMaximum(j1);
@@ -1089,7 +1091,10 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
                     {
                         // Maps the value into the image height. For example, with a height of 100,
                         // range 0 to 1000 and a value of 250, y = 100 - 25 - 1 = 74.
-                        DrawingUtils.DrawPixel(new Point(distanceBetweenPoints * i1, (height - (height * (value - minimum) / (maximum - minimum))) - 1), color, tempBitmap);
+                        if (maximum != minimum)
+                        {
+                            DrawingUtils.DrawPixel(new Point(distanceBetweenPoints * i1, (height - (height * (value - minimum) / (maximum - minimum))) - 1), color, tempBitmap);
+                        }
                     }
                     else
                     {
@@ -1131,6 +1136,8 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
             {
                 g.DrawImage(tempBitmap, left, top);
             }
+
+            tempBitmap.Dispose();
         }
     }
 }
