@@ -69,8 +69,9 @@ namespace Evteria.RemoteAccess.Fonts
             int fontStartAddress = BitConverter.ToInt32(FontHeader, 12);
 			CharValue = singleChar; 
 			HeaderPrefixCharAddress = HEADER_PREFIX_SIZE + (CHAR_HEADER_LENGTH * CharValue);
-			CharWidth = BitConverter.ToUInt16(FontHeader, HeaderPrefixCharAddress + 6);
-            int dWLength = BitConverter.ToUInt16(FontHeader, HeaderPrefixCharAddress + 4);
+			bool inHeader = HeaderPrefixCharAddress + CHAR_HEADER_LENGTH <= FontHeader.Length;
+			CharWidth = inHeader ? BitConverter.ToUInt16(FontHeader, HeaderPrefixCharAddress + 6) : 0;
+            int dWLength = inHeader ? BitConverter.ToUInt16(FontHeader, HeaderPrefixCharAddress + 4) : 0;
             if (dWLength > 0) //when data of this char is exist in font file
 			{
                 int address = BitConverter.ToInt32(FontHeader, HeaderPrefixCharAddress);
