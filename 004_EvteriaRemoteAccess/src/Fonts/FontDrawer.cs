@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Linq;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Evteria.RemoteAccess.Fonts
 {
@@ -76,9 +77,10 @@ namespace Evteria.RemoteAccess.Fonts
         #region struct
 
         /// <summary>
-        /// Field order and sizes follow the Win32 LOGFONT layout that Font.FromLogFont reads;
-        /// FaceName holds 32 bytes.
+        /// Field order and sizes follow the Unicode LOGFONT layout that Font.FromLogFont reads;
+        /// FaceName holds 32 UTF-16 characters.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         struct LogFont
         {
             public Int32 Height;
@@ -94,6 +96,7 @@ namespace Evteria.RemoteAccess.Fonts
             public byte ClipPrecision;
             public byte Quality;
             public byte PitchAndFamily;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
             public byte[] FaceName; //=32
         }
 
@@ -237,7 +240,7 @@ namespace Evteria.RemoteAccess.Fonts
 
         /// <summary>
         /// Returns the width in pixels of one line; line breaks add no width and an unknown bitmap
-        /// font index throws.
+        /// font index falls back to the first loaded font.
         /// </summary>
         internal int CalculateLineLength(string text, int fontIndex)
         {
@@ -265,6 +268,8 @@ namespace Evteria.RemoteAccess.Fonts
             }
 
             Font theFont = (Font)m_FontsList[fontIndex.ToString()];
+            if (theFont == null)
+                theFont = (Font)m_FontsList[0];
             for (int i = 0; i < text.Length; i++)
             {
                 char theChar = text[i];
@@ -568,8 +573,11 @@ namespace Evteria.RemoteAccess.Fonts
                 logFont.ClipPrecision = FontsInfoDlu[4 + 60 * index + 25];
                 logFont.Quality = FontsInfoDlu[4 + 60 * index + 26];
                 logFont.PitchAndFamily = FontsInfoDlu[4 + 60 * index + 27];
-                logFont.FaceName = new byte[32];
-                System.Array.Copy(FontsInfoDlu, 4 + 60 * index + 28, logFont.FaceName, 0, logFont.FaceName.Length);
+                byte[] faceNameAnsi = new byte[32];
+                System.Array.Copy(FontsInfoDlu, 4 + 60 * index + 28, faceNameAnsi, 0, faceNameAnsi.Length);
+                byte[] faceNameUnicode = Encoding.Unicode.GetBytes(Encoding.GetEncoding(1252).GetString(faceNameAnsi));
+                logFont.FaceName = new byte[64];
+                System.Array.Copy(faceNameUnicode, logFont.FaceName, Math.Min(faceNameUnicode.Length, logFont.FaceName.Length));
 
                 System.Drawing.Font font = System.Drawing.Font.FromLogFont(logFont);
                 m_MachineFonts.Add(index.ToString(), font);
