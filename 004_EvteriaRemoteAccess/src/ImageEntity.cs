@@ -19,6 +19,7 @@ namespace Evteria.RemoteAccess
                     {
                         bmp = DrawingUtils.BytesToBmp(ImageStream, Width, Height, BackColor, ForeColor);
                         graphics.DrawImage(bmp, new System.Drawing.Point(Left, Top));
+                        bmp.Dispose();
                     }
                     break;
                 case en_ImageType.TrueImageStream:
@@ -35,6 +36,8 @@ namespace Evteria.RemoteAccess
                         bmp.Palette = cp;
                     }
                     graphics.DrawImage(bmp, new System.Drawing.Point(Left, Top));
+                    bmp.Dispose();
+                    ms.Dispose();
                     break;
                 case en_ImageType.TrueImageBitmap:
                     //in one case palette was not properly set, so replacing color which looks reasonable
