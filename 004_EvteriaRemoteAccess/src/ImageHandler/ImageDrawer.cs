@@ -157,6 +157,7 @@ namespace Evteria.RemoteAccess.ImageHandler
                             // source; the source is the whole picture from 0,0.
                             Rectangle srcRect = new Rectangle(imageLeft, imageTop, originalImage.Width, originalImage.Height);
                             offBitmapGraphics.DrawImage(originalImage, srcRect, 0, 0, originalImage.Width, originalImage.Height, GraphicsUnit.Pixel, transparencyAttributes);
+                            transparencyAttributes.Dispose();
                         }
                         else
                         {
@@ -164,6 +165,7 @@ namespace Evteria.RemoteAccess.ImageHandler
                         }
 
                         offBitmapGraphics.Dispose();
+                        originalImage.Dispose();
                     }
                     else
                     {
