@@ -37,8 +37,8 @@ namespace Evteria.RemoteAccess.Presenters
             {
                 if (pcText[i] == '&')
                 {
-                    // Doubles each ampersand before the text reaches the renderer.
-                    text += "&&";
+                    // Passes each ampersand through as a single character for the renderer.
+                    text += "&";
                 }
                 else
                 {
