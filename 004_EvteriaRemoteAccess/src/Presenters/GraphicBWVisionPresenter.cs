@@ -372,8 +372,11 @@ namespace Evteria.RemoteAccess.Presenters
             {
                 m_ForceRefresh = false;
                 varIndex = 97;
-                List<Request> requests = createRequest(m_Vars[0]);
-                addListOfRequests(requests, varIndex);
+                if (m_Vars != null)
+                {
+                    List<Request> requests = createRequest(m_Vars[0]);
+                    addListOfRequests(requests, varIndex);
+                }
             }
 
             switch (screenStatus)
@@ -543,7 +546,7 @@ namespace Evteria.RemoteAccess.Presenters
         private void createVarsRequests( uint screenStatusFromPlc)
         {
             UIntBits screenStatus = new UIntBits(screenStatusFromPlc);
-            for (int i = 0; i < m_Vars.Length; i++)
+            for (int i = 0; m_Vars != null && i < m_Vars.Length; i++)
             {
                 if (screenStatus[i] != 0)
                 {
@@ -562,13 +565,16 @@ namespace Evteria.RemoteAccess.Presenters
         }
 
         /// <summary>
-        /// A resource lookup that throws counts as an absent key picture.
+        /// A resource lookup that throws or finds nothing counts as an absent key picture.
         /// </summary>
         private bool isAlKbKeyExist(byte alphaNumericKey)
         {
             try
             {
-                loadResPicture("VKB_ALNUM_KEY" + alphaNumericKey);
+                if (loadResPicture("VKB_ALNUM_KEY" + alphaNumericKey) == null)
+                {
+                    return false;
+                }
             }
             catch
             {
