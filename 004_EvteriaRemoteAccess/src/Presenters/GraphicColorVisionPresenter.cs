@@ -722,10 +722,18 @@ namespace Evteria.RemoteAccess.Presenters
 			maxCurBuffLen = incomingData[index++];
 			outCurBuffLen = incomingData[index++];
 
+			if (outCurBuffLen > 0)
+			{
+				data = new byte[outCurBuffLen];
+				Array.Copy(incomingData, index, data, 0, outCurBuffLen);
+				outCurBuffer = Encoding.UTF7.GetString(data);
+				index += outCurBuffLen;
+			}
+
 			// Needs at least the 4-byte offset entry for this case plus 8 more bytes. Example:
 			// UppercaseState 1 needs 4 + 4 + 8 = 16 bytes. Shorter keyboard data returns without
 			// drawing.
-			if (m_KeyboardsDlu.Length < 4 + (4 * UppercaseState) + 8)
+			if (m_KeyboardsDlu == null || m_KeyboardsDlu.Length < 4 + (4 * UppercaseState) + 8)
 			{
 				return;
 			}
@@ -815,8 +823,8 @@ namespace Evteria.RemoteAccess.Presenters
 				this.Drawer.Draw(text);
 			}
 
-			// The second prompt and its colour follow the value-length byte. These reads advance
-			// the index without skipping the value bytes.
+			// The second prompt and its colour follow the value bytes, which the index has
+			// already passed.
 			curL1 = incomingData[index++];
 			curL2 = incomingData[index++];
 			if (curL2 > 0)
