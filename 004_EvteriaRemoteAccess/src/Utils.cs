@@ -654,6 +654,7 @@ namespace Evteria.RemoteAccess
                             plc.ReadWrite(ref requestArr2);
 
                             retBufferList.AddRange(reqNextBulk.IncomingBuffer);
+                            all_needed_bytes += multiReadStruct.Length;
                         }
                     }
                     else
@@ -663,6 +664,7 @@ namespace Evteria.RemoteAccess
                         plc.ReadWrite(ref requestArr);
 
                         retBufferList.AddRange(reqNextBulk.IncomingBuffer);
+                        all_needed_bytes += multiReadStruct.Length;
                     }
                 }
                 else
