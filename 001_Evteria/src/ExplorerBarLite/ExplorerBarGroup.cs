@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace ExplorerBarLite
 {
     [ToolboxItem(false)]
-    [TypeConverter(typeof(ExplorerBarGroup))]
+    [TypeConverter(typeof(TypeConverter))]
     [DesignTimeVisible(false)]
     public partial class ExplorerBarGroup : UserControl
     {
