@@ -102,8 +102,8 @@ namespace Evteria.RemoteOperator
             Bitmap image = null;
 
             // The cleared surface is not used here; only the call's lock and allocation take
-            // place.
-            getClearedSurface();
+            // place, and the surface is released at once.
+            getClearedSurface().Dispose();
 
             lock (this)
             {
@@ -138,6 +138,7 @@ namespace Evteria.RemoteOperator
                             Graphics newGraphics = Graphics.FromImage(image);
                             newGraphics.InterpolationMode = interpolationMode;
                             newGraphics.DrawImage(caseImage, 0, 0, image.Width, image.Height);
+                            caseImage.Dispose();
 
                             if (m_LastFrame != null)
                             {
