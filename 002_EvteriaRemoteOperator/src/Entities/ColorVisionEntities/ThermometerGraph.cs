@@ -147,8 +147,8 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             yCoord = top + height - barGraphHeight;
             DrawingUtils.DrawFlatRectangle(left, yCoord, width, barGraphHeight, barGraphFillColor, bitmap);
             #region Temperature Scale
-            // nNumDivisions must be at least 2, or the division by nNumDivisions-1 throws.
-            int scaleInterval = (maxValue + Math.Abs(minValue)) / (nNumDivisions - 1);
+            // A single label divides by 1, so it shows the maximum.
+            int scaleInterval = (maxValue + Math.Abs(minValue)) / Math.Max(1, nNumDivisions - 1);
             for (int i = 0; i < nNumDivisions; i++)
             {
                 // Each label's position is a 4-byte display address in a table starting at data
@@ -156,7 +156,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(objectData, 50 + 4 * i), out left, out top,ParentPageEntity.Width);
                 // Labels run from the maximum down to the minimum. With min -20, max 80 and 5
                 // divisions: 80, 55, 30, 5, -20.
-                decimal shownValue = maxValue + (decimal)(minValue - maxValue) * i / (nNumDivisions - 1);
+                decimal shownValue = maxValue + (decimal)(minValue - maxValue) * i / Math.Max(1, nNumDivisions - 1);
                 string shownStringValue = Math.Abs(shownValue).ToString("0");
                 int left1 = 5;
                 // Data byte 29 is the number of implied decimal places. With 2 places, 5 becomes
