@@ -218,7 +218,7 @@ namespace Evteria.RemoteOperator.Fonts
 
         /// <summary>
         /// Sums glyph widths without counting line breaks, so multi-line text gives the width of
-        /// all lines combined. The bitmap-font path does not fall back for an unknown font index.
+        /// all lines combined. An unknown font index falls back to the default font, as in drawing.
         /// </summary>
         internal int CalculateLineLength(string text, int fontIndex)
         {
@@ -251,6 +251,8 @@ namespace Evteria.RemoteOperator.Fonts
             }
 
             var font = (Font)m_FontsList[fontIndex.ToString()];
+            if (font == null)
+                font = (Font)m_FontsList[DEFAULT_FONT_INDEX];
 
             for (var j = 0; j < text.Length; j++)
             {
