@@ -59,6 +59,20 @@ namespace Evteria.Tests
             }
         }
 
+        [Fact]
+        public void InfoMode_OnAPageWithoutVariables_KeepsRunning_AndLeavingItShowsTheVariable()
+        {
+            var state = m_Files.New(".txt");
+            File.WriteAllText(state, "info\n");
+            using (var screen = new Screen(Connect(state, out _), 320, 240))
+            {
+                screen.Do(d => d.Run());
+                screen.WaitForFrame(f => f.GetPixel(0, 0).A == 255);
+                File.WriteAllText(state, Variable + "42\n");
+                screen.WaitForFrame(f => Dark(f, VariableRect) > 0);
+            }
+        }
+
         /// <summary>Drawn dark pixels in the rectangle (a frame not drawn yet is transparent).</summary>
         private static int Dark(Bitmap frame, Rectangle rect) =>
             Enumerable.Range(rect.Top, rect.Height).Sum(y => Enumerable.Range(rect.Left, rect.Width).Count(x => frame.GetPixel(x, y).A == 255 && frame.GetPixel(x, y).GetBrightness() < 0.5f));

@@ -385,7 +385,7 @@ namespace Evteria.RemoteOperator.Presenters
 
         /// <summary>
         /// Entering info mode clears the surface and queues one full-screen read. After that, only
-        /// m_Vars[0] is polled under key 97. This assumes readVars returned at least one variable.
+        /// m_Vars[0] is polled under key 97, when readVars returned at least one variable.
         /// </summary>
         private void buildInfoRequests(en_ScreenStatus screenStatus)
         {
@@ -433,8 +433,11 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 m_ForceRefresh = false;
                 varIndex = 97;
-                var requests = createRequest(m_Vars[0]);
-                addListOfRequests(requests, varIndex);
+                if (m_Vars.Length > 0)
+                {
+                    var requests = createRequest(m_Vars[0]);
+                    addListOfRequests(requests, varIndex);
+                }
             }
 
             // Any other status ends info mode once, forcing a full repaint of the normal page.
