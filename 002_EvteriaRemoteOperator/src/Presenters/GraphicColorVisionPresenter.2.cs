@@ -65,7 +65,6 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 return;
             }
-            currentKeyboardFontType = m_KeyboardsDlu[8];
             kbdLinesCount = (int)(cmdRetVal[1]);
             keyMap = (int)(cmdRetVal[2]);
             //text variable value
@@ -82,10 +81,11 @@ namespace Evteria.RemoteOperator.Presenters
             keyOffset = (int)cmdRetVal[offset];
             offset++;
 
-            if ((int)m_KeyboardsDlu.Length < 4 + 4 * (int)kbdLinesCount + 8)
+            if (m_KeyboardsDlu == null || (int)m_KeyboardsDlu.Length < 4 + 4 * (int)kbdLinesCount + 8)
             {
                 return;
             }
+            currentKeyboardFontType = m_KeyboardsDlu[8];
 
             keysOffset = BitConverter.ToInt32(m_KeyboardsDlu, 4 + 4 * (int)kbdLinesCount);
             displayLinesCount = (int)(m_KeyboardsDlu[keysOffset + 2]);
