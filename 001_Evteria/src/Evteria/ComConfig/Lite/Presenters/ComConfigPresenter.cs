@@ -33,7 +33,7 @@ namespace Evteria.ComConfig.Lite.Presenters
 
             // FileMode.Open throws if the file does not exist; a missing file is not treated as
             // empty.
-            using (var reader = new FileStream(xmlFilePath, FileMode.Open))
+            using (var reader = new FileStream(xmlFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
             {
                 var xml = new XmlSerializer(typeof(PlcComConfig));
