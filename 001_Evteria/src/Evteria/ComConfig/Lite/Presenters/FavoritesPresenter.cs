@@ -179,7 +179,7 @@ namespace Evteria.ComConfig.Lite.Presenters
 
             // FileMode.Open requires the file to exist. The constructor checks this before
             // calling.
-            using (FileStream fs = new FileStream(xmlFilePath, FileMode.Open))
+            using (FileStream fs = new FileStream(xmlFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(Favorites));
                 connectionsList = (Favorites)xmlSerializer.Deserialize(fs);
