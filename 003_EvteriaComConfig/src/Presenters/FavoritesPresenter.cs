@@ -184,7 +184,7 @@ namespace Evteria.ComConfig.Presenters
         private Favorites load(string xmlFilePath)
         {
             Favorites result;
-            using (var fs = new FileStream(xmlFilePath, FileMode.Open))
+            using (var fs = new FileStream(xmlFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(Favorites));
                 result = (Favorites)serializer.Deserialize(fs);
