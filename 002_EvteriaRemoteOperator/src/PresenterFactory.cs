@@ -119,7 +119,7 @@ namespace Evteria.RemoteOperator
                 case 1:
                     // The file is read a second time to fill remotePLC. The out parameter is
                     // assigned only on this path, because the other cases throw.
-                    using (FileStream fs = new FileStream(Utils.AssemblyPath() + Utils.Paths.XML + Path.DirectorySeparatorChar + XMLFileName, FileMode.Open))
+                    using (FileStream fs = new FileStream(Utils.AssemblyPath() + Utils.Paths.XML + Path.DirectorySeparatorChar + XMLFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         XmlSerializer x = new XmlSerializer(typeof(RemotePLC));                        
                         remotePLC = (RemotePLC)x.Deserialize(fs);
@@ -248,7 +248,7 @@ namespace Evteria.RemoteOperator
 
             try
             {
-                using (FileStream fs = new FileStream(Utils.AssemblyPath() + Utils.Paths.XML + Path.DirectorySeparatorChar + XMLFileName, FileMode.Open))
+                using (FileStream fs = new FileStream(Utils.AssemblyPath() + Utils.Paths.XML + Path.DirectorySeparatorChar + XMLFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     XmlSerializer x = new XmlSerializer(typeof(RemotePLC));
                     RemotePLC remotePLC = (RemotePLC)x.Deserialize(fs);
