@@ -61,8 +61,8 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 
             int elemIdFirstByte = objectTable[4];
 
-            int height = BitConverter.ToUInt16(objectTable, 40);
-            int width = BitConverter.ToUInt16(objectTable, 42);
+            int width = BitConverter.ToUInt16(objectTable, 40);
+            int height = BitConverter.ToUInt16(objectTable, 42);
             int imageTopLeftCornerAddress = BitConverter.ToInt32(objectTable, 44);
             DrawingUtils.en_RectAppearance appearanceOption = (DrawingUtils.en_RectAppearance)objectTable[50];
             DrawingUtils.en_ButtonState buttonState = (DrawingUtils.en_ButtonState)objectTable[51];
