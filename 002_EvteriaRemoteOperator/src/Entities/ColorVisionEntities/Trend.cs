@@ -362,10 +362,10 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 resultA = Convert.ToInt16(Utils.GetOperandStructValue(readAddressStructure, ParentPageEntity.Plc).Values[0]);
             else
                 resultA = maximumValues[selectedCurveIndex];
-            str = resultA.ToString();
+            str = Math.Abs((int)resultA).ToString();
             // The value is shown as fixed point with operandLength decimals. For example, 1234
             // with 2 decimals becomes "12.34". The value 5 with 2 decimals is padded to "05", has
-            // an empty integer part, and becomes "0.05".
+            // an empty integer part, and becomes "0.05". The sign is added after.
             str = str.PadLeft(operandLength, '0');
             string leftTruncatedString = str.Substring(0, str.Length - operandLength);
             if (leftTruncatedString == "")
@@ -389,7 +389,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 resultB = Convert.ToInt16(Utils.GetOperandStructValue(readAddressStructure, ParentPageEntity.Plc).Values[0]);
             else
                 resultB = minimumValues[selectedCurveIndex];
-            str = resultB.ToString();
+            str = Math.Abs((int)resultB).ToString();
             str = str.PadLeft(operandLength, '0');
             leftTruncatedString = str.Substring(0, str.Length - operandLength);
             if (leftTruncatedString == "")
@@ -398,10 +398,10 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 leftTruncatedString += ".";
             leftTruncatedString += str.Substring(str.Length - operandLength, operandLength);
             str = leftTruncatedString;
-            // Only "+" is added here. A negative minimum keeps the minus sign that came from
-            // ToString.
             if (resultB >= 0)
                 str = "+" + str;
+            else
+                str = "-" + str;
             str = str.PadLeft(5, '\u0001');
             ParentPageEntity.FontDrawer.DrawText(left, top, str, bitmap, 0, option, styleIndex,
                 FontDrawer.en_TextAlignment.None, -1, false);
