@@ -768,19 +768,19 @@ namespace Evteria.RemoteOperator.Presenters
         {
             en_VirtualKeypadFormat format;
             string title = "";
-            int fillColor;
-            int textColor;
-            int textHeight;
+            int titleFontIndex;
+            int titleLength;
+            int cursorIndex;
             string text = "";
-            int cursorColor;
+            int textLength;
             int textFont;
             int index;
             byte[] data;
             byte[] titleBytes;
 
             int heightOfElement;
-            int betweenFrames;
-            int xTop;
+            int keypadWidth;
+            int titleTop;
             // TexboxAjust* contains distance from center to top/left of texbox
             int textboxAdjustLeft;
             int textboxAdjustTop;
@@ -813,40 +813,38 @@ namespace Evteria.RemoteOperator.Presenters
             int limitNumber = Convert.ToInt16(((object[])LimitCommand.ResponseValues)[0]);
 
             index = 1;
-            // Reply layout: byte 1 is the format, byte 2 is the value kept in fillColor (used as
-            // the title font), and byte 3 is the value kept in textColor (used as the title
-            // length), followed by the title bytes.
+            // Reply layout: byte 1 is the format, byte 2 the title font and byte 3 the title
+            // length, followed by the title bytes.
             format = (en_VirtualKeypadFormat)data[index];
             index++;
-            fillColor = data[index];
+            titleFontIndex = data[index];
             index++;
-            textColor = data[index];
+            titleLength = data[index];
             index++;
-            if (textColor > 0)
+            if (titleLength > 0)
             {
-                titleBytes = new byte[textColor];
-                Array.Copy(data, index, titleBytes, 0, textColor);
+                titleBytes = new byte[titleLength];
+                Array.Copy(data, index, titleBytes, 0, titleLength);
                 title = FontDrawer.GetStringFromBytes(titleBytes);
             }
-            // The extra 1 skips one byte after the title before the value read into textHeight.
-            index += 1 + textColor;
+            // The extra 1 skips one byte after the title before the value read into cursorIndex.
+            index += 1 + titleLength;
 
-            textHeight = data[index];
+            cursorIndex = data[index];
             index++;
 
-            // The value kept in cursorColor is the length of the entered text, and that text
-            // follows it.
-            cursorColor = data[index];
+            // The length of the entered text, and that text after it.
+            textLength = data[index];
             index++;
-            if (cursorColor > 0)
+            if (textLength > 0)
             {
-                titleBytes = new byte[cursorColor];
-                Array.Copy(data, index, titleBytes, 0, cursorColor);
+                titleBytes = new byte[textLength];
+                Array.Copy(data, index, titleBytes, 0, textLength);
                 text = FontDrawer.GetStringFromBytes(titleBytes);
             }
 
             // Text longer than 12 bytes is drawn with font 4, and shorter text with font 3.
-            if (cursorColor > 12)
+            if (textLength > 12)
             {
                 textFont = 4;
             }
@@ -870,9 +868,9 @@ namespace Evteria.RemoteOperator.Presenters
             if (this.RemotePLC.IsEnhancedNumericKeyboard
                 && version >= Utils.GetOsVersionFromString(this.RemotePLC.MinOsVerForEnhancedNumericKeyboard))
             {
-                betweenFrames = this.RemotePLC.EnhancedKeyboardSize.Width;
+                keypadWidth = this.RemotePLC.EnhancedKeyboardSize.Width;
                 heightOfElement = this.RemotePLC.EnhancedKeyboardSize.Height;
-                xTop = this.RemotePLC.EnhancedKeyboardVarNameTop;
+                titleTop = this.RemotePLC.EnhancedKeyboardVarNameTop;
                 textboxAdjustLeft = this.RemotePLC.EnhancedKeyboardTexboxLeft;
                 textboxAdjustTop = this.RemotePLC.EnhancedKeyboardTexboxTop;
 
@@ -950,8 +948,8 @@ namespace Evteria.RemoteOperator.Presenters
                 // Legacy keypads are a fixed 320x240 image centred on the display. For example, an
                 // 800x480 display places it at left 240, top 120.
                 heightOfElement = 240;
-                betweenFrames = 320;
-                xTop = 10;
+                keypadWidth = 320;
+                titleTop = 10;
                 textboxAdjustLeft = 5;
                 textboxAdjustTop = 0;
 
@@ -991,7 +989,7 @@ namespace Evteria.RemoteOperator.Presenters
             }
 
             // Center the title
-            int len = m_FontDrawer.CalculateLineLength(title, fillColor);
+            int len = m_FontDrawer.CalculateLineLength(title, titleFontIndex);
             int titleLeft = (this.RemotePLC.DisplayWidth - len) / 2;
             // If the title is wider than the display, centring would give a small or negative
             // left, so it is clamped to 10 pixels.
@@ -999,17 +997,17 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 titleLeft = 10;
             }
-            SimpleTextEntity entity = new SimpleTextEntity(titleLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + xTop, title, m_FontDrawer, fillColor, 0x06, 0x3B, -1, false);
+            SimpleTextEntity entity = new SimpleTextEntity(titleLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + titleTop, title, m_FontDrawer, titleFontIndex, 0x06, 0x3B, -1, false);
             this.Drawer.Draw(entity);
 
             // Draw the text
             if (System.DateTime.Now.Millisecond < 500)
             {
-                entity = new SimpleTextEntity(((this.RemotePLC.DisplayWidth - betweenFrames) / 2) + 10 + textboxAdjustLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + 50 + textboxAdjustTop, text, m_FontDrawer, textFont, 7, 6, textHeight, false);
+                entity = new SimpleTextEntity(((this.RemotePLC.DisplayWidth - keypadWidth) / 2) + 10 + textboxAdjustLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + 50 + textboxAdjustTop, text, m_FontDrawer, textFont, 7, 6, cursorIndex, false);
             }
             else
             {
-                entity = new SimpleTextEntity(((this.RemotePLC.DisplayWidth - betweenFrames) / 2) + 10 + textboxAdjustLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + 50 + textboxAdjustTop, text, m_FontDrawer, textFont, 7, 6, -1, false);
+                entity = new SimpleTextEntity(((this.RemotePLC.DisplayWidth - keypadWidth) / 2) + 10 + textboxAdjustLeft, ((this.RemotePLC.DisplayHeight - heightOfElement) / 2) + 50 + textboxAdjustTop, text, m_FontDrawer, textFont, 7, 6, -1, false);
             }
             this.Drawer.Draw(entity);
         }
