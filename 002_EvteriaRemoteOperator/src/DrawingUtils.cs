@@ -897,19 +897,18 @@ namespace Evteria.RemoteOperator
         /// </summary>
         internal static byte[] ConvertFrom8BppTo32Bpp(byte[] src, int width, int height)
         {
-            int imageWidthIsEven,
+            int widthIsOdd,
                 pixelRow = 0,
                 i;
             byte[] abyte32BppBytes;
 
-            // Despite its name, this holds 1 when the width is odd.
-            imageWidthIsEven = width % 2;
+            widthIsOdd = width % 2;
             Int32 size32Bpp = width * height * 4;
             // A zero width or height returns the input unchanged rather than an empty array.
             if (size32Bpp == 0)
                 return src;
             abyte32BppBytes = new byte[size32Bpp];
-            if (imageWidthIsEven == 0)
+            if (widthIsOdd == 0)
             {
                 for (i = 0; i < src.Length; i++)
                 {

@@ -49,7 +49,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                     linkOperand = BitConverter.ToInt32(objectTable, 58);
                     break;
             }
-            int fontType1 = -1;
+            int textColor = -1;
             int directionFlage = objectTable[4];
             int width = BitConverter.ToUInt16(objectTable, 40);
             int height = BitConverter.ToUInt16(objectTable, 42);
@@ -104,17 +104,16 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             {
                 case DrawingUtils.en_TextType.False:
                 case DrawingUtils.en_TextType.FixedText:
-                // fontType1 carries the text colour despite its name; the parsers fill it and the
-                // states override it.
-                Utils.GetTextStructParameters(tmpGlobalStringPtr, ref fontType, ref fontType1, out leftPosArr, out topPosArr, out txtArr, ParentPageEntity.Width);
+                // The parsers fill textColor and the states override it.
+                Utils.GetTextStructParameters(tmpGlobalStringPtr, ref fontType, ref textColor, out leftPosArr, out topPosArr, out txtArr, ParentPageEntity.Width);
                 break;
 
                 case DrawingUtils.en_TextType.StorageIdToTextDirect:
-                    Utils.GetStorageTextStructParameters(tmpGlobalStringPtr, ref fontType, ref fontType1, out leftPosArr, out topPosArr, out txtArr, out txtAlignment, false, (int)linkOperand, ParentPageEntity.Width, versionOS, ParentPageEntity.Plc);
+                    Utils.GetStorageTextStructParameters(tmpGlobalStringPtr, ref fontType, ref textColor, out leftPosArr, out topPosArr, out txtArr, out txtAlignment, false, (int)linkOperand, ParentPageEntity.Width, versionOS, ParentPageEntity.Plc);
                 break;
 
                 case DrawingUtils.en_TextType.StorageIdToTextIndirect:
-                    Utils.GetStorageTextStructParameters(tmpGlobalStringPtr, ref fontType, ref fontType1, out leftPosArr, out topPosArr, out txtArr, out txtAlignment, true, (int)linkOperand, ParentPageEntity.Width, versionOS, ParentPageEntity.Plc);
+                    Utils.GetStorageTextStructParameters(tmpGlobalStringPtr, ref fontType, ref textColor, out leftPosArr, out topPosArr, out txtArr, out txtAlignment, true, (int)linkOperand, ParentPageEntity.Width, versionOS, ParentPageEntity.Plc);
                 // Indirect storage text takes its position from the structure, overriding the
                 // first entry.
                 DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(tmpGlobalStringPtr, 6), out leftPosArr[0], out topPosArr[0], ParentPageEntity.Width);
@@ -129,25 +128,25 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case en_ActiveElementOperands.Disable:
                     {
                         background = ParentPageEntity.DisableModeColorAsIndex;
-                        fontType1 = ParentPageEntity.DisableModeTextColorAsIndex;
+                        textColor = ParentPageEntity.DisableModeTextColorAsIndex;
                         break;
                     }
                 case en_ActiveElementOperands.Marking:
                     {
                         background = ParentPageEntity.MarkingViewColorAsIndex;
-                        fontType1 = ParentPageEntity.MarkingViewTextColorAsIndex;
+                        textColor = ParentPageEntity.MarkingViewTextColorAsIndex;
                         break;
                     }
                 case en_ActiveElementOperands.Focus:
                     {
                         background = ParentPageEntity.FocusColorAsIndex;
-                        fontType1 = ParentPageEntity.FocusTextColorAsIndex;
+                        textColor = ParentPageEntity.FocusTextColorAsIndex;
                         break;
                     }
                 case en_ActiveElementOperands.TouchColor:
                     {
                         background = pressColor;
-                        fontType1 = pressFntColor;
+                        textColor = pressFntColor;
                         break;
                     }
                 case en_ActiveElementOperands.Hide:
@@ -203,7 +202,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 {
                     // The last argument tells the font drawer an image was drawn, rather than the
                     // element's text-only flag used for plain text elements.
-                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[i], topPosArr[i], txtArr[i], bitmap, fontType, fontType1, background, Evteria.RemoteOperator.Fonts.FontDrawer.en_TextAlignment.None, -1, _IncludeImage);
+                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[i], topPosArr[i], txtArr[i], bitmap, fontType, textColor, background, Evteria.RemoteOperator.Fonts.FontDrawer.en_TextAlignment.None, -1, _IncludeImage);
                 }
 
                 break;
@@ -212,9 +211,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case DrawingUtils.en_TextType.StorageIdToTextIndirect:
                 // Controllers below OS version 200200 ignore the stored alignment.
                 if (versionOS < 200200)
-                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[0], topPosArr[0], txtArr[0], bitmap, fontType, fontType1, background, Evteria.RemoteOperator.Fonts.FontDrawer.en_TextAlignment.None, -1, _IncludeImage);
+                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[0], topPosArr[0], txtArr[0], bitmap, fontType, textColor, background, Evteria.RemoteOperator.Fonts.FontDrawer.en_TextAlignment.None, -1, _IncludeImage);
                 else
-                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[0], topPosArr[0], txtArr[0], bitmap, fontType, fontType1, background, txtAlignment, -1, _IncludeImage);
+                    ParentPageEntity.FontDrawer.DrawText(leftPosArr[0], topPosArr[0], txtArr[0], bitmap, fontType, textColor, background, txtAlignment, -1, _IncludeImage);
                 break;
             }
             #endregion
