@@ -18,7 +18,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// </summary>
         private void drawAlarmDetailsDisplayElement(Utils.AlarmDetails dataToDisplay)
         {
-            int iColorID;
+            int fontIndex;
             string sRectText;
 
             System.Drawing.Rectangle tRectangle;
@@ -93,10 +93,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 );
 
                 sRectText = "";
-                Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out iColorID, this.Plc);
-                tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+                Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out fontIndex, this.Plc);
+                tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-                tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+                tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
                 this.Drawer.Draw(tSimpleTextEntity);
             }
 
@@ -110,10 +110,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 33
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             // The title box runs from +105 to +250, which leaves a 4 px gap on each side between
@@ -137,12 +137,12 @@ namespace Evteria.RemoteOperator.Presenters
             this.Drawer.Draw(tFlatRectangleEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAlarm, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAlarm, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
             // This call passes 0 where the other labels pass 104 or 103, while everything else
             // matches. The same value appears for the title text in the V2 layout.
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tRectangle = new System.Drawing.Rectangle
@@ -167,10 +167,10 @@ namespace Evteria.RemoteOperator.Presenters
             this.Drawer.Draw(tGradientRectangleEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 0, 99, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 0, 99, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
             #endregion
 
@@ -200,10 +200,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tRectangle = new System.Drawing.Rectangle
@@ -217,10 +217,10 @@ namespace Evteria.RemoteOperator.Presenters
             // PadLeft adds zeros up to two digits, so 7 becomes "07". It never truncates, so a
             // value of 100 or more is shown in full.
             sRectText = dataToDisplay.byGroupID.ToString().PadLeft(2, '0');
-            iColorID = 1;
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            fontIndex = 1;
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             // The width is 224 - 1 - 15 - 2 = 206. That matches the 206 px alarm-name frame in the
@@ -245,14 +245,14 @@ namespace Evteria.RemoteOperator.Presenters
             this.Drawer.Draw(tGradientRectangleEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGroupStrID, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGroupStrID, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
             // Only the vertical centring is kept. X is pinned 6 px inside the frame, so the group
             // name is left-aligned, and a text wider than the frame is not recentred into negative
             // space.
             tTextRectangle.X = (this.RemotePLC.DisplayWidth - 320) / 2 + 111;
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
             #endregion
 
@@ -280,10 +280,10 @@ namespace Evteria.RemoteOperator.Presenters
 
             // Alarm numbers are padded to three digits, so 5 becomes "005".
             sRectText = dataToDisplay.iAlarmID.ToString().PadLeft(3, '0');
-            iColorID = 1;
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            fontIndex = 1;
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tRectangle = new System.Drawing.Rectangle
@@ -295,10 +295,10 @@ namespace Evteria.RemoteOperator.Presenters
                             );
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tGradientRectangleEntity = new GradientRectangleEntity
@@ -323,12 +323,12 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmStrID, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmStrID, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
             tTextRectangle.X = (this.RemotePLC.DisplayWidth - 320) / 2 + 111;
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             top += rowHeight + 5;
@@ -340,10 +340,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
 
@@ -373,11 +373,11 @@ namespace Evteria.RemoteOperator.Presenters
             Array.Copy(dataToDisplay.byDateTime, 4, byDate, 0, byDate.Length);
             sRectText = convertDateByteArrayToString(byDate, (en_DateFormat)m_AlarmsDluStruct.tAGP.byDateFormat)
                                 + "  " + convertTimeByteArrayToString(byTime, en_TimeFormat.HH_MM);
-            iColorID = 1;
+            fontIndex = 1;
 
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             top += rowHeight + 5;
@@ -389,10 +389,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayCount, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayCount, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tRectangle = new System.Drawing.Rectangle
@@ -415,10 +415,10 @@ namespace Evteria.RemoteOperator.Presenters
             this.Drawer.Draw(tGradientRectangleEntity);
 
             sRectText = dataToDisplay.iCount.ToString();
-            iColorID = 1;
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            fontIndex = 1;
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             // The information box is 207 px wide and rowHeight * 3 - 1 = 71 px tall. It spans
@@ -456,11 +456,11 @@ namespace Evteria.RemoteOperator.Presenters
                                     tRectangle.Height - 8
                                 );
                 sRectText = "";
-                Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iInfoStrID, out sRectText, out iColorID, this.Plc);
-                tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.LeftUp, sRectText, iColorID);
+                Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iInfoStrID, out sRectText, out fontIndex, this.Plc);
+                tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.LeftUp, sRectText, fontIndex);
 
                 tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top,
-                                    sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+                                    sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
                 this.Drawer.Draw(tSimpleTextEntity);
             }
 
@@ -499,10 +499,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayActive, out sRectText, out iColorID, this.Plc);
-            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayActive, out sRectText, out fontIndex, this.Plc);
+            tTextRectangle = m_FontDrawer.CalculateTextPosition(tRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 104, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tTextRectangle.Left, tTextRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 104, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
 
             tGradientRectangleEntity = new GradientRectangleEntity
@@ -537,10 +537,10 @@ namespace Evteria.RemoteOperator.Presenters
                                 rowHeight + 1
                             );
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out iColorID, this.Plc);
-            tRectangle = m_FontDrawer.CalculateTextPosition(tTextRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, iColorID);
+            Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out fontIndex, this.Plc);
+            tRectangle = m_FontDrawer.CalculateTextPosition(tTextRectangle, FontDrawer.en_TextAlignment.MiddleCenter, sRectText, fontIndex);
 
-            tSimpleTextEntity = new SimpleTextEntity(tRectangle.Left, tRectangle.Top, sRectText, m_FontDrawer, iColorID, 6, 103, -1, false);
+            tSimpleTextEntity = new SimpleTextEntity(tRectangle.Left, tRectangle.Top, sRectText, m_FontDrawer, fontIndex, 6, 103, -1, false);
             this.Drawer.Draw(tSimpleTextEntity);
             #endregion
         }
@@ -553,7 +553,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// </summary>
         private void drawAlarmDetailsDisplayElementV2(Utils.AlarmDetails dataToDisplay)
         {
-            int iColorID;
+            int fontIndex;
             string sRectText;
 
             byte[] byTime = new byte[4];
@@ -668,26 +668,26 @@ namespace Evteria.RemoteOperator.Presenters
             if (iStringResourceID != -1)
             {
                 sRectText = "";
-                Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out iColorID, this.Plc);
+                Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out fontIndex, this.Plc);
                 // Only the four known priorities are drawn. Any other value leaves the priority
                 // slot blank.
-                tSimpleTextEntity = new SimpleTextEntity(480, top, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+                tSimpleTextEntity = new SimpleTextEntity(480, top, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
                 this.Drawer.Draw(tSimpleTextEntity);
             }
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(410, top, sRectText, m_FontDrawer, iColorID, 7, 96, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(410, top, sRectText, m_FontDrawer, fontIndex, 7, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAlarm, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(350, 15, sRectText, m_FontDrawer, iColorID, 7, 0, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAlarm, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(350, 15, sRectText, m_FontDrawer, fontIndex, 7, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(720, 15, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(720, 15, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             #region Groups Details Rectangles
@@ -697,19 +697,19 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 top = 133;
             }
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayGroupID, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayGroupID, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             // This is the same zero-padding as the older layout, so 7 is shown as "07".
             sRectText = dataToDisplay.byGroupID.ToString().PadLeft(2, '0');
-            iColorID = 1;
-            tSimpleTextEntity = new SimpleTextEntity(340, top, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+            fontIndex = 1;
+            tSimpleTextEntity = new SimpleTextEntity(340, top, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGroupStrID, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(380, top, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGroupStrID, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(380, top, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
             #endregion
 
@@ -721,13 +721,13 @@ namespace Evteria.RemoteOperator.Presenters
             }
 
             sRectText = dataToDisplay.iAlarmID.ToString().PadLeft(3, '0');
-            iColorID = 1;
-            tSimpleTextEntity = new SimpleTextEntity(365, top, sRectText, m_FontDrawer, iColorID, 6, 96, -1, true);
+            fontIndex = 1;
+            tSimpleTextEntity = new SimpleTextEntity(365, top, sRectText, m_FontDrawer, fontIndex, 6, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(320, top, sRectText, m_FontDrawer, iColorID, 7, 96, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(320, top, sRectText, m_FontDrawer, fontIndex, 7, 96, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
 
@@ -737,10 +737,10 @@ namespace Evteria.RemoteOperator.Presenters
                 top = 80;
             }
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmStrID, out sRectText, out iColorID, this.Plc);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmStrID, out sRectText, out fontIndex, this.Plc);
             // The parameters here are ordered 96, 0, while the other texts use a small value
             // followed by 96 or 0.
-            tSimpleTextEntity = new SimpleTextEntity(370, top, sRectText, m_FontDrawer, iColorID, 96, 0, -1, true);
+            tSimpleTextEntity = new SimpleTextEntity(370, top, sRectText, m_FontDrawer, fontIndex, 96, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             
@@ -750,17 +750,17 @@ namespace Evteria.RemoteOperator.Presenters
                 top = 165;
             }
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
 
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn, out sRectText, out iColorID, this.Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn, out sRectText, out fontIndex, this.Plc);
             // The " On" suffix is removed from the time-on label. The Replace is case-sensitive
             // and removes every occurrence, including one in the middle of the text.
             sRectText = sRectText.Replace(" On", "");
-            tSimpleTextEntity = new SimpleTextEntity(350, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            tSimpleTextEntity = new SimpleTextEntity(350, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             // This uses the same split as the older layout: bytes 0-3 hold the time and bytes 4-7
@@ -776,12 +776,12 @@ namespace Evteria.RemoteOperator.Presenters
                 top = 200;
             }
             sRectText = convertDateByteArrayToString(byDate, (en_DateFormat)m_AlarmsDluStruct.tAGP.byDateFormat);
-            iColorID = 1;
-            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            fontIndex = 1;
+            tSimpleTextEntity = new SimpleTextEntity(250, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             sRectText = convertTimeByteArrayToString(byTime, en_TimeFormat.HH_MM_SS);
-            tSimpleTextEntity = new SimpleTextEntity(350, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            tSimpleTextEntity = new SimpleTextEntity(350, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             top = 225;
@@ -790,8 +790,8 @@ namespace Evteria.RemoteOperator.Presenters
                 top = 165;
             }
             sRectText = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayCount, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(500, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayCount, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(500, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             
@@ -801,8 +801,8 @@ namespace Evteria.RemoteOperator.Presenters
                 top = 200;
             }
             sRectText = dataToDisplay.iCount.ToString();
-            iColorID = 1;
-            tSimpleTextEntity = new SimpleTextEntity(515, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+            fontIndex = 1;
+            tSimpleTextEntity = new SimpleTextEntity(515, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             top = 290;
@@ -815,9 +815,9 @@ namespace Evteria.RemoteOperator.Presenters
             iStringResourceID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayDetails;
             sRectText = "";
             // The value set here is overwritten by the out parameter on the next line.
-            iColorID = 0;
-            Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out iColorID, this.Plc);
-            tSimpleTextEntity = new SimpleTextEntity(290, top, sRectText, m_FontDrawer, iColorID, 3, 0, -1, true);
+            fontIndex = 0;
+            Utils.ReadStorageStringParamsFromPlc(iStringResourceID, out sRectText, out fontIndex, this.Plc);
+            tSimpleTextEntity = new SimpleTextEntity(290, top, sRectText, m_FontDrawer, fontIndex, 3, 0, -1, true);
             this.Drawer.Draw(tSimpleTextEntity);
 
             top = 380;
@@ -830,8 +830,8 @@ namespace Evteria.RemoteOperator.Presenters
             if (dataToDisplay.iInfoStrID > -1)
             {
                 sRectText = "";
-                Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iInfoStrID, out sRectText, out iColorID, this.Plc);
-                tSimpleTextEntity = new SimpleTextEntity(330, top, sRectText, m_FontDrawer, iColorID, 7, 0, -1, true);
+                Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iInfoStrID, out sRectText, out fontIndex, this.Plc);
+                tSimpleTextEntity = new SimpleTextEntity(330, top, sRectText, m_FontDrawer, fontIndex, 7, 0, -1, true);
                 this.Drawer.Draw(tSimpleTextEntity);
             }
 
@@ -858,10 +858,10 @@ namespace Evteria.RemoteOperator.Presenters
             else
             {
                 sRectText = "";
-                // The label is read before the image so that sRectText and iColorID still hold it
+                // The label is read before the image so that sRectText and fontIndex still hold it
                 // when it is drawn after the image. Reusing those variables in between would break
                 // this.
-                Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayActive, out sRectText, out iColorID, this.Plc);
+                Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayActive, out sRectText, out fontIndex, this.Plc);
                 imageEntity = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmActiveBig);
                 if (imageEntity != null)
                 {
@@ -883,7 +883,7 @@ namespace Evteria.RemoteOperator.Presenters
                 {
                     top = 340;
                 }
-                tSimpleTextEntity = new SimpleTextEntity(150, top, sRectText, m_FontDrawer, iColorID, 6, 0, -1, true);
+                tSimpleTextEntity = new SimpleTextEntity(150, top, sRectText, m_FontDrawer, fontIndex, 6, 0, -1, true);
                 this.Drawer.Draw(tSimpleTextEntity);
             }
 

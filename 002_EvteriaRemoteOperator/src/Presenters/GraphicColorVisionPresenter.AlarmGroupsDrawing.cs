@@ -55,10 +55,10 @@ namespace Evteria.RemoteOperator.Presenters
 			// resolves it to text plus the font group used both to measure and to draw it.
 			short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayTitle;
 			string DisplayText = "";
-			int TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			DisplayEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 0, -1, false);
+			int fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			DisplayEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 0, -1, false);
 			Drawer.Draw(TextEnt);
 			//ESC
 			GradRect = new GradientRectangleEntity();
@@ -76,10 +76,10 @@ namespace Evteria.RemoteOperator.Presenters
 			RectEntRect.Height = 30;
 			StrTextID = m_AlarmsDluStruct.tADS.iSSEsc;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 0, 99, -1, false);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 0, 99, -1, false);
 			Drawer.Draw(TextEnt);
 			//titles background
 			GradRect = new GradientRectangleEntity();
@@ -99,54 +99,54 @@ namespace Evteria.RemoteOperator.Presenters
 			RectEntRect.Height = 30;
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayID;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			// Horizontal centring is discarded and replaced by a fixed column start: ID at +15,
 			// Res at +45, count at +82, details at +266.
 			txtRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 15;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//Res
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayRes;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			txtRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 45;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//count
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayCount;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			txtRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 82;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//group name
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayGroupName;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 			// The group name is the only header centred within its own column (x+120, width 161),
 			// matching the name bar drawn per row at x+120, width 159.
 			RectEntRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 120;
 			RectEntRect.Y = (RemotePLC.DisplayHeight - 240) / 2 + 38;
 			RectEntRect.Width = 161;
 			RectEntRect.Height = 34;
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//details
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayDetails;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			txtRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 266;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//refresh button
 			GradRect = new GradientRectangleEntity();
@@ -161,17 +161,17 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(GradRect);
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayRefresh;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 			RectEntRect.X = (RemotePLC.DisplayWidth - 320) / 2;
 			RectEntRect.Y = (RemotePLC.DisplayHeight - 240) / 2 + 209;
 			RectEntRect.Width = 76;
 			RectEntRect.Height = 31;
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			// Text is pushed 15 pixels right to leave room for the icon drawn at x+3 on the left
 			// of the button.
 			txtRect.X += 15;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			System.Drawing.Bitmap FinalImageBitmap = m_ImageDrawer.GetSystemImage(1141083806);
 			if (FinalImageBitmap != null)
@@ -198,7 +198,7 @@ namespace Evteria.RemoteOperator.Presenters
 			//try to load background image
 			System.Drawing.Bitmap FinalImageBitmap = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmInGroupBackground);
 			string DisplayText;
-			int TextGroupId;
+			int fontIndex;
 			SimpleTextEntity TextEnt;
 			if (FinalImageBitmap != null)
 			{
@@ -267,46 +267,46 @@ namespace Evteria.RemoteOperator.Presenters
 			//title
 			short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayTitle;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 			// The last argument is true here and in all V2 text, whereas the centred-panel code
 			// passes false with coordinates it already computed via CalculateTextPosition.
-			TextEnt = new SimpleTextEntity(300, 15, DisplayText, m_FontDrawer, TextGroupId, 255, 0, -1, true);
+			TextEnt = new SimpleTextEntity(300, 15, DisplayText, m_FontDrawer, fontIndex, 255, 0, -1, true);
 			Drawer.Draw(TextEnt);
 			//esc
 			StrTextID = m_AlarmsDluStruct.tADS.iSSEsc;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(720, 15, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(720, 15, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);			
 			//ID
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayID;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(50, 60, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(50, 60, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//count
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayCount;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(500, 60, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(500, 60, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//group name
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayGroupName;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(200, 60, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(200, 60, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//details
 			StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayDetails;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(580, 60, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(580, 60, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);			
 		}
 		/// <summary>
@@ -322,7 +322,7 @@ namespace Evteria.RemoteOperator.Presenters
 			int buttonHeight = 24;//button height inside that area
 			System.Drawing.Rectangle RectEntRect;
 			string DisplayText = "";
-			int TextGroupId = 0;
+			int fontIndex = 0;
 			//record background
 			GradientRectangleEntity GradRect = new GradientRectangleEntity();
 			GradRect.Left = (RemotePLC.DisplayWidth - 320) / 2;
@@ -342,7 +342,7 @@ namespace Evteria.RemoteOperator.Presenters
 			GradRect.ButtonState = DrawingUtils.en_ButtonState.Pressed;
 			Drawer.Draw(GradRect);
 
-			// The ID text is centred in the ID bar itself; TextGroupId is still 0 here because no
+			// The ID text is centred in the ID bar itself; fontIndex is still 0 here because no
 			// storage string has been read yet in this method.
 			RectEntRect = new System.Drawing.Rectangle();
 			RectEntRect.X = GradRect.Left;
@@ -351,8 +351,8 @@ namespace Evteria.RemoteOperator.Presenters
 			RectEntRect.Height=GradRect.Height;
 			// Two-digit zero padding: ID 7 shows as "07"; IDs of 100 or more are not truncated.
 			DisplayText = groupRecord.byID.ToString().PadLeft(2,'0');
-			System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//reset bar
 			RectEntRect = new System.Drawing.Rectangle();
@@ -374,10 +374,10 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(GradRect);
 			short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayReset;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 104, -1, false);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 104, -1, false);
 			Drawer.Draw(TextEnt);
 			//Times bar
 			RectEntRect = new System.Drawing.Rectangle();
@@ -394,11 +394,11 @@ namespace Evteria.RemoteOperator.Presenters
 			GradRect.ButtonState = DrawingUtils.en_ButtonState.Pressed;
 			Drawer.Draw(GradRect);
 			
-			// The count reuses TextGroupId from the reset label lookup above, so it is measured
+			// The count reuses fontIndex from the reset label lookup above, so it is measured
 			// and drawn in that label's font group.
 			DisplayText = groupRecord.iCount.ToString();
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			//gr name bar
 			RectEntRect = new System.Drawing.Rectangle();
@@ -416,13 +416,13 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(GradRect);
 			StrTextID = groupRecord.iStrID;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, TextGroupId);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect, FontDrawer.en_TextAlignment.MiddleCenter, DisplayText, fontIndex);
 			// The name is left-aligned 6 pixels into its bar; only the vertical position from
 			// centring is kept.
 			txtRect.X = (RemotePLC.DisplayWidth - 320) / 2 + 126;
-			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 103, -1, false);
+			TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(TextEnt);
 			System.Drawing.Bitmap FinalImageBitmap;
 			// The indicator image at x+282 depends on byIsCritic being non-zero; if the chosen
@@ -456,10 +456,10 @@ namespace Evteria.RemoteOperator.Presenters
 		{
 			int recordHeight = 32;//height of whole record area
 			string DisplayText = "";
-			int TextGroupId = 0;
+			int fontIndex = 0;
 			//ID
 			DisplayText = groupRecord.byID.ToString().PadLeft(2, '0');
-			SimpleTextEntity TextEnt = new SimpleTextEntity(60, recordStart, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			SimpleTextEntity TextEnt = new SimpleTextEntity(60, recordStart, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//reset button
 			System.Drawing.Bitmap FinalImageBitmap = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmResetButton);
@@ -477,21 +477,21 @@ namespace Evteria.RemoteOperator.Presenters
 			}
 			short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayReset;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(710, recordStart, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(710, recordStart, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//times
 			DisplayText = groupRecord.iCount.ToString();
-			// TextGroupId is left from the reset label, so the count is drawn in that font group.
-			TextEnt = new SimpleTextEntity(520, recordStart, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			// fontIndex is left from the reset label, so the count is drawn in that font.
+			TextEnt = new SimpleTextEntity(520, recordStart, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//group name
 			StrTextID = groupRecord.iStrID;
 			DisplayText = "";
-			TextGroupId = 0;
-			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
-			TextEnt = new SimpleTextEntity(150, recordStart, DisplayText, m_FontDrawer, TextGroupId, 6, 96, -1, true);
+			fontIndex = 0;
+			Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
+			TextEnt = new SimpleTextEntity(150, recordStart, DisplayText, m_FontDrawer, fontIndex, 6, 96, -1, true);
 			Drawer.Draw(TextEnt);
 			//details button
 			FinalImageBitmap = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmDetailsButton);
@@ -527,7 +527,7 @@ namespace Evteria.RemoteOperator.Presenters
             ByteBits bits = new ByteBits(screenData);
 			bool bCurrentGroupHasAlarm = false;
 			string DisplayText = "";
-			int TextGroupId = 0;
+			int fontIndex = 0;
 			if (bits[0] != 0)
 				bCurrentGroupHasAlarm = true;
 			// The middle strip background (x+76, width 169) is drawn first whenever any of bits
@@ -589,12 +589,12 @@ namespace Evteria.RemoteOperator.Presenters
 
 				short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayBackward;
 				DisplayText = "";
-				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 				System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect,
 																					  FontDrawer.en_TextAlignment.MiddleCenter,
-																					 DisplayText, TextGroupId);
+																					 DisplayText, fontIndex);
 				// This shorter constructor overload is used only for the navigation labels.
-				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 104,101);
+				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 104,101);
 				Drawer.Draw(TextEnt);
 			}
 			if (bits[2] != 0)//if HistAlmGr == true
@@ -621,11 +621,11 @@ namespace Evteria.RemoteOperator.Presenters
 
 				short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayForeward;
 				DisplayText = "";
-				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 				System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(RectEntRect,
 																					  FontDrawer.en_TextAlignment.MiddleCenter,
-																					 DisplayText, TextGroupId);
-				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 104, 101);
+																					 DisplayText, fontIndex);
+				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 104, 101);
 				Drawer.Draw(TextEnt);
 			}
 			//end conditional time travel buttons
@@ -651,12 +651,12 @@ namespace Evteria.RemoteOperator.Presenters
 
 				short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayRefresh;
 				DisplayText = "";
-				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 				System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(Rect,
 																					  FontDrawer.en_TextAlignment.MiddleCenter,
-																					 DisplayText, TextGroupId);
+																					 DisplayText, fontIndex);
 				txtRect.X += 15;
-				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 104, -1, false);
+				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 104, -1, false);
 				Drawer.Draw(TextEnt);
 
 				System.Drawing.Bitmap FinalImageBitmap = m_ImageDrawer.GetSystemImage(1141083806);
@@ -690,11 +690,11 @@ namespace Evteria.RemoteOperator.Presenters
 
 				short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAck;
 				DisplayText = "";
-				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+				Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 				System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(Rect,
 																					  FontDrawer.en_TextAlignment.MiddleCenter,
-																					 DisplayText, TextGroupId);
-				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 104, -1, false);
+																					 DisplayText, fontIndex);
+				SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 104, -1, false);
 				Drawer.Draw(TextEnt);
 			}
 
@@ -725,11 +725,11 @@ namespace Evteria.RemoteOperator.Presenters
 
 					short StrTextID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayReset;
 					DisplayText = "";
-					Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out TextGroupId, Plc);
+					Utils.ReadStorageStringParamsFromPlc(StrTextID, out DisplayText, out fontIndex, Plc);
 					System.Drawing.Rectangle txtRect = m_FontDrawer.CalculateTextPosition(Rect,
 																						  FontDrawer.en_TextAlignment.MiddleCenter,
-																						 DisplayText, TextGroupId);
-					SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, TextGroupId, 6, 104, -1, false);
+																						 DisplayText, fontIndex);
+					SimpleTextEntity TextEnt = new SimpleTextEntity(txtRect.X, txtRect.Y, DisplayText, m_FontDrawer, fontIndex, 6, 104, -1, false);
 					Drawer.Draw(TextEnt);
 				}
 				

@@ -20,7 +20,7 @@ namespace Evteria.RemoteOperator.Presenters
 			// This is the base text row height. Rows are drawn at this value plus 1, and band
 			// heights add padding to it.
 			int TEXT_PIXEL_HEIGHT = 23;
-			int _left, _top, _width, _height, textLength;
+			int _left, _top, _width, _height, fontIndex;
 			string _text;
 			Rectangle ALARM_HISTORY_DETAILS_RECTANGLE;
 			Rectangle TEXT_RECTANGLE;
@@ -82,9 +82,9 @@ namespace Evteria.RemoteOperator.Presenters
 				// The text area is 41 pixels wide inside the 46-pixel pressed box drawn above.
 				// This is the same origin plus (55, 4).
 				TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 55, (RemotePLC.DisplayHeight - 240) / 2 + 4, 41, 30);
-				_text = ""; Utils.ReadStorageStringParamsFromPlc(priorityStrID, out _text, out textLength, Plc);
-				Rectangle textPos = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-				simpleText = new SimpleTextEntity(textPos.X, textPos.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+				_text = ""; Utils.ReadStorageStringParamsFromPlc(priorityStrID, out _text, out fontIndex, Plc);
+				Rectangle textPos = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+				simpleText = new SimpleTextEntity(textPos.X, textPos.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 				Drawer.Draw(simpleText);
 			}
 			#endregion Draw alarm priority group
@@ -93,9 +93,9 @@ namespace Evteria.RemoteOperator.Presenters
 			// This caption sits in the 51-pixel strip left of the priority box and spans the full
 			// 38-pixel header height, so it is vertically centered on the header.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 5, (RemotePLC.DisplayHeight - 240) / 2 + 0, 51, 38);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out _text, out textLength, Plc);
-			Rectangle textPos1 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos1.X, textPos1.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out _text, out fontIndex, Plc);
+			Rectangle textPos1 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos1.X, textPos1.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			#endregion Draw SS alarm third display priority
 
@@ -112,9 +112,9 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(flatRectangle);
 			// The title text uses color index 0 instead of the 103 used for the other captions, so
 			// it contrasts with the flat fill drawn just before it.
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTitleStrID, out _text, out textLength, Plc);
-			Rectangle textPos2 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos2.X, textPos2.Y, _text, m_FontDrawer, textLength, 6, 0, -1, false);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTitleStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos2 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos2.X, textPos2.Y, _text, m_FontDrawer, fontIndex, 6, 0, -1, false);
 			Drawer.Draw(simpleText);
 			#endregion Draw alarm history details title
 
@@ -130,11 +130,11 @@ namespace Evteria.RemoteOperator.Presenters
 			gradientRect.GradientPivotColors = DrawingUtils.en_GradientPivotColors.Yellow;
 			gradientRect.ButtonState         = DrawingUtils.en_ButtonState.Unpressed;
 			Drawer.Draw(gradientRect);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out _text, out textLength, Plc);
-			Rectangle textPos3 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out _text, out fontIndex, Plc);
+			Rectangle textPos3 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			// The close caption uses different color arguments from the other captions, to suit
 			// the yellow button gradient.
-			simpleText = new SimpleTextEntity(textPos3.X, textPos3.Y, _text, m_FontDrawer, textLength, 0, 99, -1, false);
+			simpleText = new SimpleTextEntity(textPos3.X, textPos3.Y, _text, m_FontDrawer, fontIndex, 0, 99, -1, false);
 			Drawer.Draw(simpleText);
 			#endregion Draw Close ("ESC") button
 			//--/Header Bar--//
@@ -158,9 +158,9 @@ namespace Evteria.RemoteOperator.Presenters
 			// The row height is TEXT_PIXEL_HEIGHT + 1, which is 24 pixels, matching the pressed
 			// boxes next to it.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 2,  _top + 4, 47, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out _text, out textLength, Plc);
-			Rectangle textPos4 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos4.X, textPos4.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out _text, out fontIndex, Plc);
+			Rectangle textPos4 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos4.X, textPos4.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			// The ID box is 33 pixels wide between the caption column and the name box, and it
 			// shares the top and height of the row it sits in.
@@ -175,9 +175,9 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(gradientRect);
 			// The group number is zero-padded to two digits (7 becomes "07"). Values of 100 or
 			// more come out longer and are not cut.
-			_text = dataToDisplay.byGroupID.ToString().PadLeft(2, '0'); textLength = 1;
-			Rectangle textPos5 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos5.X, textPos5.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			_text = dataToDisplay.byGroupID.ToString().PadLeft(2, '0'); fontIndex = 1;
+			Rectangle textPos5 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos5.X, textPos5.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			// The name box runs from x+88 to x+315 at 227 pixels wide, which leaves the same right
 			// margin as the close button.
@@ -190,9 +190,9 @@ namespace Evteria.RemoteOperator.Presenters
 			gradientRect.ButtonState         = DrawingUtils.en_ButtonState.Pressed;
 			gradientRect.GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame;
 			Drawer.Draw(gradientRect);
-			Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGrpNameStrID, out _text, out textLength, Plc);
-			Rectangle textPos6 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos6.X, textPos6.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGrpNameStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos6 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos6.X, textPos6.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			//--/Alarm Monitor Group Name--//
 
@@ -210,12 +210,12 @@ namespace Evteria.RemoteOperator.Presenters
 			gradientRect.GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame;
 			Drawer.Draw(gradientRect);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 2, _top + 4, 47, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out _text, out textLength, Plc);
-			Rectangle textPos7 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out _text, out fontIndex, Plc);
+			Rectangle textPos7 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			// X is forced to a fixed left inset after centering, so the caption is left-aligned
 			// while keeping the vertically centered Y.
 			textPos7.X = (RemotePLC.DisplayWidth - 320) / 2 + 5;
-			simpleText = new SimpleTextEntity(textPos7.X, textPos7.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			simpleText = new SimpleTextEntity(textPos7.X, textPos7.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 50, TEXT_RECTANGLE.Top, 33, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -228,9 +228,9 @@ namespace Evteria.RemoteOperator.Presenters
 			Drawer.Draw(gradientRect);
 			// The alarm ID is zero-padded to three digits (5 becomes "005"). Values of 1000 or
 			// more come out longer.
-			_text = dataToDisplay.iAlarmID.ToString().PadLeft(3, '0'); textLength = 1;
-			Rectangle textPos8 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos8.X, textPos8.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			_text = dataToDisplay.iAlarmID.ToString().PadLeft(3, '0'); fontIndex = 1;
+			Rectangle textPos8 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos8.X, textPos8.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 88, TEXT_RECTANGLE.Top, 227, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -241,9 +241,9 @@ namespace Evteria.RemoteOperator.Presenters
 			gradientRect.ButtonState         = DrawingUtils.en_ButtonState.Pressed;
 			gradientRect.GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame;
 			Drawer.Draw(gradientRect);
-			Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmNameStrID, out _text, out textLength, Plc);
-			Rectangle textPos9 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos9.X, textPos9.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmNameStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos9 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos9.X, textPos9.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			//--/Alarm Group Name--//
 
@@ -265,10 +265,10 @@ namespace Evteria.RemoteOperator.Presenters
 			// values go in the 119-pixel column starting at +88, and durations go in the 107-pixel
 			// column starting at +208.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2,      _top + 4, 85, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgRiseStrID, out _text, out textLength, Plc);
-			Rectangle textPos10 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgRiseStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos10 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			textPos10.X = (RemotePLC.DisplayWidth - 320) / 2 + 4;
-			simpleText = new SimpleTextEntity(textPos10.X, textPos10.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			simpleText = new SimpleTextEntity(textPos10.X, textPos10.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 88, TEXT_RECTANGLE.Y, 119, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -287,15 +287,15 @@ namespace Evteria.RemoteOperator.Presenters
 			// The date and the time are joined with two spaces, in date-first DD_MM_YY then HH_MM
 			// order.
 			_text = convertDateByteArrayToString(convDATE_ar, en_DateFormat.DD_MM_YY) + "  " + convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM); 
-			Rectangle textPos11 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText                       = new SimpleTextEntity(textPos11.X, textPos11.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Rectangle textPos11 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText                       = new SimpleTextEntity(textPos11.X, textPos11.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			// On the first row the duration column holds a column heading read from the
 			// controller, so no pressed box is drawn behind it.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 208, TEXT_RECTANGLE.Y, 107, TEXT_RECTANGLE.Height);
-			Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispDurationStrID, out _text, out textLength, Plc);
-			Rectangle textPos12 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText = new SimpleTextEntity(textPos12.X, textPos12.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispDurationStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos12 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText = new SimpleTextEntity(textPos12.X, textPos12.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			// The first row advances by 26 pixels (23 + 3) to leave a gap under the heading row.
 			// Later rows advance by 23.
@@ -303,10 +303,10 @@ namespace Evteria.RemoteOperator.Presenters
 			// Rows after the first are inset 2 pixels from _top instead of 4, because the extra 3
 			// pixels are already included in the step above.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2,      _top + 2, 85, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgFallStrID, out _text, out textLength, Plc);
-			Rectangle textPos13 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgFallStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos13 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			textPos13.X = (RemotePLC.DisplayWidth - 320) / 2 + 4;
-			simpleText = new SimpleTextEntity(textPos13.X, textPos13.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			simpleText = new SimpleTextEntity(textPos13.X, textPos13.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 88, TEXT_RECTANGLE.Y, 119, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -320,8 +320,8 @@ namespace Evteria.RemoteOperator.Presenters
 			Array.Copy(dataToDisplay.byDateTimeOFF, 0, convIME_ar, 0, convIME_ar.Length);
 			Array.Copy(dataToDisplay.byDateTimeOFF, 4, convDATE_ar, 0, convDATE_ar.Length);
 			_text = convertDateByteArrayToString(convDATE_ar, en_DateFormat.DD_MM_YY) + "  " + convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM);
-			Rectangle textPos14 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText                       = new SimpleTextEntity(textPos14.X, textPos14.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Rectangle textPos14 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText                       = new SimpleTextEntity(textPos14.X, textPos14.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 208, TEXT_RECTANGLE.Y, 107, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -352,8 +352,8 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos15 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-					simpleText = new SimpleTextEntity(textPos15.X, textPos15.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+					Rectangle textPos15 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+					simpleText = new SimpleTextEntity(textPos15.X, textPos15.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 					Drawer.Draw(simpleText);
 				}
 			}
@@ -361,10 +361,10 @@ namespace Evteria.RemoteOperator.Presenters
 			// The acknowledge row is placed one text height below the clear row and shares the
 			// same three-column layout.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2,      _top + 2, 85, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispAckTimeStrID, out _text, out textLength, Plc);
-			Rectangle textPos16 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispAckTimeStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos16 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			textPos16.X = (RemotePLC.DisplayWidth - 320) / 2 + 4;
-			simpleText = new SimpleTextEntity(textPos16.X, textPos16.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			simpleText = new SimpleTextEntity(textPos16.X, textPos16.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 88, TEXT_RECTANGLE.Y, 119, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -378,8 +378,8 @@ namespace Evteria.RemoteOperator.Presenters
 			Array.Copy(dataToDisplay.byDateTimeACK, 0, convIME_ar, 0, convIME_ar.Length);
 			Array.Copy(dataToDisplay.byDateTimeACK, 4, convDATE_ar, 0, convDATE_ar.Length);
 			_text = convertDateByteArrayToString(convDATE_ar, en_DateFormat.DD_MM_YY) + "  " + convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM);
-			Rectangle textPos17 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText                       = new SimpleTextEntity(textPos17.X, textPos17.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Rectangle textPos17 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText                       = new SimpleTextEntity(textPos17.X, textPos17.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 208, TEXT_RECTANGLE.Y, 107, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -403,8 +403,8 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos18 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-					simpleText = new SimpleTextEntity(textPos18.X, textPos18.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+					Rectangle textPos18 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+					simpleText = new SimpleTextEntity(textPos18.X, textPos18.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 					Drawer.Draw(simpleText);
 				}
 			}
@@ -412,10 +412,10 @@ namespace Evteria.RemoteOperator.Presenters
 			// The reset row is the last one. Its bottom edge, _top + 2 + 24, has to stay inside
 			// the band that ends at origin + 208.
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2,      _top + 2, 85, TEXT_PIXEL_HEIGHT + 1);
-			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispRstTimeStrID, out _text, out textLength, Plc);
-			Rectangle textPos19 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
+			_text = ""; Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispRstTimeStrID, out _text, out fontIndex, Plc);
+			Rectangle textPos19 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
 			textPos19.X = (RemotePLC.DisplayWidth - 320) / 2 + 4;
-			simpleText = new SimpleTextEntity(textPos19.X, textPos19.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			simpleText = new SimpleTextEntity(textPos19.X, textPos19.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 88, TEXT_RECTANGLE.Y, 119, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -429,8 +429,8 @@ namespace Evteria.RemoteOperator.Presenters
 			Array.Copy(dataToDisplay.byDateTimeRST, 0, convIME_ar, 0, convIME_ar.Length);
 			Array.Copy(dataToDisplay.byDateTimeRST, 4, convDATE_ar, 0, convDATE_ar.Length);
 			_text = convertDateByteArrayToString(convDATE_ar, en_DateFormat.DD_MM_YY) + "  " + convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM);
-			Rectangle textPos20 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-			simpleText                       = new SimpleTextEntity(textPos20.X, textPos20.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+			Rectangle textPos20 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+			simpleText                       = new SimpleTextEntity(textPos20.X, textPos20.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 			Drawer.Draw(simpleText);
 			TEXT_RECTANGLE = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 208, TEXT_RECTANGLE.Y, 107, TEXT_RECTANGLE.Height);
 			gradientRect                     = new GradientRectangleEntity();
@@ -454,8 +454,8 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos21 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, textLength);
-					simpleText = new SimpleTextEntity(textPos21.X, textPos21.Y, _text, m_FontDrawer, textLength, 6, 103, -1, false);
+					Rectangle textPos21 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+					simpleText = new SimpleTextEntity(textPos21.X, textPos21.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
 					Drawer.Draw(simpleText);
 				}
 			}

@@ -19,7 +19,7 @@ namespace Evteria.RemoteOperator.Presenters
         {
             // Draws the history detail of one alarm for the large layout. Every Y position has a
             // second value for 480-pixel-high panels, which shifts the rows up by 60.
-            int stringAttr;
+            int fontIndex;
             string drawableString;
 
             byte[] dateAsBytes = new byte[4];
@@ -152,24 +152,24 @@ namespace Evteria.RemoteOperator.Presenters
                 drawableString = "";
                 // The output text is preset to empty before each read, so an empty string is drawn
                 // if the read gives nothing back.
-                Utils.ReadStorageStringParamsFromPlc(TlrmStrID, out drawableString, out stringAttr, Plc);
-                textEntity = new SimpleTextEntity(480, TitlebarYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+                Utils.ReadStorageStringParamsFromPlc(TlrmStrID, out drawableString, out fontIndex, Plc);
+                textEntity = new SimpleTextEntity(480, TitlebarYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
                 this.Drawer.Draw(textEntity);
             }
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(410, TitlebarYPosition, drawableString, this.m_FontDrawer, stringAttr, 7, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(410, TitlebarYPosition, drawableString, this.m_FontDrawer, fontIndex, 7, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTitleStrID, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(350, 15, drawableString, this.m_FontDrawer, stringAttr, 7, 0x00, -1, true);   //Alarm And History Page
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTitleStrID, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(350, 15, drawableString, this.m_FontDrawer, fontIndex, 7, 0x00, -1, true);   //Alarm And History Page
             this.Drawer.Draw(textEntity);
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(720, 15, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true); //Esc
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSEsc, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(720, 15, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true); //Esc
             this.Drawer.Draw(textEntity);
 
             #endregion
@@ -181,20 +181,20 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 138;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(260, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayGroup, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(260, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             // Group IDs are zero-padded to two digits and alarm IDs to three. Example: group 5
             // shows as "05", alarm 7 as "007".
             drawableString = dataToDisplay.byGroupID.ToString().PadLeft(2, '0');
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(340, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(340, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGrpNameStrID, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(380, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iGrpNameStrID, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(380, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
 
@@ -203,13 +203,13 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 105;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(320, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 7, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayID, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(320, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 7, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = dataToDisplay.iAlarmID.ToString().PadLeft(3, '0');
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(365, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(365, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             ItemYPosition = 142;
@@ -217,8 +217,8 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 82;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmNameStrID, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(370, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 0, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(dataToDisplay.iAlarmNameStrID, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(370, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 0, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             ItemYPosition = 225;
@@ -226,21 +226,21 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 165;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             // The literal "Event" reuses the attribute returned by the date-label read just above
             // it.
-            textEntity = new SimpleTextEntity(150, ItemYPosition, "Event", this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(150, ItemYPosition, "Event", this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn, out drawableString, out stringAttr, Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn, out drawableString, out fontIndex, Plc);
             // This label is shared with another screen. Removing " On" lets it serve as a plain
             // column heading here.
             drawableString = drawableString.Replace(" On", "");
-            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             ItemYPosition = 270;
@@ -248,12 +248,12 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 210;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgRiseStrID, out drawableString, out stringAttr, Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgRiseStrID, out drawableString, out fontIndex, Plc);
             // " Time" is removed so the row label fits in front of its date and time columns. The
             // same is done for the fall, acknowledge and reset labels.
             drawableString = drawableString.Replace(" Time", "");
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 3, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 3, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             // Bytes 0 to 3 of the record are the time part and bytes 4 to 7 the date part. The
@@ -262,12 +262,12 @@ namespace Evteria.RemoteOperator.Presenters
             Array.Copy(dataToDisplay.byDateTimeON, 4, dateAsBytes, 0, dateAsBytes.Length);
 
             drawableString = convertDateByteArrayToString(dateAsBytes, en_DateFormat.DD_MM_YY);
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             // The duration heading sits on the column-header row (Y 225 or 165), at X 600 above
@@ -277,8 +277,8 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 165;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispDurationStrID, out drawableString, out stringAttr, Plc);
-            textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispDurationStrID, out drawableString, out fontIndex, Plc);
+            textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             ItemYPosition = 325;
@@ -286,10 +286,10 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 265;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgFallStrID, out drawableString, out stringAttr, Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispTrgFallStrID, out drawableString, out fontIndex, Plc);
             drawableString = drawableString.Replace(" Time", "");
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 3, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 3, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
 
@@ -297,13 +297,13 @@ namespace Evteria.RemoteOperator.Presenters
             Array.Copy(dataToDisplay.byDateTimeOFF, 4, dateAsBytes, 0, dateAsBytes.Length);
 
             drawableString = convertDateByteArrayToString(dateAsBytes, en_DateFormat.DD_MM_YY);
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             // The duration is drawn only when the first two bytes, seconds and minutes, are not
@@ -323,15 +323,15 @@ namespace Evteria.RemoteOperator.Presenters
                 {
                     Array.Copy(convertedDateTimeBytes, 0, timeAsBytes, 0, timeAsBytes.Length);
                     drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-                    textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+                    textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
                     this.Drawer.Draw(textEntity);
                 }
                 else
                 {
                     drawableString = convertDateByteArrayToString(dateAsBytes, en_DateFormat.DD_MM_YY) + "  " +
                                      convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-                    stringAttr = 1;
-                    textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+                    fontIndex = 1;
+                    textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
                     this.Drawer.Draw(textEntity);
 
                 }
@@ -342,21 +342,21 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 320;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispAckTimeStrID, out drawableString, out stringAttr, Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispAckTimeStrID, out drawableString, out fontIndex, Plc);
             drawableString = drawableString.Replace(" Time", "");
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 3, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 3, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             Array.Copy(dataToDisplay.byDateTimeACK, 0, timeAsBytes, 0, timeAsBytes.Length);
             Array.Copy(dataToDisplay.byDateTimeACK, 4, dateAsBytes, 0, dateAsBytes.Length);
 
             drawableString = convertDateByteArrayToString(dateAsBytes, en_DateFormat.DD_MM_YY);
-            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             if (BitConverter.ToInt16(dataToDisplay.byDateTimeACK, 0) != 0x0000)
@@ -377,8 +377,8 @@ namespace Evteria.RemoteOperator.Presenters
                     drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
                 }
 
-                stringAttr = 1;
-                textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+                fontIndex = 1;
+                textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
                 this.Drawer.Draw(textEntity);
 
             }
@@ -388,22 +388,22 @@ namespace Evteria.RemoteOperator.Presenters
                 ItemYPosition = 375;
 
             drawableString = "";
-            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispRstTimeStrID, out drawableString, out stringAttr, Plc);
+            Utils.ReadStorageStringParamsFromPlc(m_AlarmsDluStruct.tADS.iHistDispRstTimeStrID, out drawableString, out fontIndex, Plc);
             drawableString = drawableString.Replace(" Time", "");
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 3, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(130, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 3, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             Array.Copy(dataToDisplay.byDateTimeRST, 0, timeAsBytes, 0, timeAsBytes.Length);
             Array.Copy(dataToDisplay.byDateTimeRST, 4, dateAsBytes, 0, dateAsBytes.Length);
 
             drawableString = convertDateByteArrayToString(dateAsBytes, en_DateFormat.DD_MM_YY);
-            stringAttr = 1;
-            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            fontIndex = 1;
+            textEntity = new SimpleTextEntity(250, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
-            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+            textEntity = new SimpleTextEntity(350, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
             this.Drawer.Draw(textEntity);
 
             if (BitConverter.ToInt16(dataToDisplay.byDateTimeRST, 0) != 0x0000)
@@ -422,7 +422,7 @@ namespace Evteria.RemoteOperator.Presenters
                     drawableString = convertTimeByteArrayToString(timeAsBytes, en_TimeFormat.HH_MM_SS);
                 }
 
-                textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, stringAttr, 6, 0x00, -1, true);
+                textEntity = new SimpleTextEntity(600, ItemYPosition, drawableString, this.m_FontDrawer, fontIndex, 6, 0x00, -1, true);
                 this.Drawer.Draw(textEntity);
             }
 

@@ -20,7 +20,7 @@ namespace Evteria.RemoteOperator.Presenters
         {
             ByteBits bbScreenData = new ByteBits(screenData);
             string sData = "";
-            int iSSfi = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
+            int fontIndex = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
 
             ///Кнопка 'вверх' видна когда установлен бит ButtonsState[1]
             if (bbScreenData[1] != 0)
@@ -74,10 +74,10 @@ namespace Evteria.RemoteOperator.Presenters
                 ///Настраиваем Страницы в панели - 'очистить' названия Страниц
                 var firstDisplayRefreshStrID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayRefresh;
                 sData = "";
-                Utils.ReadStorageStringParamsFromPlc(firstDisplayRefreshStrID, out sData, out iSSfi, Plc);
+                Utils.ReadStorageStringParamsFromPlc(firstDisplayRefreshStrID, out sData, out fontIndex, Plc);
                 // Whatever font index the controller returned is overwritten with 1, so these
                 // button captions always use font 1, no matter what is stored with the string.
-                iSSfi = 1;
+                fontIndex = 1;
 
                 {
                     System.Drawing.Bitmap imgReset = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmRefreshButtonNew);
@@ -96,7 +96,7 @@ namespace Evteria.RemoteOperator.Presenters
                 }
                 // The caption is placed 40 px right of the image and 10 px lower than it, so the
                 // text lands inside the button.
-                SimpleTextEntity simText = new SimpleTextEntity(50, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, iSSfi, 6, 0);
+                SimpleTextEntity simText = new SimpleTextEntity(50, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, fontIndex, 6, 0);
                 Drawer.Draw(simText);
             }
             else
@@ -110,8 +110,8 @@ namespace Evteria.RemoteOperator.Presenters
 
                     var thirdDisplayAckStrID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAck;
                     sData = "";
-                    Utils.ReadStorageStringParamsFromPlc(thirdDisplayAckStrID, out sData, out iSSfi, Plc);
-                    iSSfi = 1;
+                    Utils.ReadStorageStringParamsFromPlc(thirdDisplayAckStrID, out sData, out fontIndex, Plc);
+                    fontIndex = 1;
 
                     {
                         System.Drawing.Bitmap imgReset = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmAckButtonBigNoV);
@@ -130,7 +130,7 @@ namespace Evteria.RemoteOperator.Presenters
                     }
                     // The Ack caption is offset from its image by 55 px across and 95 px down,
                     // which puts it under the button face.
-                    SimpleTextEntity simText = new SimpleTextEntity(620, RemotePLC.DisplayHeight / 2 + 110, sData, m_FontDrawer, iSSfi, 6, 0);
+                    SimpleTextEntity simText = new SimpleTextEntity(620, RemotePLC.DisplayHeight / 2 + 110, sData, m_FontDrawer, fontIndex, 6, 0);
                     Drawer.Draw(simText);
                 }
                 else
@@ -143,8 +143,8 @@ namespace Evteria.RemoteOperator.Presenters
 
                         var thirdDisplayAckStrID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayAck;
                         sData = "";
-                        Utils.ReadStorageStringParamsFromPlc(thirdDisplayAckStrID, out sData, out iSSfi, Plc);
-                        iSSfi = 1;
+                        Utils.ReadStorageStringParamsFromPlc(thirdDisplayAckStrID, out sData, out fontIndex, Plc);
+                        fontIndex = 1;
                         {
                             System.Drawing.Bitmap imgReset = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmAckButtonBigWithV);
                             if (imgReset != null)
@@ -160,7 +160,7 @@ namespace Evteria.RemoteOperator.Presenters
                                 ent.Dispose();
                             }
                         }
-                        SimpleTextEntity simText = new SimpleTextEntity(620, RemotePLC.DisplayHeight / 2 + 110, sData, m_FontDrawer, iSSfi, 6, 0);
+                        SimpleTextEntity simText = new SimpleTextEntity(620, RemotePLC.DisplayHeight / 2 + 110, sData, m_FontDrawer, fontIndex, 6, 0);
                         Drawer.Draw(simText);
                     }
                 }
@@ -175,8 +175,8 @@ namespace Evteria.RemoteOperator.Presenters
                     ///Настраиваем Страницы в панели - 'пустая' кнопка без названия Страницы
                     var firstDisplayRefreshStrID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayRefresh;
                     sData = "";
-                    Utils.ReadStorageStringParamsFromPlc(firstDisplayRefreshStrID, out sData, out iSSfi, Plc);
-                    iSSfi = 1;
+                    Utils.ReadStorageStringParamsFromPlc(firstDisplayRefreshStrID, out sData, out fontIndex, Plc);
+                    fontIndex = 1;
                     {
                         System.Drawing.Bitmap imgReset = m_ImageDrawer.GetImageByIndex(SystemImages.AlarmEmptyButton);
                         if (imgReset != null)
@@ -192,7 +192,7 @@ namespace Evteria.RemoteOperator.Presenters
                             ent.Dispose();
                         }
                     }
-                    SimpleTextEntity simText = new SimpleTextEntity(720, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, iSSfi, 6, 0);
+                    SimpleTextEntity simText = new SimpleTextEntity(720, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, fontIndex, 6, 0);
                     Drawer.Draw(simText);
                 }
             }
@@ -207,7 +207,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// </summary>
         private void drawAlarmsListDisplayStaticElements()
         {
-            int iSSfi = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
+            int fontIndex = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
             string sData = "";
 
             /*
@@ -248,14 +248,14 @@ namespace Evteria.RemoteOperator.Presenters
 
             var secDisplayGroupIDStrId = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayGroupID;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayGroupIDStrId, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayGroupIDStrId, out sData, out fontIndex, Plc);
 
             Rectangle textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter,
-                sData, iSSfi);
+                sData, fontIndex);
             // Only Y is kept from the centred position. X is pinned to the left edge so the title
             // starts 10 px into the panel.
             textPosition.X = (RemotePLC.DisplayWidth - 320) / 2 + 10;
-            SimpleTextEntity simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 104, -1, false);
+            SimpleTextEntity simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 104, -1, false);
             Drawer.Draw(simText);
 
 
@@ -288,16 +288,16 @@ namespace Evteria.RemoteOperator.Presenters
 
             var secActiveAlarmsStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecActiveAlarms;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secActiveAlarmsStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secActiveAlarmsStrID, out sData, out fontIndex, Plc);
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 0, -1, false);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 0, -1, false);
             Drawer.Draw(simText);
 
 
             var secDisplayEscStrID = m_AlarmsDluStruct.tADS.iSSEsc;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayEscStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayEscStrID, out sData, out fontIndex, Plc);
 
             rect = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 254, (RemotePLC.DisplayHeight - 240) / 2 + 4, 62, 30);
 
@@ -314,17 +314,17 @@ namespace Evteria.RemoteOperator.Presenters
             Drawer.Draw(enth);
             //текст кнопки
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
             // The Esc text is drawn with colour pair 0 and 99 so it stands out against the yellow
             // button.
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 0, 99, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 0, 99, -1, false);
             Drawer.Draw(simText);
 
 
 
             var secDisplayIDStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayID;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayIDStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayIDStrID, out sData, out fontIndex, Plc);
 
             // The column header strip spans the full panel width, 38 px below the panel top, right
             // under the 38 px title bar.
@@ -345,46 +345,46 @@ namespace Evteria.RemoteOperator.Presenters
 
 
             //'sequence'
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
             // Each column caption uses the strip's vertical centring but has its own fixed X:
             // sequence at 12, time at 39, ack at 104 and details at 267. These line up with the
             // row fields drawn in drawSingleAlarmRecord.
             textPosition.X = (RemotePLC.DisplayWidth - 320) / 2 + 12;
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 103, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 103, -1, false);
             Drawer.Draw(simText);
 
 
             //'time on'
             var secDisplayTimeOnStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayTimeOnStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayTimeOnStrID, out sData, out fontIndex, Plc);
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
             textPosition.X = (RemotePLC.DisplayWidth - 320) / 2 + 39;
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 103, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 103, -1, false);
             Drawer.Draw(simText);
 
 
             //'ack'
             var secDisplayAckStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayAck;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayAckStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayAckStrID, out sData, out fontIndex, Plc);
 
             textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter,
-                sData, iSSfi);
+                sData, fontIndex);
             textPosition.X = (RemotePLC.DisplayWidth - 320) / 2 + 104;
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 103, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 103, -1, false);
             Drawer.Draw(simText);
 
 
             //'details'...
             var secDisplayDetailsStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayDetails;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayDetailsStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayDetailsStrID, out sData, out fontIndex, Plc);
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
             textPosition.X = (RemotePLC.DisplayWidth - 320) / 2 + 267;
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 103, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 103, -1, false);
             Drawer.Draw(simText);
 
 
@@ -392,14 +392,14 @@ namespace Evteria.RemoteOperator.Presenters
             var secDisplayAlarmNameStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayAlarmName;
 
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayAlarmNameStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayAlarmNameStrID, out sData, out fontIndex, Plc);
 
             // The alarm name caption is centred in its own 151 px box at x 130, which matches the
             // name field in each row.
             rect = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 130, (RemotePLC.DisplayHeight - 240) / 2 + 38, 151, 30);
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, 6, 103, -1, false);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, 6, 103, -1, false);
             Drawer.Draw(simText);
         }
 
@@ -412,7 +412,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// </summary>
         private void drawAlarmsListDisplayStaticElementsV2()
         {
-            int iSSfi = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
+            int fontIndex = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
             var sData = "";
             SimpleTextEntity simText;
 
@@ -491,98 +491,98 @@ namespace Evteria.RemoteOperator.Presenters
 
             var firstDisplayResetStrID = m_AlarmsDluStruct.tADS.iSSAlarmFirstDisplayReset;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(firstDisplayResetStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(firstDisplayResetStrID, out sData, out fontIndex, Plc);
             // As in the button strip, the reset caption always uses font 1 and ignores the
             // controller's index.
-            iSSfi = 1;
-            simText = new SimpleTextEntity(720, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, iSSfi, 6, 96);
+            fontIndex = 1;
+            simText = new SimpleTextEntity(720, RemotePLC.DisplayHeight - 30, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secActiveAlarmsStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecActiveAlarms;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secActiveAlarmsStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secActiveAlarmsStrID, out sData, out fontIndex, Plc);
 
             // Unlike the other captions, this one is drawn with foreground 255.
-            simText = new SimpleTextEntity(300, 15, sData, m_FontDrawer, iSSfi, 255, 96);
+            simText = new SimpleTextEntity(300, 15, sData, m_FontDrawer, fontIndex, 255, 96);
             Drawer.Draw(simText);
 
 
             var secEscStrID = m_AlarmsDluStruct.tADS.iSSEsc;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secEscStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secEscStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(720, 15, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(720, 15, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             ///панель информации
             var secDisplayIDStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayID;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayIDStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayIDStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(55, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(55, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayAlarmNameStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayAlarmName;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayAlarmNameStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayAlarmNameStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(180, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(180, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayTimeOnStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayTimeOn;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayTimeOnStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayTimeOnStrID, out sData, out fontIndex, Plc);
 
             // The column is only wide enough for the time, so " On" is taken out of the caption.
             // For example "Time On" becomes "Time". A caption without that exact text stays as it
             // is.
             sData = sData.Replace(" On", "");
 
-            simText = new SimpleTextEntity(330, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(330, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayDateStrID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayDate;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayDateStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayDateStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(400, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(400, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayActiveStrID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayActive;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayActiveStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayActiveStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(470, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(470, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayPriorityStrID = m_AlarmsDluStruct.tADS.iSSAlarmThirdDisplayPriority;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayPriorityStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayPriorityStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(540, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(540, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayDetailsStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayDetails;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayDetailsStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayDetailsStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(630, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(630, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
 
             var secDisplayAckStrID = m_AlarmsDluStruct.tADS.iSSAlarmSecDisplayAck;
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(secDisplayAckStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(secDisplayAckStrID, out sData, out fontIndex, Plc);
 
-            simText = new SimpleTextEntity(730, 60, sData, m_FontDrawer, iSSfi, 6, 96);
+            simText = new SimpleTextEntity(730, 60, sData, m_FontDrawer, fontIndex, 6, 96);
             Drawer.Draw(simText);
 
         }
@@ -593,7 +593,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// <param name="recordStart"> вертикальная координата, откуда начинается группа </param>
         private void drawSingleAlarmRecord(ref int recordStart, Utils.AlarmRecord groupRecord)
         {
-            int iSSfi = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
+            int fontIndex = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
             int rowHeight = 35;
             int innerRowHeight = 24;
             System.Drawing.Rectangle rect;
@@ -630,8 +630,8 @@ namespace Evteria.RemoteOperator.Presenters
             // The ID is left-padded to three digits, so 7 shows as "007". Longer IDs are not cut.
             sData = groupRecord.iID.ToString().PadLeft(3, '0');
             Rectangle textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter,
-                sData, iSSfi);
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
+                sData, fontIndex);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
             Drawer.Draw(simText);
 
 
@@ -652,8 +652,8 @@ namespace Evteria.RemoteOperator.Presenters
             // groupRecord.byTimeOn to hold at least 4 bytes, or Array.Copy throws.
             Array.Copy(groupRecord.byTimeOn, 0, byTimeOn, 0, byTimeOn.Length);
             sData = convertTimeByteArrayToString(byTimeOn, en_TimeFormat.HH_MM_SS);
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
             Drawer.Draw(simText);
 
 
@@ -687,9 +687,9 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 rect = new System.Drawing.Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 106, 5 + recordStart, 22, innerRowHeight + 1);
                 sData = "";
-                Utils.ReadStorageStringParamsFromPlc(alarmMessageId, out sData, out iSSfi, Plc);
-                textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
-                simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
+                Utils.ReadStorageStringParamsFromPlc(alarmMessageId, out sData, out fontIndex, Plc);
+                textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
+                simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
                 Drawer.Draw(simText);
             }
 
@@ -708,12 +708,12 @@ namespace Evteria.RemoteOperator.Presenters
             };
             Drawer.Draw(enth);
             sData = "";
-            Utils.ReadStorageStringParamsFromPlc(groupRecord.iStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(groupRecord.iStrID, out sData, out fontIndex, Plc);
 
-            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, iSSfi);
+            textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
             // The name is left-aligned 5 px inside its box. Only the vertical centring is kept.
             textPosition.X = rect.Left + 5;
-            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, iSSfi, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
+            simText = new SimpleTextEntity(textPosition.Left, textPosition.Top, sData, m_FontDrawer, fontIndex, groupRecord.byColorFore, groupRecord.byColorBack, -1, false);
             Drawer.Draw(simText);
 
 
@@ -757,7 +757,7 @@ namespace Evteria.RemoteOperator.Presenters
         /// </summary>
         private void drawSingleAlarmRecordV2(ref int recordStart, Utils.AlarmRecord groupRecord)
         {
-            int iSSfi = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
+            int fontIndex = 0; //не PLC стандарт, для совместимости со старыми DLU приборов когда во многих строках меняются стандарт и цвет шрифта
             int rowHeight = 32;
             string sData;
             byte[] byTimeOn = new byte[4];
@@ -807,7 +807,7 @@ namespace Evteria.RemoteOperator.Presenters
             }
 
             /// Поле имени тревоги 'alarm name'
-            Utils.ReadStorageStringParamsFromPlc(groupRecord.iStrID, out sData, out iSSfi, Plc);
+            Utils.ReadStorageStringParamsFromPlc(groupRecord.iStrID, out sData, out fontIndex, Plc);
             // Names are cut to 26 characters so they do not run into the time column at x 330.
             if (sData.Length >= 26)
                 sData = sData.Substring(0, 26);
@@ -836,10 +836,10 @@ namespace Evteria.RemoteOperator.Presenters
             }
             if (alarmMessageId != -1)
             {
-                Utils.ReadStorageStringParamsFromPlc(alarmMessageId, out sData, out iSSfi, Plc);
+                Utils.ReadStorageStringParamsFromPlc(alarmMessageId, out sData, out fontIndex, Plc);
                 // The priority text keeps the font index that the controller returned, unlike the
                 // other fields in this row.
-                simText = new SimpleTextEntity(550, recordStart, sData, m_FontDrawer, iSSfi, 6, 0, -1, true);
+                simText = new SimpleTextEntity(550, recordStart, sData, m_FontDrawer, fontIndex, 6, 0, -1, true);
                 Drawer.Draw(simText);
             }
 
