@@ -49,12 +49,12 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
         /// </summary>
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
-            int foreColor = objectTable[48];
-            int touchForeColor = objectTable[70];
-            int touchBackColor = objectTable[74];
+            int backColorIndex = objectTable[48];
+            int touchBackColorIndex = objectTable[70];
+            int touchTextColorIndex = objectTable[74];
             byte operandType = objectTable[54];
             Int64 tempValueLink;
-            int textPriority = -1;
+            int textColorIndex = -1;
 
             // DW operands are read as unsigned so values above int.MaxValue stay positive; all
             // other types keep the signed 32-bit reading.
@@ -123,9 +123,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 {
                     tempValuePointerLink = BitConverter.ToUInt16(objectData, (position));
                     // Only the low byte of the two-byte field is used as the text colour.
-                    textPriority = objectData[position];
+                    textColorIndex = objectData[position];
                     position = position + 2;
-                    foreColor = objectData[position];
+                    backColorIndex = objectData[position];
                     break;
                 }
                 ++i;
@@ -142,35 +142,35 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             switch (ActiveElementOperands)
             {
                 case en_ActiveElementOperands.Disable:
-                    foreColor = ParentPageEntity.DisableModeColorAsIndex;
-                    textPriority = ParentPageEntity.DisableModeTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.DisableModeColorAsIndex;
+                    textColorIndex = ParentPageEntity.DisableModeTextColorAsIndex;
 
                     break;
                 case en_ActiveElementOperands.Marking:
-                    foreColor = ParentPageEntity.MarkingViewColorAsIndex;
-                    textPriority = ParentPageEntity.MarkingViewTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.MarkingViewColorAsIndex;
+                    textColorIndex = ParentPageEntity.MarkingViewTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.Focus:
-                    foreColor = ParentPageEntity.FocusColorAsIndex;
-                    textPriority = ParentPageEntity.FocusTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.FocusColorAsIndex;
+                    textColorIndex = ParentPageEntity.FocusTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.TouchColor:
-                    foreColor = touchForeColor;
-                    textPriority = touchBackColor;
+                    backColorIndex = touchBackColorIndex;
+                    textColorIndex = touchTextColorIndex;
                     break;
                 case en_ActiveElementOperands.Hide:
                     DrawingUtils.DrawFlatRectangle(nWidth, nHeight, xPosition, yPosition, ParentPageEntity.BackColor, bitmap);
                     return;
             }
             if (appearance == DrawingUtils.en_RectAppearance.Gradient)
-                DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)foreColor, buttonState, bitmap);
+                DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)backColorIndex, buttonState, bitmap);
             else
                 DrawingUtils.DrawFlatRectangle(nWidth, nHeight,
                             xPosition,
                             yPosition,
-                            foreColor, bitmap);
+                            backColorIndex, bitmap);
 
-            int numericTextTextPriority = objectData[2];
+            int fontIndex = objectData[2];
             var useLink = objectData[10];
             var OperandStructType = objectData[11];
             var numberOfChars = objectData[66];
@@ -182,9 +182,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             string value = "";
             // -1 means no range and no state set a text colour, so the element's own text colour
             // is used.
-            if (textPriority == -1)
+            if (textColorIndex == -1)
             {
-                textPriority = objectData[4];
+                textColorIndex = objectData[4];
             }
 
             DrawingUtils.GetPositionFromDisplayAddress((int)BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
@@ -233,7 +233,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             int[] checkYPos;
                             string[] dummyText;
                             FontDrawer.en_TextAlignment dummyTextAlignment;
-                            Utils.GetStorageTextStructParameters(textStruct, ref numericTextTextPriority, ref dummyTextPriority, out checkXPos,
+                            Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref dummyTextPriority, out checkXPos,
                                 out checkYPos, out dummyText, out dummyTextAlignment, false, (int)tempValueLink, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
                             text = dummyText[0];
                             useText = true;
@@ -258,7 +258,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             int[] checkYPos;
                             string[] dummyText;
                             FontDrawer.en_TextAlignment dummyTextAlignment;
-                            Utils.GetStorageTextStructParameters(textStruct, ref numericTextTextPriority, ref dummyTextPriority, out checkXPos,
+                            Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref dummyTextPriority, out checkXPos,
                                 out checkYPos, out dummyText, out dummyTextAlignment, true, (int)temp2, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
                             text = dummyText[0];
                             useText = true;
@@ -438,7 +438,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                     value = text;
 
                 ParentPageEntity.FontDrawer.DrawText(nWidth, nHeight, value, bitmap,
-                    numericTextTextPriority, textPriority, foreColor, FontDrawer.en_TextAlignment.None, -1, false);
+                    fontIndex, textColorIndex, backColorIndex, FontDrawer.en_TextAlignment.None, -1, false);
                 return;
             }
             // Any attached text follows the number after one space.
@@ -446,7 +446,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 value = value + " " + text;
 
             ParentPageEntity.FontDrawer.DrawText(nWidth, nHeight, value, bitmap,
-                numericTextTextPriority, textPriority, foreColor, FontDrawer.en_TextAlignment.None, -1, false);
+                fontIndex, textColorIndex, backColorIndex, FontDrawer.en_TextAlignment.None, -1, false);
 
         }
     }

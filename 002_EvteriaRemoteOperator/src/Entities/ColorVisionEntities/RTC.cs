@@ -35,11 +35,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
-            int foreColor = objectTable[48];
-            int touchForeColor = objectTable[70];
-            int touchBackColor = objectTable[74];
+            int backColorIndex = objectTable[48];
+            int touchBackColorIndex = objectTable[70];
+            int touchTextColorIndex = objectTable[74];
             byte operandType = objectTable[54];
-            int textPriority = -1;
+            int textColorIndex = -1;
 
             switch ((Utils.en_OperandTypes)operandType)
             {
@@ -74,40 +74,40 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             switch (ActiveElementOperands)
             {
                 case en_ActiveElementOperands.Disable:
-                    foreColor = ParentPageEntity.DisableModeColorAsIndex;
-                    textPriority = ParentPageEntity.DisableModeTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.DisableModeColorAsIndex;
+                    textColorIndex = ParentPageEntity.DisableModeTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.Marking:
-                    foreColor = ParentPageEntity.MarkingViewColorAsIndex;
-                    textPriority = ParentPageEntity.MarkingViewTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.MarkingViewColorAsIndex;
+                    textColorIndex = ParentPageEntity.MarkingViewTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.Focus:
-                    foreColor = ParentPageEntity.FocusColorAsIndex;
-                    textPriority = ParentPageEntity.FocusTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.FocusColorAsIndex;
+                    textColorIndex = ParentPageEntity.FocusTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.TouchColor:
-                    foreColor = touchForeColor;
-                    textPriority = touchBackColor;
+                    backColorIndex = touchBackColorIndex;
+                    textColorIndex = touchTextColorIndex;
                     break;
                 case en_ActiveElementOperands.Hide:
                     DrawingUtils.DrawFlatRectangle(nWidth, nHeight, xPosition, yPosition, ParentPageEntity.BackColor, bitmap);
                     return;
             }
             if (appearance == DrawingUtils.en_RectAppearance.Gradient)
-                DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)foreColor, buttonState, bitmap);
+                DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)backColorIndex, buttonState, bitmap);
             else
                 DrawingUtils.DrawFlatRectangle(nWidth, nHeight,
                             xPosition,
                             yPosition,
-                            foreColor, bitmap);
+                            backColorIndex, bitmap);
 
-            var nTextPriority = objectData[2];
+            var fontIndex = objectData[2];
             var displayModeFormat = objectData[10];
             var text = string.Empty;
             string value = "";
-            if (textPriority == -1)
+            if (textColorIndex == -1)
             {
-                textPriority = objectData[4];
+                textColorIndex = objectData[4];
             }
 
             DrawingUtils.GetPositionFromDisplayAddress((int)BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
@@ -318,7 +318,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                     }
                 default: break;
             }
-            ParentPageEntity.FontDrawer.DrawText(nWidth, nHeight, text, bitmap, nTextPriority, textPriority, foreColor, FontDrawer.en_TextAlignment.None, -1, false);
+            ParentPageEntity.FontDrawer.DrawText(nWidth, nHeight, text, bitmap, fontIndex, textColorIndex, backColorIndex, FontDrawer.en_TextAlignment.None, -1, false);
         }
     }
 }

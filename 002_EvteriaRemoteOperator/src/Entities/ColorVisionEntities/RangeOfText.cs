@@ -25,9 +25,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
         }
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
-            int foreColor = objectTable[48];
-            int touchForeColor = objectTable[70];
-            int touchBackColor = objectTable[74];
+            int backColorIndex = objectTable[48];
+            int touchBackColorIndex = objectTable[70];
+            int touchTextColorIndex = objectTable[74];
             byte operandType = objectTable[54];
             bool hide = false;
             // Table byte 6 set hides the box and passes a hide flag to text drawing, while ranges
@@ -51,7 +51,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             }
 
             var x = BitConverter.ToInt16(objectTable, 16);
-            int textPriority = -1;
+            int textColorIndex = -1;
             int tempValueBackColor = objectTable[4];
             int xPosition = (int)BitConverter.ToUInt16(objectTable, 40);
             int yPosition = (int)BitConverter.ToUInt16(objectTable, 42);
@@ -61,7 +61,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             int nWidth, nHeight;
             DrawingUtils.GetPositionFromDisplayAddress(startAddress, out nWidth, out nHeight, ParentPageEntity.Width);
 
-            int numericTextTextPriority = 0;
+            int fontIndex = 0;
             // Object data holds the text type at offset 2, the range count at 4, and the range
             // entries from offset 6.
             DrawingUtils.en_TextType textType = (DrawingUtils.en_TextType)objectData[2];
@@ -133,7 +133,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 // The text struct holds 8 bytes, then a colour byte, then 3 bytes before the text
                 // parameters.
                 textStructOffset += 8;
-                foreColor = objectData[textStructOffset];
+                backColorIndex = objectData[textStructOffset];
                 textStructOffset += 4;
                 textStruct = new byte[objectData.Length - textStructOffset];
                 Array.Copy(objectData, textStructOffset, textStruct, 0, textStruct.Length);
@@ -142,19 +142,19 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                     case DrawingUtils.en_TextType.False:
                     case DrawingUtils.en_TextType.FixedText:
                         {
-                            Utils.GetTextStructParameters(textStruct, ref numericTextTextPriority, ref textPriority,
+                            Utils.GetTextStructParameters(textStruct, ref fontIndex, ref textColorIndex,
                                 out xPos, out yPos, out text, ParentPageEntity.Width);
                             break;
                         }
                     case DrawingUtils.en_TextType.StorageIdToTextDirect:
                         {
-                            Utils.GetStorageTextStructParameters(textStruct, ref numericTextTextPriority, ref textPriority,
+                            Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref textColorIndex,
                                 out xPos, out yPos, out text, out calcTextAlignment, false, (int)tempValueLink, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
                             break;
                         }
                     case DrawingUtils.en_TextType.StorageIdToTextIndirect:
                         {
-                            Utils.GetStorageTextStructParameters(textStruct, ref numericTextTextPriority, ref textPriority,
+                            Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref textColorIndex,
                                 out xPos, out yPos, out text, out calcTextAlignment, true, (int)tempValueLink, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
                             // For indirect storage text the drawing position comes from the
                             // display address at offset 6 of the struct, replacing the first
@@ -168,20 +168,20 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             switch (ActiveElementOperands)
             {
                 case en_ActiveElementOperands.Disable:
-                    foreColor = ParentPageEntity.DisableModeColorAsIndex;
-                    textPriority = ParentPageEntity.DisableModeTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.DisableModeColorAsIndex;
+                    textColorIndex = ParentPageEntity.DisableModeTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.Marking:
-                    foreColor = ParentPageEntity.MarkingViewColorAsIndex;
-                    textPriority = ParentPageEntity.MarkingViewTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.MarkingViewColorAsIndex;
+                    textColorIndex = ParentPageEntity.MarkingViewTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.Focus:
-                    foreColor = ParentPageEntity.FocusColorAsIndex;
-                    textPriority = ParentPageEntity.FocusTextColorAsIndex;
+                    backColorIndex = ParentPageEntity.FocusColorAsIndex;
+                    textColorIndex = ParentPageEntity.FocusTextColorAsIndex;
                     break;
                 case en_ActiveElementOperands.TouchColor:
-                    foreColor = touchForeColor;
-                    textPriority = touchBackColor;
+                    backColorIndex = touchBackColorIndex;
+                    textColorIndex = touchTextColorIndex;
                     break;
                 case en_ActiveElementOperands.Hide:
                     // When hide is already set the box is not cleared, because nothing was
@@ -193,10 +193,10 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             if (!hide)
             {
                 if (appearance == DrawingUtils.en_RectAppearance.Gradient)
-                    DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)foreColor, buttonState, bitmap);
+                    DrawingUtils.DrawRectangleWithGradientEdges(nWidth, nHeight, xPosition, yPosition, (DrawingUtils.en_GradientPivotColors)backColorIndex, buttonState, bitmap);
                 else
                     DrawingUtils.DrawFlatRectangle(nWidth, nHeight,
-                                xPosition, yPosition, foreColor, bitmap);
+                                xPosition, yPosition, backColorIndex, bitmap);
             }
             if (useText)
             {
@@ -208,7 +208,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             for (int i = 0; i < text.Length; i++)
                             {
                                 ParentPageEntity.FontDrawer.DrawText(xPos[i], yPos[i], text[i], bitmap,
-                                    numericTextTextPriority, textPriority, foreColor, FontDrawer.en_TextAlignment.None, -1, hide);
+                                    fontIndex, textColorIndex, backColorIndex, FontDrawer.en_TextAlignment.None, -1, hide);
                             }
                             break;
                         }
@@ -220,12 +220,12 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             if (plcOsVersion < 200200)
                             {
                                 ParentPageEntity.FontDrawer.DrawText(xPos[0], yPos[0], text[0], bitmap,
-                                    numericTextTextPriority, textPriority, foreColor, FontDrawer.en_TextAlignment.None, -1, hide);
+                                    fontIndex, textColorIndex, backColorIndex, FontDrawer.en_TextAlignment.None, -1, hide);
                             }
                             else
                             {
                                 ParentPageEntity.FontDrawer.DrawText(xPos[0], yPos[0], text[0], bitmap,
-                                    numericTextTextPriority, textPriority, foreColor, calcTextAlignment, -1, hide);
+                                    fontIndex, textColorIndex, backColorIndex, calcTextAlignment, -1, hide);
                             }
                             break;
                         }
