@@ -1070,34 +1070,34 @@ namespace Evteria.RemoteOperator
             }
             // For example, width 20 and height 16 give 3 bytes per row and 48 bytes in total.
             int shiftedImageSize = ((width + 7) / 8) * height;
-            int loopbreaker = 0;
-            int loopbreaker2;
+            int outputIndex = 0;
+            int sourceColumn;
 
             shiftedBytes = new byte[shiftedImageSize];
             for (int j = 0; j < (height + 7) / 8; j++)
             {
                 for (int i = 0; i <= 7; i++)
                 {
-                    for (loopbreaker2 = 0; loopbreaker2 < width; loopbreaker2++)
+                    for (sourceColumn = 0; sourceColumn < width; sourceColumn++)
                     {
                         // Every eight columns the output moves on to the next byte of the same
                         // row.
-                        if (loopbreaker2 % 8 == 0 && loopbreaker2 > 0)
+                        if (sourceColumn % 8 == 0 && sourceColumn > 0)
                         {
-                            loopbreaker++;
+                            outputIndex++;
                             // Both checks stop writing once the output is full, so a partial last
                             // band cannot index past the array.
-                            if (loopbreaker > shiftedImageSize - 1) break;
+                            if (outputIndex > shiftedImageSize - 1) break;
                         }
-                        if (Convert.ToByte(src[loopbreaker2 + j * width] & shiftByte[7 - i]) != 0)
+                        if (Convert.ToByte(src[sourceColumn + j * width] & shiftByte[7 - i]) != 0)
                         {
-                            shiftedBytes[loopbreaker] = Convert.ToByte(shiftedBytes[loopbreaker] | shiftByte[7 - (loopbreaker2 % 8)]);
+                            shiftedBytes[outputIndex] = Convert.ToByte(shiftedBytes[outputIndex] | shiftByte[7 - (sourceColumn % 8)]);
                         }
                     }
 
                     // Finishing a row moves the output to the start of the next row.
-                    loopbreaker++;
-                    if (loopbreaker > (shiftedImageSize - 1))
+                    outputIndex++;
+                    if (outputIndex > (shiftedImageSize - 1))
                     {
                         break;
                     }
@@ -1125,19 +1125,19 @@ namespace Evteria.RemoteOperator
             byte dataColumn;
             int shiftedByte;
             int totalCompensatedBytes;
-            byte[] dummyarray;
+            byte[] bandColumns;
             int dataOffset = 0;
 
             totalCompensatedBytes = shiftedByteWidth * height;
             returnBytes = new byte[totalCompensatedBytes];
-            dummyarray = new byte[width];
+            bandColumns = new byte[width];
             // Only whole bands of height / 8 are read. Rows of an incomplete last band stay zero.
             for (k = 1; k <= (height / 8); k++)
             {
-                Array.Copy(incomingBuffer, dataOffset, dummyarray, 0, width);
+                Array.Copy(incomingBuffer, dataOffset, bandColumns, 0, width);
                 for (x = 0; x <= width - 1; x++)
                 {
-                    dataColumn = dummyarray[x];
+                    dataColumn = bandColumns[x];
                     for (n = 0; n <= 7; n++)
                     {
                         ByteBits byteBits = new ByteBits(dataColumn);

@@ -338,7 +338,7 @@ namespace Evteria.RemoteOperator.Entities
         }
 
 
-        private ColorVisionEntity getColorVisionEntityByGuidAndBinarydataOLD(int hmiElementGuid,
+        private ColorVisionEntity getColorVisionEntityFromBinaryData(int hmiElementGuid,
             byte[] hmiElementBinData, int address, int length)
         {
             int hmiElementTypeId = hmiElementBinData[2];
@@ -603,7 +603,7 @@ namespace Evteria.RemoteOperator.Entities
             var data = Utils.GetDluDataByGuid(hmiElementGuid, this.Plc,
                 out int address, out int length);
 
-            return getColorVisionEntityByGuidAndBinarydataOLD(hmiElementGuid, data, address, length);
+            return getColorVisionEntityFromBinaryData(hmiElementGuid, data, address, length);
         }
 
 

@@ -39,11 +39,11 @@ namespace Evteria.RemoteOperator.Presenters
                 this.firstTimeRun();
             }
 
-            string raD90; // M90 Display
+            string m90DisplayText; // M90 Display
 
-            raD90 = this.readM90Display();
+            m90DisplayText = this.readM90Display();
 
-            string[] pcTextLines= this.createPcText(m_HmiLanguage, raD90); // Convert text to PC Text - First item is the Display Text, Second item is PC text escape sequence.
+            string[] pcTextLines= this.createPcText(m_HmiLanguage, m90DisplayText); // Convert text to PC Text - First item is the Display Text, Second item is PC text escape sequence.
             string pcText = pcTextLines[0];
 
             string displayText = "";

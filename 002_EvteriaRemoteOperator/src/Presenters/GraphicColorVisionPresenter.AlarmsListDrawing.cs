@@ -229,7 +229,7 @@ namespace Evteria.RemoteOperator.Presenters
              * Заголовок
              * */
             //панель 'кнопки'
-            GradientRectangleEntity enth = new GradientRectangleEntity()
+            GradientRectangleEntity gradientRect = new GradientRectangleEntity()
             {
                 Left = (RemotePLC.DisplayWidth - 320) / 2,
                 Top = (RemotePLC.DisplayHeight - 240) / 2,
@@ -238,7 +238,7 @@ namespace Evteria.RemoteOperator.Presenters
                 GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinButton,
                 ButtonState = DrawingUtils.en_ButtonState.Unpressed
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
 
 
             Rectangle rect;
@@ -261,7 +261,7 @@ namespace Evteria.RemoteOperator.Presenters
 
 
             //панель вспомогательной информации
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = (RemotePLC.DisplayWidth - 320) / 2 + 80,
                 Top = (RemotePLC.DisplayHeight - 240) / 2 + 4,
@@ -270,7 +270,7 @@ namespace Evteria.RemoteOperator.Presenters
                 GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame,
                 ButtonState = DrawingUtils.en_ButtonState.Pressed
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
 
             rect = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 120, (RemotePLC.DisplayHeight - 240) / 2 + 4, 130, 30);
 
@@ -302,7 +302,7 @@ namespace Evteria.RemoteOperator.Presenters
             rect = new Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 254, (RemotePLC.DisplayHeight - 240) / 2 + 4, 62, 30);
 
             //кнопка
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = rect.Left,
                 Top = rect.Top,
@@ -311,7 +311,7 @@ namespace Evteria.RemoteOperator.Presenters
                 GradientPivotColors = DrawingUtils.en_GradientPivotColors.Yellow,
                 ButtonState = DrawingUtils.en_ButtonState.Unpressed
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
             //текст кнопки
 
             textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter, sData, fontIndex);
@@ -332,7 +332,7 @@ namespace Evteria.RemoteOperator.Presenters
 
 
             //панель секундарного информационного заголовка
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = rect.Left,
                 Top = rect.Top,
@@ -341,7 +341,7 @@ namespace Evteria.RemoteOperator.Presenters
                 GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame,
                 ButtonState = DrawingUtils.en_ButtonState.Unpressed
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
 
 
             //'sequence'
@@ -600,11 +600,11 @@ namespace Evteria.RemoteOperator.Presenters
             string sData;
             byte[] byTimeOn = new byte[4];
             SimpleTextEntity simText;
-            GradientRectangleEntity enth;
+            GradientRectangleEntity gradientRect;
             int alarmMessageId = 0;
 
             /// Весь фон под строку
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = (RemotePLC.DisplayWidth - 320) / 2,
                 Top = recordStart,
@@ -613,11 +613,11 @@ namespace Evteria.RemoteOperator.Presenters
                 ButtonState = DrawingUtils.en_ButtonState.Unpressed,
                 GradientPivotColors = DrawingUtils.en_GradientPivotColors.SkinFrame
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
 
             /// Поле order
             rect = new System.Drawing.Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 5, 5 + recordStart, 36, innerRowHeight + 1);
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = rect.Left,
                 Top = rect.Top,
@@ -626,7 +626,7 @@ namespace Evteria.RemoteOperator.Presenters
                 ButtonState = DrawingUtils.en_ButtonState.Pressed,
                 GradientPivotColors = (DrawingUtils.en_GradientPivotColors)groupRecord.byColorBack
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
             // The ID is left-padded to three digits, so 7 shows as "007". Longer IDs are not cut.
             sData = groupRecord.iID.ToString().PadLeft(3, '0');
             Rectangle textPosition = m_FontDrawer.CalculateTextPosition(rect, FontDrawer.en_TextAlignment.MiddleCenter,
@@ -638,7 +638,7 @@ namespace Evteria.RemoteOperator.Presenters
 
             /// Поле 'time on'
             rect = new System.Drawing.Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 43, 5 + recordStart, 60, innerRowHeight + 1);
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = rect.Left,
                 Top = rect.Top,
@@ -647,7 +647,7 @@ namespace Evteria.RemoteOperator.Presenters
                 ButtonState = DrawingUtils.en_ButtonState.Pressed,
                 GradientPivotColors = (DrawingUtils.en_GradientPivotColors)groupRecord.byColorBack
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
             // Only the first four bytes, the time part, are copied. This needs
             // groupRecord.byTimeOn to hold at least 4 bytes, or Array.Copy throws.
             Array.Copy(groupRecord.byTimeOn, 0, byTimeOn, 0, byTimeOn.Length);
@@ -659,7 +659,7 @@ namespace Evteria.RemoteOperator.Presenters
 
 
             /// Поле ack
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = (RemotePLC.DisplayWidth - 320) / 2 + 105,
                 Top = 5 + recordStart,
@@ -668,7 +668,7 @@ namespace Evteria.RemoteOperator.Presenters
                 ButtonState = DrawingUtils.en_ButtonState.Pressed,
                 GradientPivotColors = (DrawingUtils.en_GradientPivotColors)groupRecord.byColorBack
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
             // Ack status 1 shows the yes string and 2 shows the no string. Any other value leaves
             // the ack box empty.
             switch (groupRecord.byAckStatus)
@@ -697,7 +697,7 @@ namespace Evteria.RemoteOperator.Presenters
 
             /// Поле alarm name
             rect = new System.Drawing.Rectangle((RemotePLC.DisplayWidth - 320) / 2 + 130, 5 + recordStart, 149, innerRowHeight + 1);
-            enth = new GradientRectangleEntity()
+            gradientRect = new GradientRectangleEntity()
             {
                 Left = rect.Left,
                 Top = rect.Top,
@@ -706,7 +706,7 @@ namespace Evteria.RemoteOperator.Presenters
                 ButtonState = DrawingUtils.en_ButtonState.Pressed,
                 GradientPivotColors = (DrawingUtils.en_GradientPivotColors)groupRecord.byColorBack
             };
-            Drawer.Draw(enth);
+            Drawer.Draw(gradientRect);
             sData = "";
             Utils.ReadStorageStringParamsFromPlc(groupRecord.iStrID, out sData, out fontIndex, Plc);
 

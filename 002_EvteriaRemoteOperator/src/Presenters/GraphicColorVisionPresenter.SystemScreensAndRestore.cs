@@ -28,10 +28,10 @@ namespace Evteria.RemoteOperator.Presenters
             int textVarLen;
             int kbdLinesCount;
             int displayLinesCount;
-            int firstTextboxCharX;
+            int titleWidth;
             int currentKeyboardFontType;
             int keysOffset;
-            int intn;
+            int titleLeft;
             int offset;
             int touchpanelX, touchpanelY;
             int touchWidth, touchHeight;
@@ -190,15 +190,15 @@ namespace Evteria.RemoteOperator.Presenters
                 keyboardTitle = FontDrawer.GetStringFromBytes(textVarName);
             }
 
-            firstTextboxCharX = m_FontDrawer.CalculateLineLength(keyboardTitle, textVarNameFontIndex);
-            intn = ((int)RemotePLC.DisplayWidth - firstTextboxCharX) / 2;
-            if (intn < 10)
+            titleWidth = m_FontDrawer.CalculateLineLength(keyboardTitle, textVarNameFontIndex);
+            titleLeft = ((int)RemotePLC.DisplayWidth - titleWidth) / 2;
+            if (titleLeft < 10)
             {
-                intn = 10;
+                titleLeft = 10;
             }
 
             //Draw data name text
-            SimpleTextEntity dataNameTxt = new SimpleTextEntity(intn, (int)RemotePLC.KeyboardVarNameTop, keyboardTitle,
+            SimpleTextEntity dataNameTxt = new SimpleTextEntity(titleLeft, (int)RemotePLC.KeyboardVarNameTop, keyboardTitle,
                 m_FontDrawer,
                 (int)textVarNameFontIndex, 6, 58, -1, false);
             Drawer.Draw(dataNameTxt);

@@ -21,24 +21,24 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             // object table
             byte[] objectTable = new byte[90];
             // object data
-            byte[] objectDate = new byte[HmiElementBinaryData.Length - 90];
+            byte[] objectData = new byte[HmiElementBinaryData.Length - 90];
 
             Array.Copy(HmiElementBinaryData, 0, objectTable, 0, objectTable.Length);
-            Array.Copy(HmiElementBinaryData, 90, objectDate, 0, objectDate.Length);
+            Array.Copy(HmiElementBinaryData, 90, objectData, 0, objectData.Length);
 
-            // Object type 41 carries an extra string of objectDate[3] bytes; it is cut out so the
+            // Object type 41 carries an extra string of objectData[3] bytes; it is cut out so the
             // remaining fields line up with the ordinary layout, keeping two leading bytes so
             // offset 2 onward stays at the same positions.
             if (objectTable[2] == 41)
             {
-                int coutStr = objectDate[3];
-                // Example: data length 40 with coutStr 10 gives 40 - 4 - 10 = 26 bytes, filled
+                int extraStringLength = objectData[3];
+                // Example: data length 40 with extraStringLength 10 gives 40 - 4 - 10 = 26 bytes, filled
                 // from offset 16 into positions 2..25; the first two bytes stay zero.
-                byte[] specilDate = new byte[objectDate.Length - 2 - 2 - coutStr];
-                Array.Copy(objectDate, 6 + coutStr, specilDate, 2, (specilDate.Length - 2));
-                objectDate = specilDate;
+                byte[] trimmedData = new byte[objectData.Length - 2 - 2 - extraStringLength];
+                Array.Copy(objectData, 6 + extraStringLength, trimmedData, 2, (trimmedData.Length - 2));
+                objectData = trimmedData;
             }
-            redraw(objectTable, objectDate, p_Bitmap);
+            redraw(objectTable, objectData, p_Bitmap);
         }
 
         #region Redraw

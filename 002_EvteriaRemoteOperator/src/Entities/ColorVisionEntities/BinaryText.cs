@@ -14,12 +14,12 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
         public override void Draw(System.Drawing.Bitmap bitmap)
         {
             byte[] objectTable = new byte[90];
-            byte[] objectDate = new byte[HmiElementBinaryData.Length - 90];
+            byte[] objectData = new byte[HmiElementBinaryData.Length - 90];
 
             Array.Copy(HmiElementBinaryData, 0, objectTable, 0, objectTable.Length);
-            Array.Copy(HmiElementBinaryData, 90, objectDate, 0, objectDate.Length);
+            Array.Copy(HmiElementBinaryData, 90, objectData, 0, objectData.Length);
 
-            redraw(objectTable, objectDate, bitmap);
+            redraw(objectTable, objectData, bitmap);
         }
 
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)

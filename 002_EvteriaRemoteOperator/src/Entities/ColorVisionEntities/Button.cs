@@ -13,15 +13,15 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
         public override void Draw(System.Drawing.Bitmap bitmap)
         {
             byte[] objectTable = new byte[90];
-            byte[] objectDate = new byte[HmiElementBinaryData.Length - 90];
+            byte[] objectData = new byte[HmiElementBinaryData.Length - 90];
 
             Array.Copy(HmiElementBinaryData, 0, objectTable, 0, objectTable.Length);
-            Array.Copy(HmiElementBinaryData, 90, objectDate, 0, objectDate.Length);
+            Array.Copy(HmiElementBinaryData, 90, objectData, 0, objectData.Length);
 
-            redraw(objectTable, objectDate, bitmap);
+            redraw(objectTable, objectData, bitmap);
         }
 
-        private void redraw(byte[] objectTable, byte[] objectDate, Bitmap bitmap)
+        private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
             #region Comeon data
             int background = objectTable[48];
@@ -81,9 +81,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
             // Text type is at data byte 18 and the text structure starts at byte 20, after the
             // image flag and 14-byte image reference.
-            DrawingUtils.en_TextType textType = (DrawingUtils.en_TextType)objectDate[18];
-            byte[] tmpGlobalStringPtr = new byte[objectDate.Length - 20];
-            Array.Copy(objectDate, 20, tmpGlobalStringPtr, 0, tmpGlobalStringPtr.Length);
+            DrawingUtils.en_TextType textType = (DrawingUtils.en_TextType)objectData[18];
+            byte[] tmpGlobalStringPtr = new byte[objectData.Length - 20];
+            Array.Copy(objectData, 20, tmpGlobalStringPtr, 0, tmpGlobalStringPtr.Length);
             int[] leftPosArr = null;
             int[] topPosArr = null;
             string[] txtArr = null;
@@ -177,11 +177,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             bool _IncludeImage = false;
          
             // Data byte 2 set to 1 includes the image reference stored at bytes 4..17.
-            if (objectDate[2] == 0x01)
+            if (objectData[2] == 0x01)
             {
                 _IncludeImage = true;
                 ImageAsByte = new byte[14];
-                Array.Copy(objectDate, 4, ImageAsByte, 0, ImageAsByte.Length);
+                Array.Copy(objectData, 4, ImageAsByte, 0, ImageAsByte.Length);
                 // The image fits inside a gradient frame's 4-pixel borders, so it gets 8 pixels
                 // less in each dimension.
                 if (rectApp == DrawingUtils.en_RectAppearance.Gradient)

@@ -231,11 +231,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             Array.Copy(objectData, 70, textStruct, 0, size);
                             int[] checkXPos;
                             int[] checkYPos;
-                            string[] dummyText;
+                            string[] textLines;
                             FontDrawer.en_TextAlignment dummyTextAlignment;
                             Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref dummyTextPriority, out checkXPos,
-                                out checkYPos, out dummyText, out dummyTextAlignment, false, (int)tempValueLink, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
-                            text = dummyText[0];
+                                out checkYPos, out textLines, out dummyTextAlignment, false, (int)tempValueLink, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
+                            text = textLines[0];
                             useText = true;
                             break;
                         }
@@ -256,11 +256,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             Array.Copy(objectData, 78, textStruct, 0, size);
                             int[] checkXPos;
                             int[] checkYPos;
-                            string[] dummyText;
+                            string[] textLines;
                             FontDrawer.en_TextAlignment dummyTextAlignment;
                             Utils.GetStorageTextStructParameters(textStruct, ref fontIndex, ref dummyTextPriority, out checkXPos,
-                                out checkYPos, out dummyText, out dummyTextAlignment, true, (int)temp2, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
-                            text = dummyText[0];
+                                out checkYPos, out textLines, out dummyTextAlignment, true, (int)temp2, ParentPageEntity.Width, plcOsVersion, ParentPageEntity.Plc);
+                            text = textLines[0];
                             useText = true;
                             break;
                         }
@@ -268,9 +268,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                         {
                             byte[] textStruct = new byte[n];
                             Array.Copy(objectData, 67, textStruct, 0, n);
-                            string[] dummyText;
+                            string[] textLines;
 
-                            dummyText = new string[1];
+                            textLines = new string[1];
                             text = Utils.GetTextFromByteArray(textStruct);
                             useText = false;
                             break;

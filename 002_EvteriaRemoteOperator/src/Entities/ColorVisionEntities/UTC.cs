@@ -24,13 +24,13 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             //these types have a special label inside the rectangle.
             if (objectTable[2] == 28)
             {
-                int rep1 = objectData[3];
+                int labelLength = objectData[3];
 
-                // For type 28 the label block of rep1 bytes is skipped, and the rest is shifted so
+                // For type 28 the label block of labelLength bytes is skipped, and the rest is shifted so
                 // it starts at offset 2, keeping the field offsets that redraw reads the same for
                 // both layouts.
-                byte[] aux = new byte[objectData.Length - 12 - 2 - rep1];
-                Array.Copy(objectData, 16 + rep1, aux, 2, aux.Length - 2);
+                byte[] aux = new byte[objectData.Length - 12 - 2 - labelLength];
+                Array.Copy(objectData, 16 + labelLength, aux, 2, aux.Length - 2);
 
                 objectData = aux;
             }
@@ -147,9 +147,9 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             DateTime RefDt = new DateTime(1900, 1, 1);
             while (dt > 0)
             {
-                int giulp = (int)Math.Min(int.MaxValue, dt);
-                dt -= giulp;
-                RefDt += new TimeSpan(0, 0, giulp);
+                int chunkSeconds = (int)Math.Min(int.MaxValue, dt);
+                dt -= chunkSeconds;
+                RefDt += new TimeSpan(0, 0, chunkSeconds);
             }
             // Two-digit year, e.g. 2024 becomes "24".
             string year = RefDt.Year.ToString().PadLeft(4, '0').Substring(2, 2);
