@@ -44,8 +44,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -81,19 +81,19 @@ namespace Evteria.RemoteOperator.Presenters
             keyOffset = (int)cmdRetVal[offset];
             offset++;
 
-            if (m_KeyboardsDlu == null || (int)m_KeyboardsDlu.Length < 4 + 4 * (int)kbdLinesCount + 8)
+            if (m_KeyboardsDlu == null || m_KeyboardsDlu.Length < 4 + 4 * kbdLinesCount + 8)
             {
                 return;
             }
             currentKeyboardFontType = m_KeyboardsDlu[8];
 
-            keysOffset = BitConverter.ToInt32(m_KeyboardsDlu, 4 + 4 * (int)kbdLinesCount);
+            keysOffset = BitConverter.ToInt32(m_KeyboardsDlu, 4 + 4 * kbdLinesCount);
             displayLinesCount = (int)(m_KeyboardsDlu[keysOffset + 2]);
             keysOffset += 2 + (8 + displayLinesCount * 10) * keyMap;
 
             var touchpanel = new byte[14];
             Array.Copy(m_KeyboardsDlu, keysOffset + 4, touchpanel, 10, 4);
-            var fullImage = new Bitmap(Convert.ToInt32((float)RemotePLC.DisplayWidth), Convert.ToInt32((float)RemotePLC.DisplayHeight));
+            var fullImage = new Bitmap(RemotePLC.DisplayWidth, RemotePLC.DisplayHeight);
             // checking cacheFile and DLU associate keyboard image item
             int nextItemIndex, nextItemOffset, hash, serialNum;
             byte[] bytes;
@@ -109,7 +109,7 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 //Draw pressed key
                 DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(m_KeyboardsDlu, keysOffset + 8 + keyOffset * 10),
-                    out touchpanelX, out touchpanelY, (int)RemotePLC.DisplayWidth);
+                    out touchpanelX, out touchpanelY, RemotePLC.DisplayWidth);
 
                 touchWidth = BitConverter.ToUInt16(m_KeyboardsDlu, keysOffset + 8 + keyOffset * 10 + 4);
                 touchHeight = BitConverter.ToUInt16(m_KeyboardsDlu, keysOffset + 8 + keyOffset * 10 + 6);
@@ -147,8 +147,8 @@ namespace Evteria.RemoteOperator.Presenters
             };
             if (RemotePLC.KeyboardSize != null)
             {
-                LCDimage.Left = ((int)RemotePLC.DisplayWidth - RemotePLC.KeyboardSize.Value.Width) / 2;
-                LCDimage.Top = ((int)RemotePLC.DisplayHeight - RemotePLC.KeyboardSize.Value.Height) / 2;
+                LCDimage.Left = (RemotePLC.DisplayWidth - RemotePLC.KeyboardSize.Value.Width) / 2;
+                LCDimage.Top = (RemotePLC.DisplayHeight - RemotePLC.KeyboardSize.Value.Height) / 2;
             }
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -158,14 +158,14 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 if (DateTime.Now.Millisecond >= 500)
                 {
-                    SimpleTextEntity txtEntity = new SimpleTextEntity((int)RemotePLC.KeyboardTexboxLeft, (int)RemotePLC.KeyboardTexboxTop, textVariableValue,
+                    SimpleTextEntity txtEntity = new SimpleTextEntity(RemotePLC.KeyboardTexboxLeft, RemotePLC.KeyboardTexboxTop, textVariableValue,
                         m_FontDrawer,
                         currentKeyboardFontType, 7, 6, -1, false);
                     Drawer.Draw(txtEntity);
                 }
                 else
                 {
-                    SimpleTextEntity txtEntity = new SimpleTextEntity((int)RemotePLC.KeyboardTexboxLeft, (int)RemotePLC.KeyboardTexboxTop, textVariableValue,
+                    SimpleTextEntity txtEntity = new SimpleTextEntity(RemotePLC.KeyboardTexboxLeft, RemotePLC.KeyboardTexboxTop, textVariableValue,
                         m_FontDrawer,
                         currentKeyboardFontType, 7, 6, textboxCursorPos, false);
                     Drawer.Draw(txtEntity);
@@ -173,7 +173,7 @@ namespace Evteria.RemoteOperator.Presenters
             }
             else
             {
-                SimpleTextEntity txtEntity = new SimpleTextEntity((int)RemotePLC.KeyboardTexboxLeft, (int)RemotePLC.KeyboardTexboxTop, textVariableValue,
+                SimpleTextEntity txtEntity = new SimpleTextEntity(RemotePLC.KeyboardTexboxLeft, RemotePLC.KeyboardTexboxTop, textVariableValue,
                     m_FontDrawer,
                     currentKeyboardFontType, 6, 7, textboxCursorPos, false);
                 Drawer.Draw(txtEntity);
@@ -191,16 +191,16 @@ namespace Evteria.RemoteOperator.Presenters
             }
 
             titleWidth = m_FontDrawer.CalculateLineLength(keyboardTitle, textVarNameFontIndex);
-            titleLeft = ((int)RemotePLC.DisplayWidth - titleWidth) / 2;
+            titleLeft = (RemotePLC.DisplayWidth - titleWidth) / 2;
             if (titleLeft < 10)
             {
                 titleLeft = 10;
             }
 
             //Draw data name text
-            SimpleTextEntity dataNameTxt = new SimpleTextEntity(titleLeft, (int)RemotePLC.KeyboardVarNameTop, keyboardTitle,
+            SimpleTextEntity dataNameTxt = new SimpleTextEntity(titleLeft, RemotePLC.KeyboardVarNameTop, keyboardTitle,
                 m_FontDrawer,
-                (int)textVarNameFontIndex, 6, 58, -1, false);
+                textVarNameFontIndex, 6, 58, -1, false);
             Drawer.Draw(dataNameTxt);
         }
         private void handleDosScreen()
@@ -242,14 +242,14 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
 
             // Draw Text
-            SimpleTextEntity txtEntity = new SimpleTextEntity(((int)RemotePLC.DisplayWidth - 320) / 2, ((int)RemotePLC.DisplayHeight - 240) / 2, str, m_FontDrawer,
+            SimpleTextEntity txtEntity = new SimpleTextEntity((RemotePLC.DisplayWidth - 320) / 2, (RemotePLC.DisplayHeight - 240) / 2, str, m_FontDrawer,
                 255, 6, 7, -1, false);
 
             Drawer.Draw(txtEntity);
@@ -261,8 +261,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -272,8 +272,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.INFO_MODE,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -285,8 +285,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -296,8 +296,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.SYSTEM_MODE,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -309,8 +309,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -320,8 +320,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.CALIBRATION,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -333,8 +333,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -344,8 +344,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.KP_CW,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -357,8 +357,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -368,8 +368,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.KP_CD,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -381,8 +381,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -392,8 +392,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.KP_CM,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();
@@ -405,8 +405,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 Left = 0,
                 Top = 0,
-                Width = (int)RemotePLC.DisplayWidth,
-                Height = (int)RemotePLC.DisplayHeight,
+                Width = RemotePLC.DisplayWidth,
+                Height = RemotePLC.DisplayHeight,
                 FlatColorIndex = 7,
             };
             Drawer.Draw(flatRect);
@@ -415,8 +415,8 @@ namespace Evteria.RemoteOperator.Presenters
             {
                 ImageBitmap = RemoteAccessResource.SD_BROWSE,
                 ImageType = ImageEntity.en_ImageType.TrueImageBitmap,
-                Left = ((int)RemotePLC.DisplayWidth - 320) / 2,
-                Top = ((int)RemotePLC.DisplayHeight - 240) / 2
+                Left = (RemotePLC.DisplayWidth - 320) / 2,
+                Top = (RemotePLC.DisplayHeight - 240) / 2
             };
             Drawer.Draw(LCDimage);
             LCDimage.Dispose();

@@ -686,7 +686,7 @@ namespace Evteria.RemoteOperator.Presenters
                         {
                             m_TrendsData[index].StopRunOperandExists = true;
                         }
-                        m_TrendsData[index].SamplingInterval = (Int32)BitConverter.ToInt32(m_TrendsDlu, trendOffset);
+                        m_TrendsData[index].SamplingInterval = BitConverter.ToInt32(m_TrendsDlu, trendOffset);
                         int numOfCurves = m_TrendsDlu[trendOffset + 14];
                         m_TrendsData[index].BufferAddresses = new int[numOfCurves];
                         for (int i = 0; i < numOfCurves; i++)

@@ -70,7 +70,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case Utils.en_OperandTypes.FastDW:
                 // Double-word types are read unsigned so values above int.MaxValue stay positive
                 // in the long.
-                linkOperandValue = (uint)BitConverter.ToUInt32(objectTable, 58);
+                linkOperandValue = BitConverter.ToUInt32(objectTable, 58);
                 break;
                 default:
                 linkOperandValue = BitConverter.ToInt32(objectTable, 58);

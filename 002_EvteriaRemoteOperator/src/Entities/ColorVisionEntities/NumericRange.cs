@@ -63,10 +63,10 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case Utils.en_OperandTypes.DW:
                 case Utils.en_OperandTypes.SystemDW:
                 case Utils.en_OperandTypes.FastDW:
-                    tempValueLink = (uint)BitConverter.ToUInt32(objectTable, 58);
+                    tempValueLink = BitConverter.ToUInt32(objectTable, 58);
                     break;
                 default:
-                    tempValueLink = (int)BitConverter.ToInt32(objectTable, 58);
+                    tempValueLink = BitConverter.ToInt32(objectTable, 58);
                     break;
             }
 
@@ -77,7 +77,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             int nOfRanges;
             int xPosition = (int)BitConverter.ToUInt16(objectTable, 40);
             int yPosition = (int)BitConverter.ToUInt16(objectTable, 42);
-            int startAddress = (int)BitConverter.ToInt32(objectTable, 44);
+            int startAddress = BitConverter.ToInt32(objectTable, 44);
             var appearance = (DrawingUtils.en_RectAppearance)objectTable[50];
             var buttonState = (DrawingUtils.en_ButtonState)objectTable[51];
             int position;
@@ -187,7 +187,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 textColorIndex = objectData[4];
             }
 
-            DrawingUtils.GetPositionFromDisplayAddress((int)BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
+            DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
             Int64 Min = 0;
             Int64 Max = 0;
             Int64 newMin = 0;

@@ -59,7 +59,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             int tempValueBackColor = objectTable[4];
             int xPosition = (int)BitConverter.ToUInt16(objectTable, 40);
             int yPosition = (int)BitConverter.ToUInt16(objectTable, 42);
-            int startAddress = (int)BitConverter.ToInt32(objectTable, 44);
+            int startAddress = BitConverter.ToInt32(objectTable, 44);
             var appearance = (DrawingUtils.en_RectAppearance)objectTable[50];
             var buttonState = (DrawingUtils.en_ButtonState)objectTable[51];
 
@@ -110,7 +110,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 textColorIndex = objectData[4];
             }
 
-            DrawingUtils.GetPositionFromDisplayAddress((int)BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
+            DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(objectData, 6), out nWidth, out nHeight, ParentPageEntity.Width);
             int hour;
             string minute;
             string second;

@@ -43,10 +43,10 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 case Utils.en_OperandTypes.DW:
                 case Utils.en_OperandTypes.SystemDW:
                 case Utils.en_OperandTypes.FastDW:
-                    tempValueLink = (uint)BitConverter.ToUInt32(objectTable, 58);
+                    tempValueLink = BitConverter.ToUInt32(objectTable, 58);
                     break;
                 default:
-                    tempValueLink = (int)BitConverter.ToInt32(objectTable, 58);
+                    tempValueLink = BitConverter.ToInt32(objectTable, 58);
                     break;
             }
 
@@ -55,7 +55,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             int tempValueBackColor = objectTable[4];
             int xPosition = (int)BitConverter.ToUInt16(objectTable, 40);
             int yPosition = (int)BitConverter.ToUInt16(objectTable, 42);
-            int startAddress = (int)BitConverter.ToInt32(objectTable, 44);
+            int startAddress = BitConverter.ToInt32(objectTable, 44);
             var appearance = (DrawingUtils.en_RectAppearance)objectTable[50];
             var buttonState = (DrawingUtils.en_ButtonState)objectTable[51];
             int nWidth, nHeight;
@@ -159,7 +159,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                             // For indirect storage text the drawing position comes from the
                             // display address at offset 6 of the struct, replacing the first
                             // returned position.
-                            DrawingUtils.GetPositionFromDisplayAddress((int)BitConverter.ToInt32(textStruct, 6), out xPos[0], out yPos[0], ParentPageEntity.Width);
+                            DrawingUtils.GetPositionFromDisplayAddress(BitConverter.ToInt32(textStruct, 6), out xPos[0], out yPos[0], ParentPageEntity.Width);
                             break;
                         }
                 }
