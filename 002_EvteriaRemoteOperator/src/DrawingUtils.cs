@@ -1118,7 +1118,6 @@ namespace Evteria.RemoteOperator
             int x, k, n;
 
             int shiftedByteWidth = (width + 7) / 8;
-            int shiftedByteHeight = (height + 7) / 8;
 
             k = 1;
 

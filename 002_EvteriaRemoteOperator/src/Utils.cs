@@ -901,8 +901,6 @@ namespace Evteria.RemoteOperator
             List<byte> imageBuffer = new List<byte>();
 
             int i = 0;
-            int num = 0;
-            int offsetLength = 0;
 
             while (i < src.Length)
             {
@@ -910,22 +908,18 @@ namespace Evteria.RemoteOperator
                 if (segmentLength > 128)
                 {
                     segmentLength -= 128;
-                    offsetLength += segmentLength;
                     for (int j = 1; j <= segmentLength; j++)
                     {
                         imageBuffer.Add(src[i++]);
-                    num ++;
                     }
                 }
                 else
                 {
-                    offsetLength += segmentLength;
                     //read one byte and repeate
                     int readByte = src[i++];
                     for (int j = 1; j <= segmentLength; j++)
                     {
                         imageBuffer.Add((byte)readByte);
-                        num++;
                     }
                 }
             }
@@ -941,8 +935,6 @@ namespace Evteria.RemoteOperator
             List<short> imageBuffer = new List<short>();
 
             int i = 0;
-            int num = 0;
-            int offsetLength = 0;
 
             while (i < src.Length)
             {
@@ -951,18 +943,15 @@ namespace Evteria.RemoteOperator
                 if (segmentLength > 32768)
                 {
                     segmentLength -= 32768;
-                    offsetLength += segmentLength;
                     for (int j = 1; j <= segmentLength; j++)
                     {
                         var b = BitConverter.ToInt16(src, i);
                         imageBuffer.Add(b);
                         i += 2;
-                        num++;
                     }
                 }
                 else
                 {
-                    offsetLength += segmentLength;
                     //read one byte and repeate
                     int readByte = BitConverter.ToInt16(src, i);
                     i += 2;
@@ -970,7 +959,6 @@ namespace Evteria.RemoteOperator
                     for (int j = 1; j <= segmentLength; j++)
                     {
                         imageBuffer.Add((short)readByte);
-                        num++;
                     }
                 }
             }

@@ -174,8 +174,6 @@ namespace Evteria.RemoteOperator.Presenters
 
         private SizeF getStringSize(string text, Font font, Graphics g)
         {
-            // This point is used to start measureing the text. Left top corner.
-            Point point = new Point(0, 0);
             //We want to measure only the letter surface. There fore we use NoPadding flags for text measuring. Default flag would have added padding space which we don't need.
             TextFormatFlags flags = TextFormatFlags.NoPadding;
             // Selecting very large space to bound part of the text to such space. BUt since this is a very large space it won't really bound anything and will just return an appropriate size.

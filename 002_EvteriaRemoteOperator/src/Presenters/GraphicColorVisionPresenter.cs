@@ -693,8 +693,7 @@ namespace Evteria.RemoteOperator.Presenters
                         {
                             // Curve records are 14 bytes apart starting at +18, with the buffer
                             // address first. For example, curve 2 starts at offset +46.
-                            int tempAddress = BitConverter.ToInt32(m_TrendsDlu, trendOffset + 18 + (14 * i));
-                            m_TrendsData[index].BufferAddresses[i] = tempAddress;
+                            m_TrendsData[index].BufferAddresses[i] = BitConverter.ToInt32(m_TrendsDlu, trendOffset + 18 + (14 * i));
                         }
 
                         index++;

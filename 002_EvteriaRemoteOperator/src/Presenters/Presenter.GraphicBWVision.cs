@@ -1166,13 +1166,10 @@ namespace Evteria.RemoteOperator.Presenters
             var currentIndex = 0x0;
             m_Vars = new Rect[numOfVars];
 
-            var temp = 0;
             for (int i = 0; i < numOfVars; i++)
             {
-                temp = BitConverter.ToInt16(varInfoBuffer, currentIndex + 2);
-                m_Vars[i].Left = temp;
-                temp = BitConverter.ToInt16(varInfoBuffer, currentIndex + 4);
-                m_Vars[i].Width = temp;
+                m_Vars[i].Left = BitConverter.ToInt16(varInfoBuffer, currentIndex + 2);
+                m_Vars[i].Width = BitConverter.ToInt16(varInfoBuffer, currentIndex + 4);
                 m_Vars[i].Top = varInfoBuffer[currentIndex + 6];
                 m_Vars[i].Height = varInfoBuffer[currentIndex + 7];
                 currentIndex = currentIndex + 0x0a;
