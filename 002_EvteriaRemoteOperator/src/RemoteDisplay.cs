@@ -808,7 +808,7 @@ namespace Evteria.RemoteOperator
         }
 #endregion
 
-        #region Private Protected love methods
+        #region Private and protected methods
 
         protected override void OnPaint(PaintEventArgs pe)
         {

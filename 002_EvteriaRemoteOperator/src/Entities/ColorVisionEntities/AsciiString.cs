@@ -48,7 +48,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
         /// </summary>
         private void redraw(byte[] objectTable, byte[] ObjectData, Bitmap bitmap)
         {
-            #region Comeon data
+            #region Common data
             int background = objectTable[48];
             int pressColor = objectTable[70];
             int pressFntColor = objectTable[74];
@@ -139,7 +139,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                 DrawingUtils.DrawFlatRectangle(LeftPost, TopPost, sh_Width, sh_Height, background, bitmap);
             }
 
-            #region preper from drew
+            #region Preparing the drawing
             int buttonLength;
             string drawString = "";
             int newStrLength = 0;
@@ -185,7 +185,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             operandRequest = Utils.GetOperandStructValue(tempArray, Convert.ToUInt16(lengthRemaining), ParentPageEntity.Plc);
             #endregion
 
-            #region actual drew
+            #region Drawing
             // Characters are taken low byte first from each operand; a zero byte ends the string,
             // as does reaching the character count.
             for (int i = 0; i < lengthRemaining; i++)

@@ -24,7 +24,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
-            #region comeonn
+            #region Common data
             int background = objectTable[48];
             int pressColor = objectTable[70];
             int pressFntColor = objectTable[74];
@@ -167,7 +167,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
                     }
             }
 
-            #region actual drew
+            #region Drawing
 
 
 

@@ -23,7 +23,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
         private void redraw(byte[] objectTable, byte[] objectData, Bitmap bitmap)
         {
-            #region Comeon data
+            #region Common data
             int background = objectTable[48];
             int pressColor = objectTable[70];
             int pressFntColor = objectTable[74];
