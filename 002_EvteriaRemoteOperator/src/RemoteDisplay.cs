@@ -458,15 +458,8 @@ namespace Evteria.RemoteOperator
         {
             // This throws when Plc is unset and uses its own presenter, so the running display is
             // left untouched. The CRC query then runs on a thread-pool thread.
-            if (m_Plc == null)
-            {
-                throw new RemoteDisplayException("PLC object cannot be null.\r\n Please make sure you set the PLC object in the Remote Access Usercontrol before calling Run.", eRemotePlcException.GeneralException);
-            }
-            var devVer = m_Plc.Version;
-            Presenter tmpPresenter = PresenterFactory.getPresenter(m_Plc);
-            tmpPresenter.Plc = m_Plc;
-            tmpPresenter.RemoteDisplayUseCacheFile = UseCacheFile;
-            return await Task.Run(() => { return tmpPresenter.GetCRCFromPLC();});
+            Presenter presenter = newPresenter();
+            return await Task.Run(() => { return presenter.GetCRCFromPLC();});
         }
         /// <summary>
         /// A function that asks the device for a new screen.
@@ -841,11 +834,7 @@ namespace Evteria.RemoteOperator
 
         private void getPresenter()
         {
-            if(m_Plc == null)
-            {
-                throw new RemoteDisplayException("PLC object cannot be null.\r\n Please make sure you set the PLC object in the Remote Access Usercontrol before calling Run.", eRemotePlcException.GeneralException);
-            }
-            var devVer = m_Plc.Version;
+            Presenter presenter = newPresenter();
             if (m_Presenter != null && m_Presenter.Drawer != null)
             {
                 // Unhooks the old drawer so that, once replaced, it can no longer invalidate this
@@ -853,10 +842,23 @@ namespace Evteria.RemoteOperator
                 m_Presenter.Drawer.NewFrame -= newFrame;
             }
 
-            m_Presenter = PresenterFactory.getPresenter(m_Plc);
-            m_Presenter.Plc = m_Plc;
+            m_Presenter = presenter;
+        }
+        /// <summary>
+        /// A presenter for the PLC's model; throws when Plc is unset.
+        /// </summary>
+        private Presenter newPresenter()
+        {
+            if(m_Plc == null)
+            {
+                throw new RemoteDisplayException("PLC object cannot be null.\r\n Please make sure you set the PLC object in the Remote Access Usercontrol before calling Run.", eRemotePlcException.GeneralException);
+            }
+            var devVer = m_Plc.Version;
+            Presenter presenter = PresenterFactory.getPresenter(m_Plc);
+            presenter.Plc = m_Plc;
             // UseCacheFile is copied here, so a change takes effect at the next Run.
-            m_Presenter.RemoteDisplayUseCacheFile = UseCacheFile;
+            presenter.RemoteDisplayUseCacheFile = UseCacheFile;
+            return presenter;
         }
         private void handleKeyPress(Keys keyCode)
         {
