@@ -13,6 +13,7 @@
 //   group ID NAME                     an alarm group
 //   alarm GROUP ID PRIORITY NAME      an alarm of that group, active since the file was read; PRIORITY is low,
 //                                     medium, high or emergency
+//   cleared SECONDS                   the alarms fell, were acknowledged and reset SECONDS after they rose
 //
 // What the screens read: 0x17 the numeric keypad ([0] 100, format, title font, title length and title,
 // a spare byte, cursor, value length and value) and MI 49 (0: no limit screen); 0x1F the alphanumeric
@@ -58,6 +59,7 @@ namespace PlcStandIn
         private readonly List<(int Id, int Name)> m_Groups = new List<(int, int)>();
         private readonly List<(int Group, int Id, int Priority, int Name)> m_Alarms = new List<(int, int, int, int)>();
         private DateTime m_AlarmsOn;
+        private DateTime? m_AlarmsCleared;
 
         private void RegisterColourScreens()
         {
@@ -82,7 +84,8 @@ namespace PlcStandIn
                     .Concat(Word(a.Id)).Concat(Word(a.Name)).Concat(Bcd(m_AlarmsOn)))).ToArray();
             };
             BinaryCommands[0x23] = c => Alarm(13, Word(1).Concat(new byte[] { 1, 0 }).Concat(Word(0)).Concat(Bcd(m_AlarmsOn)));
-            BinaryCommands[0x24] = c => Alarm(14, Bcd(m_AlarmsOn).Concat(new byte[24]));
+            BinaryCommands[0x24] = c => Alarm(14, Bcd(m_AlarmsOn).Concat(m_AlarmsCleared == null ? new byte[24]
+                : Enumerable.Repeat(Bcd(m_AlarmsCleared.Value), 3).SelectMany(b => b)));
         }
 
         /// <summary>A page file read anew: the HMI page, no keypad, alarms or DOS text; the DOS screen (spaces) right after the reserved bytes, at 256.</summary>
@@ -97,6 +100,7 @@ namespace PlcStandIn
             m_Groups.Clear();
             m_Alarms.Clear();
             m_AlarmsOn = DateTime.Now;
+            m_AlarmsCleared = null;
             m_DosScreen = Put(Enumerable.Repeat((byte)' ', DosLineSize * DosLines).ToArray());
         }
 
@@ -126,6 +130,9 @@ namespace PlcStandIn
                     if (priority < 0) throw new InvalidDataException("page file: unknown priority " + words[3]);
                     m_Alarms.Add((int.Parse(words[1]), int.Parse(words[2]), priority, m_Strings.Count));
                     m_Strings.Add(WordsFrom(words, 4));
+                    return true;
+                case "cleared":
+                    m_AlarmsCleared = m_AlarmsOn.AddSeconds(int.Parse(words[1]));
                     return true;
                 default:
                     return false;

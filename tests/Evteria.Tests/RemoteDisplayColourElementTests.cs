@@ -23,14 +23,15 @@ namespace Evteria.Tests
             ("tank 254 56 24 48 MI 2 0 4 6 2", "2"), ("thermometer 2 80 70 46 MI 2 0 4 0 7", "07"),
             ("binaryimage 76 82 20 20 MB 1 3 4", ""), ("imagelist 100 82 20 20 MI 2 0 1 2", ""), ("imagerange 282 56 16 20 MI 2 0 0 3 1 9 5", ""),
             ("image 300 56 16 20 1", ""), ("line 282 80 316 100 0 2", "0"), ("numeric 76 106 5 MI 2 7 6", "7"),
-            ("numericrange 136 106 60 20 MI 2 4 6 7 0 0 6 7 1 9 0 6", "06"), ("counter 200 106 50 20 MI 2 4 5 7", "57"),
-            ("timer 2 128 116 18 ML 8 7 3 7", "37"), ("utc 122 128 170 18 ML 6 6 1 6 7", "7"), ("timefunction 254 106 62 20 MI 7 0 5 7", "57"),
-            ("rtc 2 148 90 18 0 3 7", "37"), ("timefunction 2 168 90 70 MI 9 1 6 7", "267"),
+            ("numericrange 136 106 60 20 MI 2 4 6 7 0 0 6 7 1 9 0 6", "06"), ("counter 200 106 50 18 ML 10 4 5 7", "57"),
+            ("timer 2 128 116 18 ML 8 7 3 7", "37"), ("utc 122 128 112 18 ML 6 6 1 6 7", "7"), ("timefunction 254 106 62 20 MI 7 0 5 7", "57"),
+            ("counter 240 128 50 18 ML 12 4 5 7", "57"), ("rtc 2 148 90 18 0 3 7", "37"), ("timefunction 2 168 90 70 MI 9 1 6 7", "267"),
             ("trend 96 148 222 90 MI 2 0 4 5 2 0 1 2 3 4 3 2 1 0 1 2 3 4 3 2 1 0 1 2", "257"),
         };
 
         private const string Operands = "operand MI 2 1\noperand MI 3 1\noperand MI 4 25\noperand MI 5 75\noperand MI 20 19279\noperand MI 21 33\n" +
-            "operand SystemInt 30 45\noperand SystemInt 31 1405\noperand ML 6 -400000000\noperand ML 8 4512345\noperand MI 7 4660\noperand MI 9 42\n";
+            "operand SystemInt 30 45\noperand SystemInt 31 1405\noperand ML 6 -400000000\noperand ML 8 4512345\noperand MI 7 4660\noperand MI 9 42\n" +
+            "operand ML 10 1000000\noperand ML 12 100000\n";
 
         private static readonly Color[] Palette =
         {
@@ -57,6 +58,9 @@ namespace Evteria.Tests
                     var box = Box(statement.Split(' '));
                     Assert.True(colours == "" ? Has(frame, box, -1) : colours.All(c => Has(frame, box, c - '0')), statement);
                 }
+                // counters of 1000000 and 100000, both too long for their 4 digits, show the same 4 stars
+                var counters = Elements.Where(e => e.Statement.StartsWith("counter")).Select(e => RemoteDisplayColourTests.Crop(frame, Box(e.Statement.Split(' ')))).ToArray();
+                Assert.Equal(counters[0], counters[1]);
             }
         }
 

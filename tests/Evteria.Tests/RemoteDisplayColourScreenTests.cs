@@ -85,7 +85,11 @@ namespace Evteria.Tests
                 Rewrite(page + "screen history 7\n");
                 var history7 = Crop(screen.WaitForFrame(f => Crop(f, historyName) != Crop(details7, historyName)), historyName);
                 Rewrite(page + "screen history 5\n");
-                screen.WaitForFrame(f => Crop(f, historyName) != history7);
+                var uncleared = screen.WaitForFrame(f => Crop(f, historyName) != history7);
+                // cleared a day and an hour after it rose: the duration of each of the fall, acknowledge and reset rows is drawn
+                var durations = new[] { 143, 165, 187 }.Select(y => new Rectangle(210, y, 100, 11)).ToArray();
+                Rewrite(page + "cleared 90061\nscreen history 5\n");
+                screen.WaitForFrame(f => durations.All(d => Crop(f, d) != Crop(uncleared, d)));
 
                 // two group rows, 35 pixels apart from y 68, and none below them
                 Rewrite(page + "screen groups\n");

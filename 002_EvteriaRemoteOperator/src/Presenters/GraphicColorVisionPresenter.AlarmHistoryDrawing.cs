@@ -352,10 +352,10 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos15 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
-					simpleText = new SimpleTextEntity(textPos15.X, textPos15.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
-					Drawer.Draw(simpleText);
 				}
+				Rectangle textPos15 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+				simpleText = new SimpleTextEntity(textPos15.X, textPos15.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
+				Drawer.Draw(simpleText);
 			}
 			_top += TEXT_PIXEL_HEIGHT;
 			// The acknowledge row is placed one text height below the clear row and shares the
@@ -403,10 +403,10 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos18 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
-					simpleText = new SimpleTextEntity(textPos18.X, textPos18.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
-					Drawer.Draw(simpleText);
 				}
+				Rectangle textPos18 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+				simpleText = new SimpleTextEntity(textPos18.X, textPos18.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
+				Drawer.Draw(simpleText);
 			}
 			_top += TEXT_PIXEL_HEIGHT;
 			// The reset row is the last one. Its bottom edge, _top + 2 + 24, has to stay inside
@@ -454,10 +454,10 @@ namespace Evteria.RemoteOperator.Presenters
 				{
 					Array.Copy(dateTimeDiff, 0, convIME_ar, 0, convIME_ar.Length);
 					_text = convertTimeByteArrayToString(convIME_ar, en_TimeFormat.HH_MM_SS);
-					Rectangle textPos21 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
-					simpleText = new SimpleTextEntity(textPos21.X, textPos21.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
-					Drawer.Draw(simpleText);
 				}
+				Rectangle textPos21 = m_FontDrawer.CalculateTextPosition(TEXT_RECTANGLE, FontDrawer.en_TextAlignment.MiddleCenter, _text, fontIndex);
+				simpleText = new SimpleTextEntity(textPos21.X, textPos21.Y, _text, m_FontDrawer, fontIndex, 6, 103, -1, false);
+				Drawer.Draw(simpleText);
 			}
 			//--/Alarm History Rows--//
 		}

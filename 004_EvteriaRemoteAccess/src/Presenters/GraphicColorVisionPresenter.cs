@@ -739,9 +739,9 @@ namespace Evteria.RemoteAccess.Presenters
 			}
 			int Numofkeys0 = BitConverter.ToInt32(m_KeyboardsDlu, 4 + (4 * UppercaseState));
 			keypadDlu = m_KeyboardsDlu[Numofkeys0 + 2];
-			// Moves to the record of the pressed key. Each step is 8 bytes plus 10 bytes per key,
-			// with the per-keypad key count read from offset + 2.
-			Numofkeys0 = Numofkeys0 + (2 + ((8 + (keypadDlu * 10)) * PressedButton));
+			// Moves to the keypad's record: the picture at + 4, then 10 bytes per key from + 8.
+			// The pressed key picks its entry there, not the record.
+			Numofkeys0 = Numofkeys0 + 2;
 
 			byte[] keypadBack = new byte[14];
 			// The 4 bytes at record + 4 are placed at offset 10 of a 14-byte image descriptor,
@@ -2438,17 +2438,16 @@ namespace Evteria.RemoteAccess.Presenters
 					Array.Copy(diff, 4, dt2, 0, dt2.Length);
 					text = convertDateByteArrayToString(dt2, en_DateFormat.DD_MM_YY) + "  " +
 													convertTimeByteArrayToString(dt1, en_TimeFormat.HH_MM);
-					// The duration is drawn only when it is under a day, that is when the day and
-					// month differences are both zero. Longer spans leave the box empty.
+					// Under a day, that is when the day and month differences are both zero, the
+					// duration is drawn as a time with seconds.
 					if( diff[4] == 0 && diff[5]==0)
 					{
 						Array.Copy(diff,0,dt1,0,dt1.Length);
 						text = convertTimeByteArrayToString(dt1,en_TimeFormat.HH_MM_SS);
-
-						Rectangle TextRect11 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
-						SimpleTextEntity textEntity12 = new SimpleTextEntity(TextRect11.Left, TextRect11.Top, text, m_FontDrawer, colorIdx1, 6, 103);
-						this.Drawer.Draw(textEntity12);
 					}
+					Rectangle TextRect11 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
+					SimpleTextEntity textEntity12 = new SimpleTextEntity(TextRect11.Left, TextRect11.Top, text, m_FontDrawer, colorIdx1, 6, 103);
+					this.Drawer.Draw(textEntity12);
 
 				}
 				top += height;
@@ -2507,11 +2506,10 @@ namespace Evteria.RemoteAccess.Presenters
 					{
 						Array.Copy(diff,0,dt1,0,dt1.Length);
 						text = convertTimeByteArrayToString(dt1,en_TimeFormat.HH_MM_SS);
-
-						Rectangle TextRect18 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
-						SimpleTextEntity textEntity18 = new SimpleTextEntity(TextRect18.Left, TextRect18.Top, text, m_FontDrawer, colorIdx1, 6, 103);
-						this.Drawer.Draw(textEntity18);
 					}
+					Rectangle TextRect18 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
+					SimpleTextEntity textEntity18 = new SimpleTextEntity(TextRect18.Left, TextRect18.Top, text, m_FontDrawer, colorIdx1, 6, 103);
+					this.Drawer.Draw(textEntity18);
 
 				}
 
@@ -2571,11 +2569,10 @@ namespace Evteria.RemoteAccess.Presenters
 					{
 						Array.Copy(diff,0,dt1,0,dt1.Length);
 						text = convertTimeByteArrayToString(dt1,en_TimeFormat.HH_MM_SS);
-
-						Rectangle TextRect20 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
-						SimpleTextEntity textEntity21 = new SimpleTextEntity(TextRect20.Left, TextRect20.Top, text, m_FontDrawer, colorIdx1, 6, 103);
-						this.Drawer.Draw(textEntity21);
 					}
+					Rectangle TextRect20 = m_FontDrawer.CalculateTextPosition(abbrRect, FontDrawer.en_TextAlignment.MiddleCenter, text, colorIdx1);
+					SimpleTextEntity textEntity21 = new SimpleTextEntity(TextRect20.Left, TextRect20.Top, text, m_FontDrawer, colorIdx1, 6, 103);
+					this.Drawer.Draw(textEntity21);
 
 				}
 			}

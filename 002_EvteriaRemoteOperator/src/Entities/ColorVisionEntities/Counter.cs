@@ -109,7 +109,7 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
 
             //Text on top
             int size = objectData[2];
-            short textColor_ = 0;
+            long textColor_ = 0;
             string text = "";
             if (alignment == -1)
                 alignment = objectData[4];
@@ -117,13 +117,11 @@ namespace Evteria.RemoteOperator.Entities.ColorVisionEntities
             int numberOfDigits = objectData[10];
             int flags1 = objectData[11];
 
-            // Only the low 16 bits are shown, so a double-word value is truncated to a short
-            // before formatting.
-            textColor_ = (short)linkOperandValue;
+            textColor_ = linkOperandValue;
             text = textColor_.ToString();
             // When the magnitude has more digits than allowed the value is masked with stars, one
             // extra for the minus sign; 12345 with 4 digits shows "****".
-            if (Math.Abs((int)textColor_).ToString().Length > numberOfDigits)
+            if (Math.Abs(textColor_).ToString().Length > numberOfDigits)
             {
                 if (textColor_ < 0)
                     text = new string('*', numberOfDigits + 1);

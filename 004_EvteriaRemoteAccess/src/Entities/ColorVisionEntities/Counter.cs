@@ -108,7 +108,7 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
             }
 
             int textBGColor = objectData[2];
-            short countedMicDecounter = 0;
+            long countedMicDecounter = 0;
             string outputString = "";
             if (activeElementTextColor == -1)
             {
@@ -120,12 +120,11 @@ namespace Evteria.RemoteAccess.Entities.ColorVisionEntities
 
             byte argumentsNumber = objectData[10];
 
-            // The operand is cut to 16 bits, so 65535 is shown as -1.
-            countedMicDecounter = (short)((operandValue));
+            countedMicDecounter = operandValue;
             outputString = countedMicDecounter.ToString();
             // Only the digits are checked against the limit; a negative value gets one more
             // asterisk for its sign. For example, -123 with a limit of 2 shows "***".
-            if (Math.Abs((int)countedMicDecounter).ToString().Length > argumentsNumber)
+            if (Math.Abs(countedMicDecounter).ToString().Length > argumentsNumber)
             {
                 if (countedMicDecounter < 0)
                 {
